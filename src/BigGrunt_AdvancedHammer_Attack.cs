@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class BigGrunt_AdvancedHammer_Attack : Enemy_AdvancedState
+{
+	
+	public override float ValueState ()
+	{
+		if(enemy && enemy.isInCamera() && (!checkAgainstFalls || CheckGround())) {
+			bool frontPlayer =false;
+			// Only the last attack's check counts, since each pass overwrites frontPlayer.
+			foreach(EnemyAttack attack in attacks) {
+				frontPlayer = attack.CheckPlayerAtCollision();
+			}
+			if(frontPlayer)
+				return Random.Range(standardValuation/2, standardValuation);
+			else
+				return 0;
+		} else 
+			return 0;
+	}
+	
+	
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using System.Collections;
+using Sequences;
+
+namespace Cinematics.Events
+{
+[AddComponentMenu("Heart&Slash/Takes/Tutorial Event: Wait For Camera Action")]
+public class WaitForCameraAction : FixedTimeEventBehaviour 
+{
+	private float angles = 30f;
+	private bool done = true;
+	public override bool RunIfSkipping { get { return true; } }
+	protected override void Execute(){
+		StartCoroutine(Execution());
+	}
+	
+	IEnumerator Execution(){
+		// Waits at least Duration, then waits on until the camera input is pressed.
+		yield return new WaitForSeconds(Duration);
+		while(!CameraState.isPressed){	
+			yield return null;
+		}
+		Complete(TerminationState.Success);
+	}
+	
+	/// <summary>
+	/// Skip does not stop the coroutine, so a later press can call Complete a second time.
+	/// </summary>
+	protected override void DoSkip(){
+		Complete(TerminationState.Success);
+	}
+
+}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty state; all behaviour comes from CharacterState.
+/// </summary>
+public class Default_Jump_State : CharacterState {
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Collectible part with no upgradable values.
+/// </summary>
+class HalloweenArms_Controller : CollectiblePart
+{
+	protected override IUpgradableValue[] UpgradeValues {
+		get {
+			return new IUpgradableValue[] { 
+			};
+		}
+	}
+
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Prototype_Controller : Telly_Controller {
+
+}

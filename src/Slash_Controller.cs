@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class Slash_Controller : Telly_Controller {
+}
