@@ -1,6 +1,6 @@
 using UnityEngine;
 using Debug_Utils;
-using CombatSystem;
+using static CombatSystem;
 
 /// <summary>
 /// Leg armour whose blockers break as damage builds up; breaking the core stuns the boss for

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 public class Cleaver_AirAttack_State : Katana_AirSoftAttack_State
 {

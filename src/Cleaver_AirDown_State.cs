@@ -1,5 +1,5 @@
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 public class Cleaver_AirDown_State : Katana_AirSlamGround_State
 {

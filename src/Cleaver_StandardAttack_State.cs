@@ -1,5 +1,5 @@
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 public class Cleaver_StandardAttack_State : Katana_StandardAttack_State
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 /// <summary>
 /// Per-enemy HUD overlay: a health bar, resistance icons and a behind-wall marker, each faded in

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using CombatSystem;
+using static CombatSystem;
 
 [RequireComponent(typeof(Rigidbody))]
 public class Movable_Element : MonoBehaviour

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 public class OandS_HardAirAttack_State : ChampionshipGloves_AirSlamDown
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CombatSystem;
+using static CombatSystem;
 using UnityEngine;
 
 public class Quassy_Enemy : Enemy_CharacterController

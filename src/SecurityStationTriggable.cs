@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using SimpleRx;
 using Sequences;
-using CombatSystem;
+using static CombatSystem;
 
 /// <summary>
 /// A station that breaks on its first hit of any strength: it flashes, squashes, toggles its screen

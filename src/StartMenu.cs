@@ -1,4 +1,4 @@
-using LevelLoader;
+using static LevelLoader;
 using UnityEngine;
 
 public class StartMenu : Menu

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 using UnityEngine;
-using CombatSystem;
+using static CombatSystem;
 
 /// <summary>
 /// Each time the player enters one of the listed states, picks a random damage element, shows the

@@ -1,5 +1,5 @@
 using System;
-using CombatSystem;
+using static CombatSystem;
 using UnExt;
 using Sequences;
 using SimpleRx;

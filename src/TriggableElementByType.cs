@@ -1,4 +1,4 @@
-using CombatSystem;
+using static CombatSystem;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Fades the renderer's _TintColor from one colour to another over length seconds after delay.

@@ -5,7 +5,7 @@ namespace Cheats
 
     using CheatSystem;
 
-    using Minimap;
+    using static Minimap;
 
     using System;
 

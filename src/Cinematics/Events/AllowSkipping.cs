@@ -1,4 +1,3 @@
-using Level;
 using Sequences;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using CombatSystem;
+using static CombatSystem;
 using QuavoVio.Extensions;
 using Sequences;
 using UnityEngine;

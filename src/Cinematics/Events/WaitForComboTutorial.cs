@@ -1,5 +1,5 @@
 using System.Collections;
-using CombatSystem;
+using static CombatSystem;
 using QuavoVio.Extensions;
 using Sequences;
 using UnityEngine;

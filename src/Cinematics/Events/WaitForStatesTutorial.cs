@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using CombatSystem;
+using static CombatSystem;
 using QuavoVio.Extensions;
 using Sequences;
 using UnityEngine;

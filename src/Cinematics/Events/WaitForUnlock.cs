@@ -1,5 +1,5 @@
 using System.Collections;
-using CombatSystem;
+using static CombatSystem;
 using Sequences;
 using QuavoVio.Extensions;
 using UnityEngine;
