@@ -114,7 +114,7 @@ public class LevelLoader
 	Level nextLevel = Level.Factory;
 	SceneAvailability sceneAvailabilty = new SceneAvailability();
 
-	public static IObservable<LevelTransition> OnLevelTransition {
+	public static SimpleRx.IObservable<LevelTransition> OnLevelTransition {
 		get { return levelTransitionSubject; }
 	}
 

@@ -1,6 +1,5 @@
 using UnExt;
 using System.Collections.Generic;
-using SRFX;
 using UnityEngine;
 using Camera_GUI.GUI.HUD;
 using UpgradeBehaviours;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Camera_GUI.GUI.HUD;
-using SuperSystems.UnityBackports;
 
 namespace UpgradeBehaviours
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Camera_GUI.GUI.HUD;
-using SuperSystems.UnityBackports;
 
 namespace UpgradeBehaviours
 {

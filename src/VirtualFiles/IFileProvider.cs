@@ -24,7 +24,7 @@ namespace VirtualFiles
         bool ExistsCustomFile(DataFile file);
         void DeleteCustomFile(DataFile file);
         string GetCustomPath(DataFile file);
-        IObservable<FileMap> OnFileOpened { get; }
-        IObservable<FileMap> OnFileDeleted { get; }
+        SimpleRx.IObservable<FileMap> OnFileOpened { get; }
+        SimpleRx.IObservable<FileMap> OnFileDeleted { get; }
     }
 }

@@ -1,6 +1,5 @@
-using Cinematics.Audio;
+using Audio;
 using QuavoVio.Text;
-using HeartSlash.Input.NewInput;
 using LocaleLib;
 using SimpleRx;
 using SimpleRx.Subjects;
@@ -44,12 +43,12 @@ namespace Cinematics.Dialog
 
         private SpeechBlock writingBlock;
 
-        public IObservable<ITextWriter> WhenBlockComplete
+        public SimpleRx.IObservable<ITextWriter> WhenBlockComplete
         {
             get { return whenBlockCompleteSubject; }
         }
 
-        public IObservable<ITextWriter> WhenComplete
+        public SimpleRx.IObservable<ITextWriter> WhenComplete
         {
             get { return whenCompleteSubject; }
         }

@@ -41,7 +41,7 @@ namespace Cinematics.Events
 
         protected abstract void DoSkip();
 
-        public IObservable<TimedEventComplete> WhenComplete
+        public SimpleRx.IObservable<TimedEventComplete> WhenComplete
         {
             get { return whenCompleteSubject; }
         }

@@ -9,16 +9,16 @@ namespace QuavoVio.Rx {
     /// Subject that stores every value it receives and replays all of them, in order, to each new
     /// subscriber before any live value.
     /// </summary>
-    public sealed class DelugeSubject<T> : IDisposable, IObserver<T>, ISubject<T> {
+    public sealed class DelugeSubject<T> : IDisposable, SimpleRx.IObserver<T>, ISubject<T> {
         private readonly object _gate = new object();
 
-        private ImmutableList<IObserver<T>> _observers;
+        private ImmutableList<SimpleRx.IObserver<T>> _observers;
         private List<T> _values;
         private bool _isDisposed;
 
 
         public DelugeSubject() {
-            _observers = new ImmutableList<IObserver<T>>();
+            _observers = new ImmutableList<SimpleRx.IObserver<T>>();
             _values = new List<T>();
         }
 
@@ -31,7 +31,7 @@ namespace QuavoVio.Rx {
         }
 
         public void OnNext(T value) {
-            IObserver<T>[] observers = null;
+            SimpleRx.IObserver<T>[] observers = null;
 
             lock (_gate) {
                 CheckDisposed();
@@ -50,7 +50,7 @@ namespace QuavoVio.Rx {
             }
         }
 
-        public IDisposable Subscribe(IObserver<T> observer) {
+        public IDisposable Subscribe(SimpleRx.IObserver<T> observer) {
             if (observer == null) {
                 throw new ArgumentNullException("observer");
             }
@@ -86,9 +86,9 @@ namespace QuavoVio.Rx {
 
         private class Subscription : IDisposable {
             private readonly DelugeSubject<T> _subject;
-            private IObserver<T> _observer;
+            private SimpleRx.IObserver<T> _observer;
 
-            public Subscription(DelugeSubject<T> subject, IObserver<T> observer) {
+            public Subscription(DelugeSubject<T> subject, SimpleRx.IObserver<T> observer) {
                 _subject = subject;
                 _observer = observer;
             }

@@ -11,7 +11,7 @@ namespace QuavoVio.Rx {
 	/// the latest value of every source that has emitted. A result is published only when the
 	/// policy returns one.
 	/// </summary>
-	public class PolicySink<TInput, TResult> : IObservable<TResult> {
+	public class PolicySink<TInput, TResult> : SimpleRx.IObservable<TResult> {
 		private TResult lastValue = default(TResult);
 		private IEmissionPolicy<TInput, TResult> policy;
 
@@ -20,7 +20,7 @@ namespace QuavoVio.Rx {
 		/// from default(TResult).
 		/// </summary>
 		private BehaviorSubject<TResult> subject = new BehaviorSubject<TResult>(default(TResult));
-		private Dictionary<IObservable<TInput>, ObservedData> observed = new Dictionary<IObservable<TInput>, ObservedData>();
+		private Dictionary<SimpleRx.IObservable<TInput>, ObservedData> observed = new Dictionary<SimpleRx.IObservable<TInput>, ObservedData>();
 
 		public PolicySink(IEmissionPolicy<TInput, TResult> policy) {
 			if (policy == null) {
@@ -38,7 +38,7 @@ namespace QuavoVio.Rx {
 			}
 		}
 
-		public IDisposable Subscribe(IObserver<TResult> observer) {
+		public IDisposable Subscribe(SimpleRx.IObserver<TResult> observer) {
 			if (observer == null) {
 				throw new ArgumentNullException("observer");
 			}
@@ -46,7 +46,7 @@ namespace QuavoVio.Rx {
 			return subject.Subscribe(observer);
 		}
 
-		public IDisposable AddSource(IObservable<TInput> observable) {
+		public IDisposable AddSource(SimpleRx.IObservable<TInput> observable) {
 			if (observable == null) {
 				throw new ArgumentNullException("observable");
 			}
@@ -74,12 +74,12 @@ namespace QuavoVio.Rx {
 			}
 		}
 
-		private void OnObservableNext(IObservable<TInput> observable, TInput next) {
+		private void OnObservableNext(SimpleRx.IObservable<TInput> observable, TInput next) {
 			observed[observable].LastValue = next;
 			EvaluatePolicy();
 		}
 
-		private void RemoveSource(IObservable<TInput> observable) {
+		private void RemoveSource(SimpleRx.IObservable<TInput> observable) {
 			var observedData = observed[observable];
 			// Removed before re-evaluating, so the departed source's last value no longer counts.
 			observed.Remove(observable);
@@ -91,14 +91,14 @@ namespace QuavoVio.Rx {
 		private class ObservedData {
 			private TInput value;
 
-			public ObservedData(IObserver<TInput> observer) {
+			public ObservedData(SimpleRx.IObserver<TInput> observer) {
 				this.Observer = observer;
 				this.Disposer = null;
 				this.HasValue = false;
 				this.value = default(TInput);
 			}
 
-			public IObserver<TInput> Observer { get; private set; }
+			public SimpleRx.IObserver<TInput> Observer { get; private set; }
 			public IDisposable Disposer { get; set; }
 			public bool HasValue { get; private set; }
 			public TInput LastValue {

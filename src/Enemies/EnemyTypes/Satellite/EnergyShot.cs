@@ -1,6 +1,5 @@
 using System.Linq;
 using Terrain.Dynamic_Elements;
-using Timing;
 using UnExt;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using FRESH;
 using QuavoVio.Extensions;
 using Terrain.Dynamic_Elements;
 

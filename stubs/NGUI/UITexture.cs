@@ -1,0 +1,20 @@
+// Stand-in for the NGUI interface kit: a texture widget keeps its texture and UV rectangle and draws nothing.
+using UnityEngine;
+
+public class UITexture : UIWidget
+{
+    [SerializeField] Texture mTexture;
+    [SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
+
+    public Texture mainTexture
+    {
+        get { return mTexture; }
+        set { mTexture = value; }
+    }
+
+    public Rect uvRect
+    {
+        get { return mRect; }
+        set { mRect = value; }
+    }
+}
