@@ -1,4 +1,4 @@
-using CombatSystem;
+using static CombatSystem;
 using UnityEngine;
 using System.Collections;
 
@@ -37,7 +37,7 @@ public class Boss1_2_Enemy : Enemy_CharacterController
 		// inspector.
 		timeBetweenAttacks = Random.Range (0.25f, originalWait);
 		// The attack timer only runs while the boss is moving and the player can be targeted.
-		if (currentState.type == StateType.MOVE&&!Level_Controller.player.untargetable)		
+		if (currentState.type == EnemyState.StateType.WALK&&!Level_Controller.player.untargetable)		
 			attackTimer += Time.deltaTime*speedFactor;
 		else
 			attackTimer = 0;

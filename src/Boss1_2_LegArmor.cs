@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debug_Utils;
 using static CombatSystem;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debug_Utils;
 
 /// <summary>
 /// Core blocker; breaking it starts the stun and turns off its collider so it cannot be hit again.

@@ -96,7 +96,7 @@ public class BossWorm_Enemy : Enemy_CharacterController
 	{
 		// The attack cooldown builds only during melee-type states and while the player can be
 		// targeted; any other state resets it to zero.
-		if (this.currentState.type == EnemyState.STATE_TYPE.MELEE && !Level_Controller.player.untargetable)
+		if (this.currentState.type == EnemyState.StateType.WALK && !Level_Controller.player.untargetable)
 		{
 			base.attackTimer += Time.deltaTime * this.speedFactor;
 		}

@@ -118,18 +118,18 @@ public class Bracer_Controller : CollectiblePart {
         switch (type)
         {
             case CombatSystem.Damage_Type.PHYSICAL:
-                PhysicalResistance = (int)UpgradeValue<int>(resistances);
+                PhysicalResistance = (int)(UpgradeValue<int>)(resistances);
                 ElectricalResistance = 0;
                 PlasmaResistance = 0;
                 break;
             case CombatSystem.Damage_Type.PLASMA:
                 PhysicalResistance = 0;
                 ElectricalResistance = 0;
-                PlasmaResistance = (int)UpgradeValue<int>(resistances);
+                PlasmaResistance = (int)(UpgradeValue<int>)(resistances);
                 break;
             case CombatSystem.Damage_Type.ELECTRICITY:
                 PhysicalResistance = 0;
-                ElectricalResistance = (int)UpgradeValue<int>(resistances);
+                ElectricalResistance = (int)(UpgradeValue<int>)(resistances);
                 PlasmaResistance = 0;
                 break;
         }

@@ -11,9 +11,9 @@ public class Carronade_Recoil_State : CharacterAttackState
         upDir = CharacterState.player.gravityVector;
         CharacterState.player.currentNormal = CharacterState.player.gravityVector;
         moveDir.Normalize();
-        movementSpeedVertical = UpgradeValue<float>(GetComponent<Carronade_Controller>().recoilUpSpeed);
+        movementSpeedVertical = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().recoilUpSpeed);
         // Negated so the horizontal motion runs opposite moveDir, away from the shot.
-        movementSpeedHorizontal = -UpgradeValue<float>(GetComponent<Carronade_Controller>().recoilBackSpeed);
+        movementSpeedHorizontal = -(UpgradeValue<float>)(GetComponent<Carronade_Controller>().recoilBackSpeed);
         duration = GetComponent<Carronade_Controller>().recoilDuration;
     }
 }

@@ -15,9 +15,9 @@ public class Carronade_Shoot_State : CharacterState
     public override void SetBehaviour()
     {
         duration = GetComponent<Carronade_Controller>().preShotDuration;
-        shotDistance = UpgradeValue<float>(GetComponent<Carronade_Controller>().preShotTargetDistance);
+        shotDistance = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().preShotTargetDistance);
 
-        threeShots = UpgradeValue<bool>(GetComponent<Carronade_Controller>().doThreeShots);
+        threeShots = (UpgradeValue<bool>)(GetComponent<Carronade_Controller>().doThreeShots);
         
         // Stick input overrides the facing direction only above a 0.2 magnitude, so slight drift
         // keeps the previous aim.
@@ -70,9 +70,9 @@ public class Carronade_Shoot_State : CharacterState
         Carronade_Cannon_Shot projectileController = tempProjectile.GetComponent<Carronade_Cannon_Shot>();
         projectileController.verticalVector = CharacterState.player.gravityVector;
         projectileController.target = target;
-        projectileController.horizontalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotSpeed);
-        projectileController.verticalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotVerticalSpeed);
-        projectileController.dm = UpgradeValue<int>(GetComponent<Carronade_Controller>().shotDamage);
+        projectileController.horizontalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotSpeed);
+        projectileController.verticalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotVerticalSpeed);
+        projectileController.dm = (UpgradeValue<int>)(GetComponent<Carronade_Controller>().shotDamage);
 
         tempProjectile.SetActive(true);
 
@@ -84,9 +84,9 @@ public class Carronade_Shoot_State : CharacterState
             projectileController = tempProjectile.GetComponent<Carronade_Cannon_Shot>();
             projectileController.verticalVector = CharacterState.player.gravityVector;
             projectileController.target = target + transform.right * 2;
-            projectileController.horizontalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotSpeed);
-            projectileController.verticalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotVerticalSpeed);
-            projectileController.dm = UpgradeValue<int>(GetComponent<Carronade_Controller>().shotDamage);
+            projectileController.horizontalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotSpeed);
+            projectileController.verticalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotVerticalSpeed);
+            projectileController.dm = (UpgradeValue<int>)(GetComponent<Carronade_Controller>().shotDamage);
 
             tempProjectile.SetActive(true);
 
@@ -94,9 +94,9 @@ public class Carronade_Shoot_State : CharacterState
             projectileController = tempProjectile.GetComponent<Carronade_Cannon_Shot>();
             projectileController.verticalVector = CharacterState.player.gravityVector;
             projectileController.target = target - transform.right * 2;
-            projectileController.horizontalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotSpeed);
-            projectileController.verticalSpeed = UpgradeValue<float>(GetComponent<Carronade_Controller>().shotVerticalSpeed);
-            projectileController.dm = UpgradeValue<int>(GetComponent<Carronade_Controller>().shotDamage);
+            projectileController.horizontalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotSpeed);
+            projectileController.verticalSpeed = (UpgradeValue<float>)(GetComponent<Carronade_Controller>().shotVerticalSpeed);
+            projectileController.dm = (UpgradeValue<int>)(GetComponent<Carronade_Controller>().shotDamage);
             tempProjectile.SetActive(true);
         }
     }

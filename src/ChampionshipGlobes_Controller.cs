@@ -31,17 +31,17 @@ public class ChampionshipGlobes_Controller : CollectibleWeapon
 
     public CombatSystem.Damage_Type GetDamageType()
     {
-        return UpgradeValue<CombatSystem.Damage_Type>(damageType);
+        return (UpgradeValue<CombatSystem.Damage_Type>)(damageType);
     }
 
     public virtual int GetDamageBoost()
     {
-        return UpgradeValue<int>(damageBoost);
+        return (UpgradeValue<int>)(damageBoost);
     }
 
     public float GetSpeedFactor()
     {
-        return UpgradeValue<float>(speedFactor);
+        return (UpgradeValue<float>)(speedFactor);
     }
 
     public override void UpdatePart()
@@ -51,7 +51,7 @@ public class ChampionshipGlobes_Controller : CollectibleWeapon
         {
             if (Level_Controller.player.current_Weapon == this)
             {
-                if (UpgradeValue<bool>(showParticles))
+                if ((UpgradeValue<bool>)(showParticles))
                 {
                     foreach (ParticleSystem temp in gloveParticles)
                     {

@@ -24,7 +24,7 @@ public class ChampionshipGloves_AirAttack_State : ChampionshipGloves_StandardAtt
     public override void UpdateMovement()
     {
         // Once past the cancel point with no ground beneath, the attack gives way to falling.
-        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * UpgradeValue<float>(duration))
+        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * (UpgradeValue<float>)(duration))
         {
             CharacterState.player.SetFall();
         }
@@ -41,9 +41,9 @@ public class ChampionshipGloves_AirAttack_State : ChampionshipGloves_StandardAtt
         CharacterState.player.RigidBody.velocity = Vector3.zero;
 
 
-        CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
+        CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
                     + CharacterState.player.currentNormal
-                    * movementCurveVertical.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
+                    * movementCurveVertical.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
     }
     public override void EndBehaviour()
     {
@@ -68,7 +68,7 @@ public class ChampionshipGloves_AirAttack_State : ChampionshipGloves_StandardAtt
                     {
                         // Hold time covers the rest of this attack plus enemyAirDelay, e.g. 0.5
                         // duration at 0.3 elapsed with 0.2 delay gives 0.4 seconds.
-                        enemy.GetComponent<Enemy_SnapToPosition_Modifier>().Set(UpgradeValue<float>(duration) - currentTimeInOperation + enemyAirDelay);
+                        enemy.GetComponent<Enemy_SnapToPosition_Modifier>().Set((UpgradeValue<float>)(duration) - currentTimeInOperation + enemyAirDelay);
                         enemy.GetComponent<Enemy_SnapToPosition_Modifier>().InitializeModifier(enemy);
                         if (!enemiesInAttack.Contains(enemy.GetComponent<Enemy_SnapToPosition_Modifier>()))
                         {
@@ -84,7 +84,7 @@ public class ChampionshipGloves_AirAttack_State : ChampionshipGloves_StandardAtt
                         // A new modifier is registered with the enemy through AddModifier instead
                         // of InitializeModifier.
                         enemy.gameObject.AddComponent<Enemy_SnapToPosition_Modifier>();
-                        enemy.GetComponent<Enemy_SnapToPosition_Modifier>().Set(UpgradeValue<float>(duration) - currentTimeInOperation + enemyAirDelay);
+                        enemy.GetComponent<Enemy_SnapToPosition_Modifier>().Set((UpgradeValue<float>)(duration) - currentTimeInOperation + enemyAirDelay);
                         enemy.AddModifier(enemy.GetComponent<Enemy_SnapToPosition_Modifier>());
                         if (!enemiesInAttack.Contains(enemy.GetComponent<Enemy_SnapToPosition_Modifier>()))
                         {

@@ -20,7 +20,7 @@ public class ChampionshipGloves_AirSlamDown : ChampionshipGloves_StandardAttack_
         // Forces the surface normal to the gravity vector so the slam runs along gravity, not
         // along a slope.
         CharacterState.player.currentNormal = CharacterState.player.gravityVector;
-        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * UpgradeValue<float>(duration))
+        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * (UpgradeValue<float>)(duration))
         {
             CharacterState.player.SetFall();
         }
@@ -51,9 +51,9 @@ public class ChampionshipGloves_AirSlamDown : ChampionshipGloves_StandardAttack_
 
         if (!inGround)
         {
-            CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
+            CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
                         + CharacterState.player.currentNormal
-                        * movementCurveVertical.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
+                        * movementCurveVertical.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
         }
         }
     public override void GroundCollision(Collision collision)
@@ -88,7 +88,7 @@ public class ChampionshipGloves_AirSlamDown : ChampionshipGloves_StandardAttack_
     {
         // This compares the fraction of duration used, not seconds like timeEnemyCollisionCheck,
         // so 0.25 means a quarter of the attack.
-        if (currentTimeInOperation / UpgradeValue<float>(duration) > timeAttackCheck)
+        if (currentTimeInOperation / (UpgradeValue<float>)(duration) > timeAttackCheck)
         {
             if (attacks.Length >= 1 && attacks[0].CheckEnemyAtCollision(0))
             {

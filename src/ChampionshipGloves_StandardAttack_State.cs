@@ -44,7 +44,7 @@ public class ChampionshipGloves_StandardAttack_State : CharacterAttackState
         foreach (Transform t in gloves)
         {
             // Gloves scale to 1 plus the curve value, e.g. a curve value of 0.5 gives scale 1.5.
-            t.localScale = Vector3.one + Vector3.one * growCurve.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration));
+            t.localScale = Vector3.one + Vector3.one * growCurve.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration));
         }
     }
     

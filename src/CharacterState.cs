@@ -97,7 +97,7 @@ public class CharacterState : MonoBehaviour
     #endregion
 
     #region Camera Vars
-        public CameraController.CameraStates camera_State = CameraController.CameraStates.FOLLOW;
+        public CameraController.CameraStates camera_State = CameraController.CameraStates.STANDARD;
         public CameraState custom_Camera_State = null;
     #endregion
 

@@ -430,41 +430,41 @@ public static class CombatSystem {
         switch (type) {
             case Damage_Type.PHYSICAL:
                 if (resistance < 0) {
-                    sound = Audio.SoundType.PC_PhysicalMoreDamage;
+                    sound = Audio.SoundType.PhysicalWeak;
                 }
                 else if (resistance == 0) {
-                    sound = Audio.SoundType.PC_PhysicalBlock;
+                    sound = Audio.SoundType.Physical;
                 }
                 else {
-                    sound = Audio.SoundType.PC_PhysicalResist;
+                    sound = Audio.SoundType.PhysicalResist;
                 }
                 break;
             case Damage_Type.ELECTRICITY:
                 if (resistance < 0)
                 {
-                    sound = Audio.SoundType.PC_ElectricMoreDamage;
+                    sound = Audio.SoundType.ElectricWeak;
                 }
                 else if (resistance == 0)
                 {
-                    sound = Audio.SoundType.PC_ElectricBlock;
+                    sound = Audio.SoundType.Electric;
                 }
                 else
                 {
-                    sound = Audio.SoundType.PC_ElectricResist;
+                    sound = Audio.SoundType.ElectricResist;
                 }
                 break;
             case Damage_Type.PLASMA:
                 if (resistance < 0)
                 {
-                    sound = Audio.SoundType.PC_PlasmaMoreDamage;
+                    sound = Audio.SoundType.PlasmaWeak;
                 }
                 else if (resistance == 0)
                 {
-                    sound = Audio.SoundType.PC_PlasmaBlock;
+                    sound = Audio.SoundType.Plasma;
                 }
                 else
                 {
-                    sound = Audio.SoundType.PC_PlasmaResist;
+                    sound = Audio.SoundType.PlasmaResist;
                 }
                 break;
         }
@@ -703,43 +703,43 @@ public static class CombatSystem {
             case Damage_Type.PHYSICAL:
                 if (resistance < 0)
                 {
-                    sound = Audio.SoundType.PC_PhysicalMoreDamage;
+                    sound = Audio.SoundType.PhysicalWeak;
                 }
                 else if (resistance == 0)
                 {
-                    sound = Audio.SoundType.PC_PhysicalBlock;
+                    sound = Audio.SoundType.Physical;
                 }
                 else
                 {
-                    sound = Audio.SoundType.PC_PhysicalResist;
+                    sound = Audio.SoundType.PhysicalResist;
                 }
                 break;
             case Damage_Type.ELECTRICITY:
                 if (resistance < 0)
                 {
-                    sound = Audio.SoundType.PC_ElectricMoreDamage;
+                    sound = Audio.SoundType.ElectricWeak;
                 }
                 else if (resistance == 0)
                 {
-                    sound = Audio.SoundType.PC_ElectricBlock;
+                    sound = Audio.SoundType.Electric;
                 }
                 else
                 {
-                    sound = Audio.SoundType.PC_ElectricResist;
+                    sound = Audio.SoundType.ElectricResist;
                 }
                 break;
             case Damage_Type.PLASMA:
                 if (resistance < 0)
                 {
-                    sound = Audio.SoundType.PC_PlasmaMoreDamage;
+                    sound = Audio.SoundType.PlasmaWeak;
                 }
                 else if (resistance == 0)
                 {
-                    sound = Audio.SoundType.PC_PlasmaBlock;
+                    sound = Audio.SoundType.Plasma;
                 }
                 else
                 {
-                    sound = Audio.SoundType.PC_PlasmaResist;
+                    sound = Audio.SoundType.PlasmaResist;
                 }
                 break;
         }

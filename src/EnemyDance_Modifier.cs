@@ -23,7 +23,7 @@ public class EnemyDance_Modifier : Enemy_Modifier
     {
         // Only takes over from idle, and skips it when already dancing to avoid restarting the
         // state each update.
-        if (enemy.currentState.type == EnemyState.Type.IDLE && enemy.currentState != danceState)
+        if (enemy.currentState.type == EnemyState.StateType.WALK && enemy.currentState != danceState)
         {
             enemy.SetState(danceState);
         }

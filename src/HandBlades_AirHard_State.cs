@@ -10,7 +10,7 @@ public class HandBlades_AirHard_State : ChampionshipGloves_AirAttack_State
 
     public override void UpdateMovement()
     {
-        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * UpgradeValue<float>(duration))
+        if (!CheckGround() && goesIntoFall && currentTimeInOperation > cancelPoint * (UpgradeValue<float>)(duration))
         {
             CharacterState.player.SetFall();
         }
@@ -25,9 +25,9 @@ public class HandBlades_AirHard_State : ChampionshipGloves_AirAttack_State
         CharacterState.player.RigidBody.velocity = Vector3.zero;
 
 
-        CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
+        CharacterState.player.RigidBody.velocity = moveDir * movementCurveHorizontal.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedHorizontal * CharacterState.player.speedFactor
                     + CharacterState.player.currentNormal
-                    * movementCurveVertical.Evaluate(currentTimeInOperation / UpgradeValue<float>(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
+                    * movementCurveVertical.Evaluate(currentTimeInOperation / (UpgradeValue<float>)(duration)) * movementSpeedVertical * CharacterState.player.speedFactor;
     }
     
     public override void LateUpdateDraw()

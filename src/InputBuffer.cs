@@ -18,8 +18,8 @@ public class InputBuffer
 		buffer = new Dictionary<int, float>();
 		buffer.Add((int)InputButton.AttackSoft, 0.0f);
 		buffer.Add((int)InputButton.AttackHard, 0.0f);
-		buffer.Add((int)InputButton.AttackSpecial, 0.0f);
-		buffer.Add((int)InputButton.Special, 0.0f);
+		buffer.Add((int)InputButton.WeaponCentre, 0.0f);
+		buffer.Add((int)InputButton.Run, 0.0f);
 		
 		buffer.Add((int)InputButton.Forward, 0.0f);
 		buffer.Add((int)InputButton.Backward, 0.0f);
@@ -38,8 +38,8 @@ public class InputBuffer
 	{
 		buffer[(int)InputButton.AttackSoft] = 0.0f;
 		buffer[(int)InputButton.AttackHard] = 0.0f;
-		buffer[(int)InputButton.AttackSpecial] = 0.0f;
-		buffer[(int)InputButton.Special] = 0.0f;
+		buffer[(int)InputButton.WeaponCentre] = 0.0f;
+		buffer[(int)InputButton.Run] = 0.0f;
 
 		buffer[(int)InputButton.Forward] = 0.0f;
 		buffer[(int)InputButton.Backward] = 0.0f;
@@ -116,8 +116,6 @@ public class InputBuffer
         }
         if (GameInput.WasPressed(InputButton.WeaponCentre))
         {
-            // WeaponCentre and Run are not among the constructor keys, so pressing either throws
-            // KeyNotFoundException from Activate.
             Activate(InputButton.WeaponCentre);
         }
         if (GameInput.WasPressed(InputButton.WeaponRight))

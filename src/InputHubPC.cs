@@ -352,7 +352,7 @@ public class InputHubPC : IVirtualInputDevice, InputHub
     {
         // Anything not tagged Gamepad goes to the keyboard; gamepad edits with no active gamepad
         // are dropped.
-        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Gamepad)
+        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Control)
         {
             Keyboard.ClearControl(button, platformControl);
         }
@@ -364,7 +364,7 @@ public class InputHubPC : IVirtualInputDevice, InputHub
 
     public void SetControl(InputButton button, PlatformControl platformControl)
     {
-        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Gamepad)
+        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Control)
         {
             Keyboard.SetControl(button, platformControl);
         }
@@ -376,7 +376,7 @@ public class InputHubPC : IVirtualInputDevice, InputHub
 
     public bool IsControlFree(PlatformControl platformControl)
     {
-        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Gamepad)
+        if (((PlatformControlImpl)platformControl).TypeOfControl != PlatformControlImpl.ControlType.Control)
         {
             return Keyboard.IsControlFree(platformControl);
         }

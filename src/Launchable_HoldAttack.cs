@@ -30,16 +30,16 @@ public class Launchable_HoldAttack : AdvancedWeaponAttack
         {
             if (!goesIntoFall)
             {
-                (CharacterState.player as Player_CharacterController_States).SetFall();
+                (CharacterState.player as Player_CharacterController).SetFall();
             }
             else
             {
-                (CharacterState.player as Player_CharacterController_States).SetWalk();
+                (CharacterState.player as Player_CharacterController).SetWalk();
             }
         }
         else
         {
-            (CharacterState.player as Player_CharacterController_States).SetState(nextState);
+            (CharacterState.player as Player_CharacterController).SetState(nextState);
         }
     }
 }

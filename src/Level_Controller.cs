@@ -7,11 +7,9 @@ using System.Text;
 using Camera_GUI.GUI.HUD;
 using GameFlow;
 using GameFlow.Equipment;
-using GameFlow.RPGSystem;
 using GameFlow.Unlocks;
 using UnityEngine;
 using System.Collections;
-using GameFlow.Collectibles;
 using GameFlow.Level3;
 
 public class Level_Controller : MonoBehaviour {

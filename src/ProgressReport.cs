@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameFlow.Level3;
-using GameFlow.Collectibles;
 
 using LocaleLib;
 

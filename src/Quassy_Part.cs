@@ -116,7 +116,7 @@ public class Quassy_Part : EnemyPart {
                 if (qenemy.currentHealth > 0)
                 {
                     
-                    if (enemy.currentState.type == EnemyState.StateType.Attack)
+                    if (enemy.currentState.type == EnemyState.StateType.ATTACK)
                     {
                         // i only advances when the slot is kept, because RemoveAt shifts the next
                         // slot into index i.

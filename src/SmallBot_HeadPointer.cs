@@ -18,7 +18,7 @@ public class SmallBot_HeadPointer : MonoBehaviour {
 	
 	void LateUpdate () {
 		
-		if(part && part.enemy && part.enemy.currentState  && part.enemy.currentState.type == EnemyState.TypeState.WANDER && Level_Controller.targetPos) {
+		if(part && part.enemy && part.enemy.currentState  && part.enemy.currentState.type == EnemyState.StateType.WALK && Level_Controller.targetPos) {
 			
 			Vector3 a = transform.parent.forward;
 			// Aim point is lifted by the state's upDir vector.

@@ -220,6 +220,6 @@ public class Standard_CameraState : CameraState
 	public void CentreCamera ()
 	{
         // Keeps the current vertical part and adds the player's forward, then renormalises.
-        this.currentVector = (Level_Controller.player.transform.forward + new Vector3(0f, this.currentVector.y, 0f)).normalized;
+        currentVector = (Level_Controller.player.transform.forward + new Vector3(0f, currentVector.y, 0f)).normalized;
 	}
 }

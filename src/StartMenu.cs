@@ -108,7 +108,7 @@ public class StartMenu : Menu
 		{
 			for (var i = 0; i < maximapLevels.Length; i++)
 			{
-				if (maximapLevels[i] == LevelLoader.LevelLoader.lastLevelLoaded)
+				if (maximapLevels[i] == LevelLoader.lastLevelLoaded)
 				{
 					return true;
 				}
@@ -123,7 +123,7 @@ public class StartMenu : Menu
 		{
 			for (var i = 0; i < progressLevels.Length; i++)
 			{
-				if (progressLevels[i] == LevelLoader.LevelLoader.lastLevelLoaded)
+				if (progressLevels[i] == LevelLoader.lastLevelLoaded)
 				{
 					return true;
 				}

@@ -17,7 +17,7 @@ namespace Multiplatform
 		{
 			get
 			{
-				return done ? JobWorker.Status.Finished : JobWorker.Status.Active;
+				return done ? JobWorker.Status.Success : JobWorker.Status.Running;
 			}
 		}
 

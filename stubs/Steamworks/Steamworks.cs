@@ -15,5 +15,21 @@ namespace Steamworks
         {
             return false;
         }
+
+        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        {
+            pbAchieved = false;
+            return false;
+        }
+
+        public static bool SetAchievement(string pchName)
+        {
+            return false;
+        }
+
+        public static bool StoreStats()
+        {
+            return false;
+        }
     }
 }

@@ -6,7 +6,6 @@ namespace Cinematics.Dialog
 
     using Sequences;
     using SimpleRx;
-    using SimpleRx.Subscribers;
 
     using Events;
 

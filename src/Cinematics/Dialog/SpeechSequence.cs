@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 using SimpleRx;
-using LD27.GUI;
 using Camera_GUI.GUI;
 using Camera_GUI.GUI.HUD;
-using Camera_GUI.GUI.Proxy;
 
 namespace Cinematics.Dialog
 {

@@ -1,4 +1,3 @@
-using Cinematics.Cameras;
 using Sequences;
 using System.Collections;
 using UnityEngine;

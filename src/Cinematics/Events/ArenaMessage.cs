@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Assets.GUI.HUD;
 using UnityEngine;
 
 namespace Cinematics.Events

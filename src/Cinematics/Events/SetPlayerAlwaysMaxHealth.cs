@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cinematics.Entities;
 using Cinematics.Events;
 using Cinematics;
 

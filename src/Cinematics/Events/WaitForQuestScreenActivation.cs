@@ -1,5 +1,4 @@
 using System.Collections;
-using GameFlow.Triggers;
 using Sequences;
 using UnityEngine;
 

@@ -73,6 +73,7 @@ namespace UnityEngine
                     Call(b.lateUpdate);
                 }
             }
+            RunGUI(count);
             CoroutineRunner.Run(CoroutineWait.EndOfFrame);
             DestroyDue(true);
             Application.FinishLoads();
@@ -85,6 +86,25 @@ namespace UnityEngine
                 behaviours.RemoveAll(b => b.destroyed);
                 invokes.RemoveAll(c => c.owner.destroyed);
             }
+        }
+
+        // OnGUI: one event per key or mouse button that went down this frame, held in Event.current.
+        static void RunGUI(int count)
+        {
+            foreach (KeyCode key in Input.KeysDown())
+            {
+                int mouse = key - KeyCode.Mouse0;
+                Event.current = mouse >= 0 && mouse <= 6 ? new Event { isMouse = true, button = mouse } : new Event { isKey = true, keyCode = key };
+                for (int i = 0; i < count; i++)
+                {
+                    MonoBehaviour b = buffer[i];
+                    if (b.live && b.started && !b.destroyed)
+                    {
+                        CallMethod(b, Messages.Of(b.GetType()).onGUI, null, false);
+                    }
+                }
+            }
+            Event.current = new Event();
         }
 
         /// <summary>Empties the scene (every object) and resets Time, Input and the level record.</summary>
@@ -500,7 +520,7 @@ namespace UnityEngine
             static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
             static readonly Handler[] none = new Handler[0];
             readonly Dictionary<string, Handler[]> byName = new Dictionary<string, Handler[]>();
-            internal readonly MethodInfo awake, onEnable, start, update, fixedUpdate, lateUpdate, onDisable, onDestroy;
+            internal readonly MethodInfo awake, onEnable, start, update, fixedUpdate, lateUpdate, onDisable, onDestroy, onGUI;
 
             internal static Messages Of(Type type)
             {
@@ -549,6 +569,7 @@ namespace UnityEngine
                 lateUpdate = NoArg("LateUpdate");
                 onDisable = NoArg("OnDisable");
                 onDestroy = NoArg("OnDestroy");
+                onGUI = NoArg("OnGUI");
             }
 
             MethodInfo NoArg(string name)

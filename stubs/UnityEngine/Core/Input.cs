@@ -66,6 +66,13 @@ namespace UnityEngine
             typed = "";
         }
 
+        internal static KeyCode[] KeysDown()
+        {
+            KeyCode[] down = new KeyCode[keysDown.Count];
+            keysDown.CopyTo(down);
+            return down;
+        }
+
         internal static void Reset()
         {
             EndFrame();

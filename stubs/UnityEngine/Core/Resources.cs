@@ -81,6 +81,18 @@ namespace UnityEngine
                     asset = new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
                 }
             }
+            if (asset == null && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+            {
+                // A prefab made at this path by a typed load is the GameObject an untyped load gives.
+                foreach (KeyValuePair<string, Object> entry in loaded)
+                {
+                    Component c = entry.Value as Component;
+                    if (c != null && c && entry.Key.EndsWith("|" + path))
+                    {
+                        return c.gameObject;
+                    }
+                }
+            }
             if (asset != null)
             {
                 loaded[key] = asset;

@@ -133,6 +133,11 @@ namespace UnityEngine
             return Normalized(q);
         }
 
+        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            this = FromToRotation(fromDirection, toDirection);
+        }
+
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 axis = Vector3.Cross(fromDirection, toDirection);

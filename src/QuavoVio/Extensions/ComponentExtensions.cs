@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace QuavoVio.Extensions {
+	public static class ComponentExtensions {
+		/// <summary>
+		/// The first T on this object or, failing that, on the nearest ancestor that has one;
+		/// null when none has.
+		/// </summary>
+		public static T GetComponentInAncestor<T>(this Component component) where T : Component {
+			for (Transform current = component.transform; current != null; current = current.parent) {
+				T found = current.GetComponent<T>();
+				if (found != null) {
+					return found;
+				}
+			}
+			return null;
+		}
+
+		public static T GetComponentInAncestor<T>(this GameObject gameObject) where T : Component {
+			return gameObject.transform.GetComponentInAncestor<T>();
+		}
+	}
+}
