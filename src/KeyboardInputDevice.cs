@@ -151,12 +151,6 @@ public class KeyboardInputDevice : IVirtualInputDevice
 				Debug.LogError("Error loading default configuration");
 			}
 		}
-        // Whatever the fallback chain above loaded, this call loads the file again without a
-        // guard, so an exception here still escapes Initialize and the subscription below is never
-        // made.
-        string text = FileProvider.Instance.GetFile(DataFile.Keyboard).Contents;
-        LoadConfiguration(text);
-
         // The returned disposer is kept in a field so the subscription stays reachable; nothing
         // shown ever disposes it.
         cameraMovementDisposer = GameInput.SubscribeToCameraMouseChange(new AnonymousObserver<bool>(OnCameraMouseChanged));

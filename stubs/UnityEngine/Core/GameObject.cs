@@ -88,8 +88,33 @@ namespace UnityEngine
             RefreshActive();
         }
 
-        // Recomputes activeInHierarchy here and below, sending Awake/OnEnable/OnDisable where it changes.
+        // Recomputes activeInHierarchy here and below, then sends Awake/OnEnable/OnDisable where it
+        // changed: as in the engine, a behaviour woken by it already sees its children active.
         internal void RefreshActive()
+        {
+            List<GameObject> changed = new List<GameObject>();
+            MarkActive(changed);
+            foreach (GameObject g in changed)
+            {
+                foreach (Component c in g.components.ToArray())
+                {
+                    MonoBehaviour b = c as MonoBehaviour;
+                    if (b != null)
+                    {
+                        if (g.activeInHier)
+                        {
+                            EngineLoop.Activate(b);
+                        }
+                        else
+                        {
+                            EngineLoop.Deactivate(b);
+                        }
+                    }
+                }
+            }
+        }
+
+        void MarkActive(List<GameObject> changed)
         {
             bool parentActive = tr.parentTr == null || tr.parentTr.go.activeInHier;
             bool now = activeSelfFlag && parentActive && registered && !dying && !destroyed;
@@ -98,24 +123,10 @@ namespace UnityEngine
                 return;
             }
             activeInHier = now;
-            foreach (Component c in components.ToArray())
+            changed.Add(this);
+            foreach (Transform child in tr.children)
             {
-                MonoBehaviour b = c as MonoBehaviour;
-                if (b != null)
-                {
-                    if (now)
-                    {
-                        EngineLoop.Activate(b);
-                    }
-                    else
-                    {
-                        EngineLoop.Deactivate(b);
-                    }
-                }
-            }
-            foreach (Transform child in tr.children.ToArray())
-            {
-                child.go.RefreshActive();
+                child.go.MarkActive(changed);
             }
         }
 
