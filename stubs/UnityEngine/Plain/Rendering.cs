@@ -21,7 +21,8 @@ namespace UnityEngine
             set { shared = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
-        // As in the engine, the first use gives this renderer its own copy of the shared material.
+        // As in the engine, the first use gives this renderer its own copy of the shared material,
+        // named after it with " (Instance)".
         public Material material
         {
             get { if (shared.Length == 0) shared = new Material[1]; return Own(0); }
@@ -38,7 +39,7 @@ namespace UnityEngine
         {
             if (shared[i] == null || shared[i].owner != this)
             {
-                shared[i] = shared[i] != null ? new Material(shared[i]) : new Material((Shader)null);
+                shared[i] = shared[i] != null ? new Material(shared[i]) { name = shared[i].name + " (Instance)" } : new Material((Shader)null);
                 shared[i].owner = this;
             }
             return shared[i];
