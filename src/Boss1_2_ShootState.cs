@@ -65,7 +65,7 @@ public class Boss1_2_ShootState : Boss1_2_AttackState
 		Vector3 newDir = enemy.transform.forward;
 		moveDir = newDir;
 		Vector3 newUp = enemy.transform.up;
-		upDir = upDir;
+		upDir = newUp;
 		// The body's rotation is fixed to identity local rotation; only the cannons aim.
 		enemy.transform.localRotation = Quaternion.identity;
 	}

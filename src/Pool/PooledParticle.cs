@@ -12,7 +12,8 @@ namespace Pool
         private bool playing;
 
         /// <summary>
-        /// Called when the pool takes this particle from its user to play it elsewhere.
+        /// Called when the particle leaves its user: the pool takes it to play elsewhere, or it
+        /// has played out and gone back to the pool.
         /// </summary>
         public Action OnReused { get; set; }
 
@@ -25,10 +26,12 @@ namespace Pool
         }
 
         /// <summary>
-        /// Stops emitting; the particle returns to its pool once its systems have stopped.
+        /// Stops emitting; the particle returns to its pool once its systems have stopped. The
+        /// user lets it go here, so it is not called back.
         /// </summary>
         public void Stop()
         {
+            OnReused = null;
             foreach (var system in GetComponentsInChildren<ParticleSystem>())
                 system.Stop();
         }
@@ -53,8 +56,11 @@ namespace Pool
                     return;
 
             playing = false;
+            var onReused = OnReused;
             OnReused = null;
             Dispose();
+            if (onReused != null)
+                onReused();
         }
     }
 }
