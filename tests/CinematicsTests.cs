@@ -23,6 +23,7 @@ public class CinematicsTests : IDisposable
     {
         EngineLoop.Reset();
         Application.persistentDataPath = files;
+        typeof(VirtualFiles.FileProvider).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Game_Controller.isInControl = true;
         Console.SetOut(log);
     }

@@ -71,7 +71,7 @@ namespace Pool
             instance._instanceUsedObjects = new List<T>(instance.PoolSize);
             // Spawns the initial objects now, so the first Provide call does not pay for
             // instantiation.
-            instance._InstanceResize(instance.PoolSize);
+            instance._InstanceFill();
         }
 
         #endregion

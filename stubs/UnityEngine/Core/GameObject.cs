@@ -178,6 +178,7 @@ namespace UnityEngine
                 }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializedDefaults.Fill(c);
             c.go = this;
             components.Add(c);
             MonoBehaviour b = c as MonoBehaviour;

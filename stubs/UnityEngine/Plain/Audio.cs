@@ -31,7 +31,7 @@ namespace UnityEngine
         public bool ignoreListenerVolume;
         public float spatialBlend;
         bool playing, woke;
-        double startAt;
+        double startAt, oneShotsEnd;
 
         public AudioClip clip
         {
@@ -53,7 +53,7 @@ namespace UnityEngine
             {
                 Wake();
                 if (playing && !loop && (clip == null || AudioSettings.dspTime >= startAt + clip.length)) playing = false;
-                return playing;
+                return playing || AudioSettings.dspTime < oneShotsEnd;
             }
         }
 
@@ -70,14 +70,17 @@ namespace UnityEngine
             startAt = time;
         }
 
+        // A one-shot leaves the source's clip alone; the source counts as playing until its one-shots have run.
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
+            if (clip != null) oneShotsEnd = Math.Max(oneShotsEnd, AudioSettings.dspTime + clip.length);
         }
 
         public void Stop()
         {
             woke = true;
             playing = false;
+            oneShotsEnd = 0;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Camera_GUI.GUI.HUD
 		public Color color;
 
 		// METHODS
-		public void Initialize()
+		public override void InitializeElement()
 		{
 			widgets = new UIWidget[1];
 

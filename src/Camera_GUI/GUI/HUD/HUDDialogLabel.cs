@@ -13,7 +13,7 @@ namespace Camera_GUI.GUI.HUD
 		public string text;
 		public UILabel label;
 
-		public void Initialize()
+		public override void InitializeElement()
 		{
 			widgets = new UIWidget[1];
 
