@@ -264,15 +264,15 @@ public class Enemy_CharacterController : MonoBehaviour
     void Start()
     {
         Initialize();
+        AfterStartSetup();
         if (!currentState)
         {
             SetSpawn();
         }
-        AfterStartSetup();
     }
 
     /// <summary>
-    /// Runs once Start has set the enemy up.
+    /// Runs once Start has set the enemy up, before a placed enemy enters its spawn state.
     /// </summary>
     public virtual void AfterStartSetup()
     {

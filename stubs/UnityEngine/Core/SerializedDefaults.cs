@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -35,11 +34,9 @@ namespace UnityEngine
                 {
                     f.SetValue(target, Activator.CreateInstance(t));
                 }
-                else if (depth < MaxDepth)
+                else if (depth < MaxDepth && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 {
-                    object value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                        ? Activator.CreateInstance(t, true)
-                        : RuntimeHelpers.GetUninitializedObject(t);
+                    object value = Activator.CreateInstance(t, true);
                     Fill(value, depth + 1);
                     f.SetValue(target, value);
                 }
