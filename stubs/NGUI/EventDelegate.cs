@@ -32,13 +32,6 @@ public class EventDelegate
     public MonoBehaviour target
     {
         get { return mTarget; }
-        set { mTarget = value; mCallback = null; }
-    }
-
-    public string methodName
-    {
-        get { return mMethodName; }
-        set { mMethodName = value; mCallback = null; }
     }
 
     /// <summary>
@@ -94,47 +87,5 @@ public class EventDelegate
         if (list == null) return;
         foreach (EventDelegate del in list.ToArray())
             if (del != null) del.Execute();
-    }
-
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        list.Clear();
-        EventDelegate del = new EventDelegate(callback);
-        list.Add(del);
-        return del;
-    }
-
-    /// <summary>
-    /// Adds the callback unless the list already holds it.
-    /// </summary>
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        foreach (EventDelegate existing in list)
-            if (existing != null && existing.Equals(callback)) return existing;
-        EventDelegate del = new EventDelegate(callback);
-        list.Add(del);
-        return del;
-    }
-
-    public static bool Remove(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (list[i] != null && list[i].Equals(callback))
-            {
-                list.RemoveAt(i);
-                return true;
-            }
-        }
-        return false;
-    }
-
-    bool Equals(Callback callback)
-    {
-        if (mCallback != null) return mCallback.Equals(callback);
-        return callback != null && ReferenceEquals(callback.Target, mTarget) && callback.Method.Name == mMethodName;
     }
 }

@@ -14,7 +14,7 @@ public class UIButton : MonoBehaviour
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     /// <summary>
-    /// Enabled with its collider (if it has one) enabled; turning it off switches the collider, or the button, off.
+    /// Enabled with its collider (if it has one) enabled.
     /// </summary>
     public bool isEnabled
     {
@@ -23,14 +23,6 @@ public class UIButton : MonoBehaviour
             if (!enabled) return false;
             Collider col = GetComponent<Collider>();
             return col == null || col.enabled;
-        }
-        set
-        {
-            if (isEnabled == value) return;
-            Collider col = GetComponent<Collider>();
-            if (col != null) col.enabled = value;
-            else enabled = value;
-            SetColor(value ? defaultColor : disabledColor);
         }
     }
 

@@ -1,10 +1,9 @@
-// Stand-in for the NGUI interface kit: the event router; it keeps the selected and hovered objects and turns key presses into messages to the selection.
+// Stand-in for the NGUI interface kit: the event router; it keeps the selected object and turns key presses into messages to the selection.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
     public static UICamera current;
-    public static GameObject hoveredObject;
 
     static GameObject mSelected;
     static UICamera mProcessor;

@@ -42,7 +42,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal CoroutineWait wait;
         internal long target;
@@ -75,7 +74,7 @@ namespace UnityEngine
             fixedSteps = endOfFrames = 0;
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -86,7 +85,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine c = new Coroutine { owner = owner, routine = routine };
             all.Add(c);
             if (owner.routines == null)
             {
@@ -140,7 +139,7 @@ namespace UnityEngine
                 IEnumerator nested = y as IEnumerator;
                 if (nested != null)
                 {
-                    y = Start(c.owner, nested, null);
+                    y = Start(c.owner, nested);
                     if (y == null)
                     {
                         continue;

@@ -10,18 +10,9 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
         static readonly List<KeyValuePair<Object, double>> toDestroy = new List<KeyValuePair<Object, double>>();
         static MonoBehaviour[] buffer = new MonoBehaviour[256];
         static bool dirty;
-
-        internal sealed class InvokeCall
-        {
-            internal MonoBehaviour owner;
-            internal string method;
-            internal double due;
-            internal float rate;
-        }
 
         // ---- The entry points for the start program and the tests ----
 
@@ -63,7 +54,6 @@ namespace UnityEngine
                 }
             }
             CoroutineRunner.Run(CoroutineWait.Frame);
-            RunInvokes();
             count = Snapshot();
             for (int i = 0; i < count; i++)
             {
@@ -84,7 +74,6 @@ namespace UnityEngine
                 dirty = false;
                 objects.RemoveAll(g => g.destroyed);
                 behaviours.RemoveAll(b => b.destroyed);
-                invokes.RemoveAll(c => c.owner.destroyed);
             }
         }
 
@@ -127,7 +116,6 @@ namespace UnityEngine
             }
             objects.Clear();
             behaviours.Clear();
-            invokes.Clear();
             toDestroy.Clear();
             CoroutineRunner.Reset();
             Time.Reset();
@@ -393,40 +381,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-        {
-            invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.Now + time, rate = rate });
-        }
-
-        static void RunInvokes()
-        {
-            if (invokes.Count == 0)
-            {
-                return;
-            }
-            foreach (InvokeCall call in invokes.ToArray())
-            {
-                if (call.owner.destroyed)
-                {
-                    invokes.Remove(call);
-                }
-                else if (Time.Reached(call.due) && invokes.Contains(call))
-                {
-                    if (call.rate > 0f)
-                    {
-                        call.due += call.rate;
-                    }
-                    else
-                    {
-                        invokes.Remove(call);
-                    }
-                    CallNamed(call.owner, call.method, null);
-                }
-            }
-        }
-
         // ---- Calling messages ----
 
         static void Call(Action action)
@@ -462,13 +416,6 @@ namespace UnityEngine
                 b.StartCoroutine(routine);
             }
             return result;
-        }
-
-        // Calls the named method (no parameter, or one taking value) without starting what it returns.
-        internal static object CallNamed(MonoBehaviour b, string name, object value)
-        {
-            Handler h = Messages.Of(b.GetType()).Pick(name, value);
-            return h == null ? null : CallMethod(b, h.method, h.arg == null ? null : new object[] { value }, false);
         }
 
         // SendMessage: every MonoBehaviour of the object, disabled ones too. True if one had the method.

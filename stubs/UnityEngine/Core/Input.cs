@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Input, a device whose state the start program or a test sets.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,10 +6,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-        static readonly HashSet<string> buttons = new HashSet<string>(), buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static Vector3 mouse;
-        static string typed = "";
 
         // ---- Setters (for the start program and tests); "down" and "up" last one frame ----
 
@@ -27,43 +23,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Presses or releases a named virtual button.</summary>
-        public static void SetButton(string buttonName, bool pressed)
-        {
-            if (pressed && buttons.Add(buttonName))
-            {
-                buttonsDown.Add(buttonName);
-            }
-            else if (!pressed && buttons.Remove(buttonName))
-            {
-                buttonsUp.Add(buttonName);
-            }
-        }
-
-        /// <summary>Sets a named axis; GetAxis and GetAxisRaw read it until it is set again.</summary>
+        /// <summary>Sets a named axis; GetAxis reads it until it is set again.</summary>
         public static void SetAxis(string axisName, float value)
         {
             axes[axisName] = value;
-        }
-
-        public static void SetMousePosition(Vector3 position)
-        {
-            mouse = position;
-        }
-
-        /// <summary>The characters typed this frame.</summary>
-        public static void SetInputString(string text)
-        {
-            typed = text ?? "";
         }
 
         internal static void EndFrame()
         {
             keysDown.Clear();
             keysUp.Clear();
-            buttonsDown.Clear();
-            buttonsUp.Clear();
-            typed = "";
         }
 
         internal static KeyCode[] KeysDown()
@@ -77,9 +46,7 @@ namespace UnityEngine
         {
             EndFrame();
             keys.Clear();
-            buttons.Clear();
             axes.Clear();
-            mouse = default(Vector3);
         }
 
         // ---- Reading ----
@@ -99,35 +66,10 @@ namespace UnityEngine
             return keysUp.Contains(key);
         }
 
-        public static bool GetButton(string buttonName)
-        {
-            return buttons.Contains(buttonName);
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return buttonsDown.Contains(buttonName);
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return buttonsUp.Contains(buttonName);
-        }
-
         public static float GetAxis(string axisName)
         {
             float value;
             return axes.TryGetValue(axisName, out value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return GetKey(KeyCode.Mouse0 + button);
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -135,34 +77,9 @@ namespace UnityEngine
             return GetKeyDown(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
-        public static Vector3 mousePosition
-        {
-            get { return mouse; }
-        }
-
-        public static bool anyKey
-        {
-            get { return keys.Count > 0 || buttons.Count > 0; }
-        }
-
         public static bool anyKeyDown
         {
-            get { return keysDown.Count > 0 || buttonsDown.Count > 0; }
-        }
-
-        public static string inputString
-        {
-            get { return typed; }
-        }
-
-        public static string[] GetJoystickNames()
-        {
-            return new string[0];
+            get { return keysDown.Count > 0; }
         }
     }
 }

@@ -33,18 +33,6 @@ namespace UnityEngine
             return ProjectTags.Layers.TryGetValue(layerName, out layer) ? layer : -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            foreach (KeyValuePair<string, int> pair in ProjectTags.Layers)
-            {
-                if (pair.Value == layer)
-                {
-                    return pair.Key;
-                }
-            }
-            return "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int result = 0;

@@ -187,27 +187,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Clone(original, null, false, default(Vector3), default(Quaternion), true);
+            return Clone(original, false, default(Vector3), default(Quaternion));
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Clone(original, null, true, position, rotation, true);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, true, position, rotation, true);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false, default(Vector3), default(Quaternion), false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, false, default(Vector3), default(Quaternion), instantiateInWorldSpace);
+            return Clone(original, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -220,22 +205,7 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        static Object Clone(Object original, Transform parent, bool posed, Vector3 position, Quaternion rotation, bool worldStays)
+        static Object Clone(Object original, bool posed, Vector3 position, Quaternion rotation)
         {
             if (IsNull(original))
             {
@@ -270,24 +240,15 @@ namespace UnityEngine
                 }
             }
             Transform t = root.transform;
-            if (parent != null)
-            {
-                t.parentTr = parent;
-                parent.children.Add(t);
-            }
             if (posed)
             {
                 t.position = position;
                 t.rotation = rotation;
             }
-            else if (parent == null || worldStays)
+            else
             {
                 t.position = src.position;
                 t.rotation = src.rotation;
-                if (parent != null)
-                {
-                    t.SetWorldScale(src.lossyScale);
-                }
             }
             EngineLoop.Register(root);
             root.RefreshActive();

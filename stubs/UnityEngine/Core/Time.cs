@@ -68,15 +68,9 @@ namespace UnityEngine
             get { return (float)Now; }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)fixedNow; }
-        }
-
         public static float fixedDeltaTime
         {
             get { return fixedDelta; }
-            set { fixedDelta = Math.Max(value, 0.0001f); }
         }
 
         public static float timeScale

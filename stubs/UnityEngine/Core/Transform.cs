@@ -90,19 +90,16 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
         }
 
         // ---- Hierarchy ----
@@ -111,11 +108,6 @@ namespace UnityEngine
         {
             get { return parentTr; }
             set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -203,14 +195,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public bool IsChildOf(Transform parent)
         {
             for (Transform t = this; t != null; t = t.parentTr)
@@ -252,29 +236,7 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * direction;
         }
 
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = localRot * Mul(localScl, vector);
-            return parentTr == null ? v : parentTr.TransformVector(v);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = parentTr == null ? vector : parentTr.InverseTransformVector(vector);
-            return Div(Quaternion.Inverse(localRot) * v, localScl);
-        }
-
         // ---- Moving and turning ----
-
-        public void Translate(Vector3 translation)
-        {
-            position += TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
 
         public void Rotate(Vector3 eulerAngles)
         {
@@ -305,14 +267,11 @@ namespace UnityEngine
             rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
 
+        // As in the engine, a missing target leaves the rotation as it is.
         public void LookAt(Transform target)
         {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
+            if (target != null)
+                LookAt(target.position, Vector3.up);
         }
 
         public void LookAt(Vector3 worldPosition)

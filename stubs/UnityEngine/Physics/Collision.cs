@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): what physics reports — raycast hits, collisions and their contact points.
-using System;
 
 namespace UnityEngine
 {
@@ -9,8 +8,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct ContactPoint
@@ -46,6 +43,5 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; }
         public ContactPoint[] contacts { get; }
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-        public Transform transform { get { return gameObject.transform; } }
     }
 }

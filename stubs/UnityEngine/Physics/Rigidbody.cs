@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): the rigidbody, moved by Physics.Simulate each fixed step.
-using System;
 
 namespace UnityEngine
 {

@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public string name;
         public AnimationClip clip;
-        public float weight = 1f;
         public int layer;
         public WrapMode wrapMode;
         internal Animation owner;
@@ -53,18 +52,6 @@ namespace UnityEngine
         {
             get { return length > 0f ? time / length : 0f; }
             set { time = value * length; }
-        }
-
-        public bool enabled
-        {
-            get { Refresh(); return on; }
-            set
-            {
-                Refresh();
-                if (value == on) return;
-                Rebase();
-                on = value;
-            }
         }
 
         internal bool playing { get { Refresh(); return on && Time.time >= startedAt; } }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): immediate-mode GUI, gizmos and fonts; they draw nothing.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): lights; they keep their values and light nothing.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): materials and shaders, keeping their property values.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +30,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { values[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetFloat(string name, float value) { values[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
         public void SetTexture(string name, Texture value) { values[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public void SetTextureOffset(string name, Vector2 value) { values[name + "_Offset"] = value; }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): meshes and mesh filters, keeping their arrays.
-using System;
 
 namespace UnityEngine
 {
@@ -45,7 +44,6 @@ namespace UnityEngine
                 }
                 return sharedMesh;
             }
-            set { sharedMesh = value; if (value != null) value.owner = this; }
         }
     }
 }

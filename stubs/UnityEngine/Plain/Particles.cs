@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): particle systems; they emit nothing and keep play time by Time.time.
-using System;
 
 namespace UnityEngine
 {
@@ -19,8 +18,6 @@ namespace UnityEngine
         bool woke;
 
         public bool isPlaying { get { return Refresh() == State.Playing; } }
-        public bool isPaused { get { return Refresh() == State.Paused; } }
-        public bool isStopped { get { return Refresh() == State.Stopped; } }
 
         public float time
         {
@@ -30,7 +27,6 @@ namespace UnityEngine
                 float t = state == State.Playing ? baseTime + Time.time - startedAt : baseTime;
                 return loop && duration > 0f ? t % duration : t;
             }
-            set { Refresh(); baseTime = value; startedAt = Time.time; }
         }
 
         // The engine gives plain components no Awake, so playOnAwake starts the system at its first use while active.

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): renderers and projectors; they keep their values and draw nothing.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,7 +31,6 @@ namespace UnityEngine
         public Material[] materials
         {
             get { for (int i = 0; i < shared.Length; i++) Own(i); return (Material[])shared.Clone(); }
-            set { sharedMaterials = value; foreach (Material m in shared) if (m != null) m.owner = this; }
         }
 
         Material Own(int i)

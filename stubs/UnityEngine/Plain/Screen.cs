@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): the screen, its modes and the cursor, held as plain values.
-using System;
 
 namespace UnityEngine
 {

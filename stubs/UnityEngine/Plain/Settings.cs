@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): quality and render settings and static batching, held as plain values.
-using System;
 
 namespace UnityEngine
 {

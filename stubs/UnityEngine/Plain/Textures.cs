@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): textures; they hold a size and no pixels.
-using System;
 
 namespace UnityEngine
 {
