@@ -21,7 +21,7 @@ namespace SimpleRx.Subjects
             }
         }
 
-        public void OnNext(T value)
+        public virtual void OnNext(T value)
         {
             IObserver<T>[] current;
             lock (gate)
@@ -38,7 +38,7 @@ namespace SimpleRx.Subjects
             }
         }
 
-        public IDisposable Subscribe(IObserver<T> observer)
+        public virtual IDisposable Subscribe(IObserver<T> observer)
         {
             if (observer == null)
             {
