@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Cinematics.Events;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Audio: the sounds game events name, the volume settings and their file, and the music's fades.
 public class AudioTests : IDisposable
@@ -228,14 +228,4 @@ public class AudioTests : IDisposable
         int at = text.IndexOf("Exception:", StringComparison.Ordinal);
         Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(1500, text.Length - at)));
     }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo f = null;
-        for (Type t = type; f == null && t != null; t = t.BaseType) f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        return f ?? throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
-    static void SetStatic(Type type, string name, object value) => Field(type, name).SetValue(null, value);
 }

@@ -11,6 +11,7 @@ using Sequences;
 using SimpleRx;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Cinematics, dialog and tutorials: event sequences, skipping, the dialog box and tutorial waits.
 public class CinematicsTests : IDisposable
@@ -35,20 +36,6 @@ public class CinematicsTests : IDisposable
         {
             Directory.Delete(files, true);
         }
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     static void Frames(int count)

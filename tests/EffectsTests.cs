@@ -1,11 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Elsaza.Tools.Meshes;
 using Pool;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Pools and effects: the pools' warm-up, pooled particles lent and given back, weapon trails, and the mesh tools' data.
 public class EffectsTests
@@ -247,13 +247,4 @@ public class EffectsTests
         int at = text.IndexOf("Exception:", StringComparison.Ordinal);
         Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(1500, text.Length - at)));
     }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo f = null;
-        for (Type t = type; f == null && t != null; t = t.BaseType) f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        return f ?? throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Pool;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Enemies and bosses (issue 9): spawning, the AI's walk and attack, hits through CombatSystem, modifiers,
 // death and drops, and one boss of each kind from its spawn to an attack and to its death.
@@ -84,25 +85,6 @@ public class EnemyTests
         {
             EngineLoop.Step(dt);
         }
-    }
-
-    static void SetStatic(Type type, string name, object value)
-    {
-        type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(name);
     }
 
     // An inactive object standing for a prefab: nothing on it wakes until it or a copy of it is activated.

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Camera_GUI.GUI.HUD;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
+using static Fields;
 
 // Graphics options: the options screen, the saved video settings a level applies, the HUD's layout and dynamic resolution.
 public class GraphicsTests : IDisposable
@@ -199,15 +199,4 @@ public class GraphicsTests : IDisposable
         int at = text.IndexOf("Exception:", StringComparison.Ordinal);
         Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(1500, text.Length - at)));
     }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo f = null;
-        for (Type t = type; f == null && t != null; t = t.BaseType) f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        return f ?? throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
-    static object Get(object target, string name) => Field(target.GetType(), name).GetValue(target);
-    static void SetStatic(Type type, string name, object value) => Field(type, name).SetValue(null, value);
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Camera_GUI.GUI.HUD;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // The HUD: the player's health, XP and parts, the clockwork lens's enemy panel, and the NGUI-driving scripts.
 public class HudTests : IDisposable
@@ -399,15 +400,4 @@ public class HudTests : IDisposable
         int at = text.IndexOf("Exception:", StringComparison.Ordinal);
         Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(1500, text.Length - at)));
     }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo f = null;
-        for (Type t = type; f == null && t != null; t = t.BaseType) f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        return f ?? throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value) => Field(target.GetType(), name).SetValue(target, value);
-    static object Get(object target, string name) => Field(target.GetType(), name).GetValue(target);
-    static void SetStatic(Type type, string name, object value) => Field(type, name).SetValue(null, value);
 }

@@ -8,6 +8,7 @@ using Cutscene;
 using GameFlow.Alpha;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Level loading and transitions: LevelLoader, the loading screen that resumes the load, DelayedSceneChange.
 public class LevelLoadingTests
@@ -27,16 +28,6 @@ public class LevelLoadingTests
         CutsceneSelector.sequenceToPlay = CutsceneSelector.SequenceToPlay.NONE;
         HUDFade._instance = null;
         TimeWrapper.ResetTime();
-    }
-
-    static void SetStatic(Type type, string name, object value)
-    {
-        type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     // The scene's loader with its level table (each level's scene named after it), bar the levels left out.

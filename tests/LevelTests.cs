@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameFlow;
 using GameFlow.Equipment;
 using GameFlow.Icon;
@@ -12,6 +11,7 @@ using SimpleRx;
 using UnityEngine;
 using VirtualFiles;
 using Xunit;
+using static Fields;
 using Dir = SquareDoor_Controller.Door_Direction;
 
 // Building a level: Level_Controller and LevelGenerator lay room prefabs out on the grid, join them by doors and
@@ -47,25 +47,6 @@ public class LevelTests : IDisposable
         SetStatic(typeof(Level_Controller), "equipmentProvider", null);
         SetStatic(typeof(FileProvider), "instance", null);
         SetStatic(typeof(Unlock_System), "savedValues", null);
-    }
-
-    static void SetStatic(Type type, string field, object value)
-    {
-        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     static void Frames(int count)

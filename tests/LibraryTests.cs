@@ -7,6 +7,7 @@ using SimpleRx;
 using UnityEngine;
 using VirtualFiles;
 using Xunit;
+using static Fields;
 
 // The makers' shared libraries as the game's own code joins them.
 public class LibraryTests : IDisposable
@@ -26,16 +27,6 @@ public class LibraryTests : IDisposable
         {
             Directory.Delete(saveFolder, true);
         }
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        var type = target.GetType();
-        while (type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance) == null)
-        {
-            type = type.BaseType;
-        }
-        type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
     }
 
     [Fact]

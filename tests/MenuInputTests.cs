@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using VirtualFiles;
 using Xunit;
+using static Fields;
 
 // Menus, key remapping and input (issue 6): keys read by GameInput through the keyboard device,
 // remapping through the key fields, the in-game menus and their dialogs, and the galleries.
@@ -45,34 +46,6 @@ public class MenuInputTests : IDisposable
     }
 
     // ---- helpers ----
-
-    static FieldInfo Field(Type type, string name, BindingFlags flags)
-    {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target.GetType(), name, BindingFlags.Instance).SetValue(target, value);
-    }
-
-    static void SetStatic(Type type, string name, object value)
-    {
-        Field(type, name, BindingFlags.Static).SetValue(null, value);
-    }
-
-    static object GetStatic(Type type, string name)
-    {
-        return Field(type, name, BindingFlags.Static).GetValue(null);
-    }
 
     // What the game logged: no test here expects an exception in a frame.
     void AssertNoExceptions()

@@ -5,6 +5,7 @@ using System.Reflection;
 using Camera_GUI.GUI.HUD;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // The player as a level holds it: moving, fighting, equipment and upgrades, and trigger modifiers.
 public class PlayerTests : IDisposable
@@ -745,28 +746,5 @@ public class PlayerTests : IDisposable
     void NoErrors()
     {
         Assert.True(Errors() == "", Errors());
-    }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        Field(target.GetType(), name).SetValue(target, value);
-    }
-
-    static void SetStatic(Type type, string name, object value)
-    {
-        Field(type, name).SetValue(null, value);
     }
 }

@@ -10,6 +10,7 @@ using JobWorker;
 using UnityEngine;
 using VirtualFiles;
 using Xunit;
+using static Fields;
 
 // Issue 7: progress kept through the VirtualFiles classes, quests, and the cheats that change progress.
 public class SavingTests : IDisposable
@@ -51,30 +52,6 @@ public class SavingTests : IDisposable
         {
             EngineLoop.Step(dt);
         }
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
-    static void SetStatic(Type type, string field, object value)
-    {
-        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
     }
 
     // A new start of the game: an empty scene, no file provider yet, no progress read, nothing set for the run.

@@ -7,6 +7,7 @@ using Terrain.Dynamic_Elements;
 using Terrain.Triggers;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 // Moving scenery, activators and the lasers they switch, terrain modifier zones and magnetic pickups (job 18).
 public class SceneryTests : IDisposable
@@ -413,15 +414,6 @@ public class SceneryTests : IDisposable
     {
         for (int i = 0; i < count; i++)
             EngineLoop.Step(0.02f);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        Type t = target.GetType();
-        while (t.GetField(name, all) == null)
-            t = t.BaseType;
-        t.GetField(name, all).SetValue(target, value);
     }
 
     void NoErrors()

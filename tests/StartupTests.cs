@@ -9,6 +9,7 @@ using SimpleRx;
 using UnityEngine;
 using VirtualFiles;
 using Xunit;
+using static Fields;
 
 // Start-up (Bootstrap, its jobs, LevelLoader) and languages (Translator, LabelTranslator, ToggleLanguage).
 public class StartupTests : IDisposable
@@ -36,21 +37,6 @@ public class StartupTests : IDisposable
         {
             Directory.Delete(saves, true);
         }
-    }
-
-    static object GetStatic(Type type, string name)
-    {
-        return type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-
-    static void SetStatic(Type type, string name, object value)
-    {
-        type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static LevelLoader BootstrapLevelLoader()
