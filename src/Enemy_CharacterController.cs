@@ -298,8 +298,8 @@ public class Enemy_CharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// The first call prepares the enemy (health, gravity, sound) and registers every modifier found
-    /// on it; each call sets up the parts not set up yet, with their modifiers.
+    /// The first call prepares the enemy (health, gravity, sound); each call sets up the parts not set
+    /// up yet, with their modifiers.
     /// </summary>
     void Initialize()
     {
@@ -344,22 +344,13 @@ public class Enemy_CharacterController : MonoBehaviour
         }
 
         // Parts bring their own variants as modifiers (size, speed, resistances); they stay for the
-        // enemy's life unless they have a length.
-        if (first)
+        // enemy's life unless they have a length. Modifiers on the enemy itself wait until the code
+        // that applies them adds them (an air throw, a snap to position).
+        foreach (EnemyPart part in newParts)
         {
-            foreach (Enemy_Modifier mod in GetComponentsInChildren<Enemy_Modifier>(true))
+            foreach (Enemy_Modifier mod in part.GetComponentsInChildren<Enemy_Modifier>(true))
             {
                 AddModifier(mod);
-            }
-        }
-        else
-        {
-            foreach (EnemyPart part in newParts)
-            {
-                foreach (Enemy_Modifier mod in part.GetComponentsInChildren<Enemy_Modifier>(true))
-                {
-                    AddModifier(mod);
-                }
             }
         }
     }

@@ -408,6 +408,23 @@ public class EnemyTests
     }
 
     [Fact]
+    public void APartsVariantAppliesFromTheSpawnWhileTheEnemysOwnModifierWaitsToBeAdded()
+    {
+        Enemy_CharacterController prefab = BigGrunt();
+        prefab.possibleParts[0].gameObject.AddComponent<BigGrunt_Gigantism_Modifier>();
+        prefab.gameObject.AddComponent<Enemy_AirThrow_Modifier>();
+
+        Enemy_CharacterController enemy = Spawned(prefab, Vector3.zero);
+        Frames(1);
+
+        Assert.Equal(20, enemy.maxHealth);
+        Assert.Equal(20, enemy.currentHealth);
+        var airThrow = enemy.GetComponent<Enemy_AirThrow_Modifier>();
+        Assert.True(airThrow != null);
+        Assert.DoesNotContain(airThrow, enemy.modifiers);
+    }
+
+    [Fact]
     public void SlowDownModifierSlowsTheEnemyForItsLengthOnlyOnce()
     {
         Enemy_CharacterController enemy = Spawned(BigGrunt(), Vector3.zero);
