@@ -1,14 +1,17 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Keeps the menus of a level that are shown, the last shown on top. Only the top one is current
 /// and takes the keys; showing a menu covers the one below, hiding the top one brings back the
-/// one below with the selection it had.
+/// one below with the selection it had. Game time is paused while any menu is shown.
 /// </summary>
 public class MenuController : MonoBehaviour, IMenuController
 {
     private readonly List<Menu> menus = new List<Menu>();
+
+    private IDisposable pause;
 
     /// <summary>
     /// True while any menu is shown.
@@ -55,6 +58,10 @@ public class MenuController : MonoBehaviour, IMenuController
         }
         menus.Add(menu);
         menu.Open();
+        if (pause == null)
+        {
+            pause = TimeWrapper.Pause();
+        }
     }
 
     /// <summary>
@@ -75,6 +82,11 @@ public class MenuController : MonoBehaviour, IMenuController
         if (below != null)
         {
             below.Uncover();
+        }
+        else if (pause != null)
+        {
+            pause.Dispose();
+            pause = null;
         }
     }
 }

@@ -28,6 +28,7 @@ public class MenuInputTests : IDisposable
         SetStatic(typeof(GameFlow.Unlocks.Unlock_System), "savedValues", null);
         ((Dictionary<string, int>)GetStatic(typeof(GameFlow.Unlocks.Unlock_System), "sessionValues")).Clear();
         Game_Controller.isInControl = false;
+        TimeWrapper.ResetTime();
     }
 
     public void Dispose()
@@ -39,6 +40,7 @@ public class MenuInputTests : IDisposable
             InControl.InputManager.DetachDevice(pad);
         }
         Game_Controller.isInControl = false;
+        TimeWrapper.ResetTime();
         if (Directory.Exists(folder))
         {
             Directory.Delete(folder, true);
@@ -407,6 +409,56 @@ public class MenuInputTests : IDisposable
         Assert.Same(optionsButton.gameObject, UICamera.selectedObject);
         Tap(KeyCode.UpArrow);
         Assert.Same(resumeButton.gameObject, UICamera.selectedObject);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void GameTimeStandsStillWhileThePauseMenuIsShown()
+    {
+        BuildLevelInterface();
+        UILabel text;
+        UIButtonKeys yes, no;
+        ConfirmationDialog dialog = Dialog(out text, out yes, out no);
+        Tap(KeyCode.Escape);
+        float time = Time.time;
+        Frames(5);
+        Assert.Equal(time, Time.time);
+
+        dialog.gameObject.SetActive(true);
+        dialog.Show(new ConfirmationDialog.Config("Quit?", () => { }, () => { }));
+        Frames();
+        Tap(KeyCode.RightArrow);
+        Tap(KeyCode.Return);
+        Assert.True(pauseMenu.CurrentMenu);
+        Assert.Equal(time, Time.time);
+
+        pauseMenu.Hide();
+        Frames(5);
+        Assert.True(Time.time > time);
+        AssertNoExceptions();
+    }
+
+    // The dialog box types faster while attack is held and goes back to normal speed once it is let go.
+    [Fact]
+    public void DialogTypesFasterOnlyWhileAttackIsHeld()
+    {
+        BuildLevelInterface();
+        Cinematics.Dialog.Test.TestTextArea area = new GameObject("text area").AddComponent<Cinematics.Dialog.Test.TestTextArea>();
+        Cinematics.Dialog.TextWriter writer = new GameObject("text writer").AddComponent<Cinematics.Dialog.TextWriter>();
+        Set(writer, "textArea", new Cinematics.Dialog.ITextAreaProxy { Result = area });
+        Cinematics.Dialog.HeartSlash_SpeechBox speechBox = new GameObject("speech box").AddComponent<Cinematics.Dialog.HeartSlash_SpeechBox>();
+        Set(speechBox, "textWriter", new Cinematics.Dialog.ITextWriterProxy { Result = writer });
+        Set(speechBox, "box", Child(speechBox.gameObject, "box"));
+        Set(speechBox, "nameLabel", new GameObject("name").AddComponent<UILabel>());
+        Frames();
+        speechBox.ShowSpeech(new Cinematics.Dialog.Speech("", "A", "A long line of speech to type out slowly.", true, true), true, false, false);
+
+        Input.SetKey(KeyCode.Mouse0, true);
+        Frames(3);
+        Assert.Equal(4f, Get<float>(writer, "timeMultiplier"));
+        Input.SetKey(KeyCode.Mouse0, false);
+        Frames(2);
+        Assert.Equal(1f, Get<float>(writer, "timeMultiplier"));
         AssertNoExceptions();
     }
 

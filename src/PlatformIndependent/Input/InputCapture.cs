@@ -100,12 +100,12 @@ namespace PlatformIndependent.Input
         }
 
         /// <summary>
-        /// All the buttons are held and the last of them went down this frame, so the whole set
-        /// became pressed now.
+        /// The buttons were held and none is any more: the last of them was let go this frame
+        /// (a speech box goes back to normal typing speed at this).
         /// </summary>
         public bool WerePressed(params InputButton[] controls)
         {
-            return ArePressed(controls) && WasPressed(controls);
+            return AreReleased(controls) && WasReleased(controls);
         }
 
         /// <summary>
