@@ -440,8 +440,8 @@ public class Enemy_CharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// A piece already on its bone keeps its place. With disableOthers, the bone's other visible
-    /// children are hidden first.
+    /// A piece already on its bone keeps its place. With disableOthers, the bone's other pieces
+    /// (children holding a Renderable_Part) are hidden first.
     /// </summary>
     void AttachPiece(EnemyPart part, Transform piece, Transform bone)
     {
@@ -453,7 +453,7 @@ public class Enemy_CharacterController : MonoBehaviour
         {
             foreach (Transform child in bone)
             {
-                if (child.GetComponent<Renderer>())
+                if (child.GetComponent<Renderable_Part>())
                 {
                     child.gameObject.SetActive(false);
                 }

@@ -425,6 +425,24 @@ public class EnemyTests
     }
 
     [Fact]
+    public void APartThatDisablesOthersHidesTheBonesOwnPieceAndTakesItsPlace()
+    {
+        Enemy_CharacterController prefab = BigGrunt();
+        prefab.possibleParts[0].disableOthers = true;
+        // The model's own head: a piece whose mesh sits one level below it.
+        var ownHead = new GameObject("ownHead");
+        ownHead.transform.SetParent(prefab.position_head, false);
+        ownHead.AddComponent<Renderable_Part>();
+        Child<MeshRenderer>(ownHead.transform, "mesh");
+
+        Enemy_CharacterController enemy = Spawned(prefab, Vector3.zero);
+
+        Transform bone = enemy.position_head;
+        Assert.False(bone.Find("ownHead").gameObject.activeSelf);
+        Assert.True(bone.Find("headPiece").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void SlowDownModifierSlowsTheEnemyForItsLengthOnlyOnce()
     {
         Enemy_CharacterController enemy = Spawned(BigGrunt(), Vector3.zero);
