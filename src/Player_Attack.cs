@@ -30,6 +30,7 @@ public class Player_Attack : MonoBehaviour
 	protected Player_CharacterController player;
 	private List<Enemy_Shot> shotsHit = new List<Enemy_Shot>();
 	private List<Movable_Element> movablesHit = new List<Movable_Element>();
+	private List<Enemy_CharacterController> enemiesBlocked = new List<Enemy_CharacterController>();
 
 	/// <summary>
 	/// Builds one trigger box per position, as children of this object, inactive until SetAttack.
@@ -75,6 +76,7 @@ public class Player_Attack : MonoBehaviour
 		enemiesHit = new Enemy_CharacterController[0];
 		shotsHit.Clear();
 		movablesHit.Clear();
+		enemiesBlocked.Clear();
 		for (int i = 0; i < collisionBoxes.Length; i++)
 		{
 			hasBeenActivated[i] = false;
@@ -158,7 +160,7 @@ public class Player_Attack : MonoBehaviour
 		foreach (Collider e in colliders)
 		{
 			Enemy_CharacterController enemy = CombatSystem.GetEnemyController(e);
-			if (!enemy || hit.Contains(enemy))
+			if (!enemy || hit.Contains(enemy) || enemiesBlocked.Contains(enemy))
 			{
 				continue;
 			}
@@ -175,6 +177,9 @@ public class Player_Attack : MonoBehaviour
 				if (blockCollider && blockCollider.Raycast(ray, out blockHit, (e.bounds.center - chest).magnitude)
 					&& blocker.DoBlock(player, attack_Strength))
 				{
+					// Blocked targets are not struck: they stay out of enemiesHit.
+					hit.Remove(enemy);
+					enemiesBlocked.Add(enemy);
 					player.currentState.AttackBlocked();
 					if (hitShake > 0)
 					{

@@ -107,7 +107,7 @@ public class ShieldBlock_State : CharacterState
 		DeActivateBlockers();
 		if (lid.cameraState != null)
 		{
-			lid.cameraState.RemoveIndicator();
+			lid.cameraState.ReleaseState();
 			CameraController._instance.ReleaseState();
 		}
 	}

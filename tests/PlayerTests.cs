@@ -171,7 +171,8 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
-    // The shield blocks only when the line from the player's chest to the enemy crosses it.
+    // The shield blocks only when the line from the player's chest to the enemy crosses it; a blocked
+    // enemy is not counted among those the blow struck.
     [Theory]
     [InlineData(CombatSystem.Hit_Strength.MEDIUM, 0f, 10)]
     [InlineData(CombatSystem.Hit_Strength.UNBLOCKABLE, 0f, 7)]
@@ -187,6 +188,8 @@ public class PlayerTests : IDisposable
         Frames(30);
 
         Assert.Equal(healthLeft, enemy.currentHealth);
+        // Only a struck enemy counts as hit (air slashes launch those, combos follow on them).
+        Assert.Equal(healthLeft < 10 ? 1 : 0, player.defaultWeapon.StateList[0].attacks[0].enemiesHit.Length);
         NoErrors();
     }
 
