@@ -301,4 +301,17 @@ public class LevelTests : IDisposable
         result = Generate(start.gameObject, 2);
         Assert.True(result.failed);
     }
+
+    [Fact]
+    public void ARoomJoinedThroughItsForcedDoorHasItsRoom()
+    {
+        // The boss room's one door is forced; the start's door it is joined through gives it its room.
+        var b = new Builder();
+        var start = b.Room("Start", RoomKind.Normal, 1, 1, (0, 0, Dir.North, false));
+        start.possibleRooms = new[] { b.Room("Boss", RoomKind.Boss, 2, 2, (0, 0, Dir.South, true)).gameObject };
+
+        var result = Generate(start.gameObject, 1);
+        Assert.False(result.failed);
+        Assert.Equal(RoomKind.Boss, result.start.doors[0].connectsTo.room.Kind);
+    }
 }

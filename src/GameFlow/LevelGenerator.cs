@@ -238,7 +238,7 @@ namespace GameFlow {
                         if (prefabDoor != null && prefabDoor.GetFacing(rotation) == back) {
                             var offset = prefabDoor.GetOffset(rotation);
                             var origin = (target.x - offset.x, target.y - offset.y, target.z - offset.z);
-                            if (Fits(prefabRoom, origin, rotation)) {
+                            if (Fits(prefabRoom, origin, rotation, prefabDoor)) {
                                 fits.Add((rotation, i, origin));
                             }
                         }
@@ -264,16 +264,17 @@ namespace GameFlow {
         }
 
         /// <summary>
-        /// The room's cells are free, and so is the cell each of its forced doors leads into.
+        /// The room's cells are free, and so is the cell each of its forced doors but the joined one
+        /// (entry) leads into.
         /// </summary>
-        private bool Fits(SquareRoom_Controller prefabRoom, (int x, int y, int z) origin, SquareRoom_Controller.Room_Rotation rotation) {
+        private bool Fits(SquareRoom_Controller prefabRoom, (int x, int y, int z) origin, SquareRoom_Controller.Room_Rotation rotation, Door_Controller entry) {
             var cells = prefabRoom.GetCells(origin.x, origin.y, origin.z, rotation).ToList();
             if (!Level_Controller.rooms.IsFree(cells)) {
                 return false;
             }
             foreach (Door_Controller d in prefabRoom.doors) {
                 SquareDoor_Controller forced = d as SquareDoor_Controller;
-                if (forced != null && forced.forceRoom) {
+                if (forced != null && forced.forceRoom && forced != entry) {
                     var offset = forced.GetOffset(rotation);
                     var step = SquareDoor_Controller.Step(forced.GetFacing(rotation));
                     var ahead = (origin.x + offset.x + step.x, origin.y + offset.y, origin.z + offset.z + step.z);
