@@ -47,7 +47,7 @@ public class Laser_LaserState : Laser_Shoot_State {
 				GetComponent<Laser_Controller>().UseBullet();
 				// A huge recharge time keeps the gun from refilling while the beam is still
 				// firing.
-				controller.rechargeTime.Configure(new[]{10000000f});
+				controller.rechargeTime.Configure(10000000f);
 			}	
 
 			// Releasing the button leaves the state, which ends the beam.
@@ -62,7 +62,7 @@ public class Laser_LaserState : Laser_Shoot_State {
 		laser.Deactivate();
 		// The next recharge lasts twice as long as the beam was held, so a 3-second beam needs 6
 		// seconds.
-		controller.rechargeTime.Configure(new[]{currentTimeInOperation*2});
+		controller.rechargeTime.Configure(currentTimeInOperation*2);
 		controller.energyTimer = 0;
 		base.EndBehaviour ();
 	}

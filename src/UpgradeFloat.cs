@@ -95,7 +95,7 @@ public class UpgradeFloat : UpgradeValue<float>
     /// The first value is not repeated in the upgrades
     /// </summary>
     /// <param name="values"></param>
-    public void Configure(float[] values)
+    public void Configure(params float[] values)
     {
         // An empty input resets to 0 with no levels and logs an error.
         if(values.Length == 0) {
