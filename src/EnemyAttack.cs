@@ -204,7 +204,7 @@ public class EnemyAttack : MonoBehaviour
 	}
 
 	//Possible damage methods for subclasses.
-	public virtual void DoDamage(int box)
+	public virtual void DoDamage(int box = 0)
 	{
 		Player_CharacterController temp = collisionBoxes[box].GetPlayerInContact();
 		if (temp)

@@ -159,7 +159,7 @@ public class NimbleBoy_Default_JumpAttack_EnemyState : EnemyState {
 						enemy.SetHitStun();
 						if(attacks[0].CheckPlayerAtCollision())
 						{
-							attacks[0].DoDamage(0);
+							attacks[0].DoDamage();
 						}
 						
 						enemy.SetFall();
@@ -280,7 +280,7 @@ public class NimbleBoy_Default_JumpAttack_EnemyState : EnemyState {
 		{
 			if(attacks[0].CheckPlayerAtCollision())
 			{
-				attacks[0].DoDamage(0);
+				attacks[0].DoDamage();
 			}
 		}
 	}

@@ -159,7 +159,7 @@ public class NimbleBoy_Rocket_JumpAttack_EnemyState : EnemyState {
 						enemy.SetHitStun();
 						if(attacks[0].CheckPlayerAtCollision())
 						{
-							attacks[0].DoDamage(0);
+							attacks[0].DoDamage();
 						}
 						enemy.SetFall();
 					}
@@ -283,7 +283,7 @@ public class NimbleBoy_Rocket_JumpAttack_EnemyState : EnemyState {
 		// Contact damage applies only during the strike, not during the arc.
 		if(currentTimeInOperation > arcDuration && attacks[0].CheckPlayerAtCollision())
 		{
-			attacks[0].DoDamage(0);
+			attacks[0].DoDamage();
 		}
 
 	}
