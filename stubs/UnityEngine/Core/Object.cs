@@ -237,6 +237,16 @@ namespace UnityEngine
                 if (pair.Key is Component && !(pair.Key is Transform))
                 {
                     CopyFields(pair.Key, pair.Value, map);
+                    if (pair.Key is MonoBehaviour)
+                    {
+                        // As in the engine, a script's copy keeps only its serialized fields; the rest are as its constructor left them.
+                        FieldInfo[] unsaved = Unsaved(pair.Key.GetType());
+                        object fresh = unsaved.Length > 0 ? Activator.CreateInstance(pair.Key.GetType(), true) : null;
+                        foreach (FieldInfo f in unsaved)
+                        {
+                            f.SetValue(pair.Value, f.GetValue(fresh));
+                        }
+                    }
                 }
             }
             Transform t = root.transform;
@@ -362,6 +372,51 @@ namespace UnityEngine
             result = list.ToArray();
             refFields[type] = result;
             return result;
+        }
+
+        static readonly Dictionary<Type, FieldInfo[]> unsavedFields = new Dictionary<Type, FieldInfo[]>();
+
+        // A script's fields the serializer does not keep: not public nor [SerializeField], [NonSerialized], readonly,
+        // or of a type it cannot store (delegates, dictionaries, sets, interfaces, plain classes without [Serializable]).
+        static FieldInfo[] Unsaved(Type type)
+        {
+            FieldInfo[] result;
+            if (unsavedFields.TryGetValue(type, out result))
+            {
+                return result;
+            }
+            List<FieldInfo> list = new List<FieldInfo>();
+            for (Type t = type; t != null && !IsCoreType(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Saveable(f.FieldType))
+                    {
+                        list.Add(f);
+                    }
+                }
+            }
+            result = list.ToArray();
+            unsavedFields[type] = result;
+            return result;
+        }
+
+        static bool Saveable(Type t)
+        {
+            if (t.IsArray)
+            {
+                t = t.GetElementType();
+            }
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                t = t.GetGenericArguments()[0];
+            }
+            if (t.IsValueType)
+            {
+                return Nullable.GetUnderlyingType(t) == null;
+            }
+            return t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || (t.Assembly == typeof(Object).Assembly && !t.IsInterface && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false));
         }
 
         // The copy already holds every field (MemberwiseClone); references are fixed up here.
