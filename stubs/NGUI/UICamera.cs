@@ -7,6 +7,7 @@ public class UICamera : MonoBehaviour
 
     static GameObject mSelected;
     static UICamera mProcessor;
+    static GameObject mPressed;
 
     /// <summary>
     /// The object keys go to. Changing it sends OnSelect(false) to the old one and OnSelect(true) to the new one.
@@ -40,7 +41,7 @@ public class UICamera : MonoBehaviour
 
     /// <summary>
     /// Once a frame, by the first live camera: arrow keys and Escape go to the selection as OnKey;
-    /// Return (or pad button 0) presses it (OnPress true, then false and OnClick when let go).
+    /// Return (or pad button 0) presses it (OnPress true, then false when let go, and OnClick if it is still selected).
     /// </summary>
     void Update()
     {
@@ -50,12 +51,13 @@ public class UICamera : MonoBehaviour
         current = this;
 
         if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.JoystickButton0))
-            Notify(selectedObject, "OnPress", true);
+            Notify(mPressed = selectedObject, "OnPress", true);
         if (Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.JoystickButton0))
         {
-            GameObject go = selectedObject;
+            GameObject go = mPressed;
+            mPressed = null;
             Notify(go, "OnPress", false);
-            Notify(go, "OnClick", null);
+            if (go == selectedObject) Notify(go, "OnClick", null);
         }
         SendKey(KeyCode.UpArrow);
         SendKey(KeyCode.DownArrow);

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the rigidbody, moved by Physics.Simulate each fixed step.
+using System;
 
 namespace UnityEngine
 {
@@ -97,12 +98,15 @@ namespace UnityEngine
             Vector3 a = acceleration, dv = velocityChange, aa = angularAcceleration;
             acceleration = velocityChange = angularAcceleration = Vector3.zero;
             if (isKinematic)
+            {
+                velocity = angularVelocity = Vector3.zero;
                 return;
+            }
             if (useGravity)
                 a += Physics.gravity;
-            Vector3 v = (velocity + dv + a * step) * (1f / (1f + step * drag));
+            Vector3 v = (velocity + dv + a * step) * Math.Max(0f, 1f - step * drag);
             velocity = v;
-            Vector3 w = (angularVelocity + aa * step) * (1f / (1f + step * angularDrag));
+            Vector3 w = (angularVelocity + aa * step) * Math.Max(0f, 1f - step * angularDrag);
             if (w.magnitude > MaxAngularVelocity)
                 w = w.normalized * MaxAngularVelocity;
             angularVelocity = w;
