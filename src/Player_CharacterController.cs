@@ -2200,7 +2200,7 @@ public class Player_CharacterController : MonoBehaviour
 
     void OnDestroy()
     {
-        Destroy(model);
+        Destroy(model.gameObject);
         if (Level_Controller.player == this)
         {
             Level_Controller.player = null;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -42,6 +43,8 @@ public class PlayerTests : IDisposable
     public void Dispose()
     {
         Console.SetOut(output);
+        LevelLoader.lastLevelLoaded = LevelLoader.Level.MainMenu;
+        SetStatic(typeof(LevelLoader), "isLoadInProgress", false);
         try
         {
             Directory.Delete(Application.persistentDataPath, true);
@@ -365,6 +368,57 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
+    // ---- death and respawn
+
+    // Falling out of the level costs a heart through CombatSystem: with one to spare the screen fades
+    // and the player comes back at the respawn point; on the last one the player dies, and its death
+    // state fades out and has the level load the death menu.
+    [Theory]
+    [InlineData(2)]
+    [InlineData(1)]
+    public void FallingOutOfTheLevelRespawnsThePlayerOrOnTheLastHeartLoadsTheDeathMenu(int health)
+    {
+        BuildLevel();
+        LevelLoader.lastLevelLoaded = LevelLoader.Level.Factory;
+        Level_Controller.roomList = new List<Room_Controller>();
+        LevelLoader loader = new GameObject("LevelLoader").AddComponent<LevelLoader>();
+        Set(loader, "levels", new[] { new LevelLoader.SceneSelector(LevelLoader.Level.DeathMenu, "DeathMenu") });
+        Set(loader, "loadingTransitions", Array.CreateInstance(Field(typeof(LevelLoader), "loadingTransitions").FieldType.GetElementType(), 0));
+        GUI_HUD.Instance.cinematicHUD = new GameObject("Bars").AddComponent<HUDCinematic>();
+        HUDFade fade = new GameObject("Fade").AddComponent<HUDFade>();
+        fade.widgets = new UIWidget[] { new GameObject("FadeSprite").AddComponent<UISprite>() };
+        GUI_HUD.Instance.hudElements = new HUDElement[] { HUDFade._instance = fade };
+        new GameObject("RespawnPoint").transform.position = new Vector3(1f, 0f, 0f);
+        GameObject.Find("RespawnPoint").AddComponent<Player_RespawnPoint>();
+        BoxCollider pit = new GameObject("Boundary").AddComponent<BoxCollider>();
+        pit.transform.position = new Vector3(0f, 1f, 4f);
+        pit.size = new Vector3(4f, 2f, 1f);
+        pit.isTrigger = true;
+        pit.gameObject.AddComponent<Level_Boundary>();
+        player.CurrentHealth = health;
+
+        WalkUntil(() => fade.isFading || player.IsDead);
+        if (health > 1)
+        {
+            Frames(60);
+            Assert.True(Vector3.Distance(new Vector3(1f, 0f, 0f), player.transform.position) < 0.05f, "back at " + player.transform.position);
+            Assert.Equal(1, player.CurrentHealth);
+            Assert.Equal(CharacterState.StateType.WALK, player.currentState.stateType);
+            Assert.False(fade.isFading);
+            NoErrors();
+            return;
+        }
+        Assert.Equal(CharacterState.StateType.DEATH, player.currentState.stateType);
+        for (int i = 0; i < 400 && Application.loadedLevelName != "DeathMenu"; i++)
+        {
+            Frames(1);
+        }
+        Assert.Equal("DeathMenu", Application.loadedLevelName);
+        Assert.Equal(LevelLoader.Level.DeathMenu, LevelLoader.lastLevelLoaded);
+        Assert.Equal(1f, Time.timeScale);
+        NoErrors();
+    }
+
     // ---- the level: floor, player, camera, input, menus and the prefabs the code loads
 
     void BuildLevel(params CollectiblePart[] startingParts)
@@ -408,12 +462,21 @@ public class PlayerTests : IDisposable
         new GameObject("Input").AddComponent<GameInput>();
 
         player = BuildPlayer(playerAt);
+        // The scene's audio (its music left out) and level controller wake as in a scene; the level's
+        // Start, which generates rooms, is left out.
+        MainAudioController audio = Inactive<MainAudioController>("Audio");
+        Set(audio, "config", audio.gameObject.AddComponent<AudioConfig>());
+        Set(audio, "menuSoundSource", audio.gameObject.AddComponent<AudioSource>());
+        Set(audio, "combatSoundSource", audio.gameObject.AddComponent<AudioSource>());
+        audio.enabled = false;
+        audio.gameObject.SetActive(true);
         Level_Controller level = Inactive<Level_Controller>("Level");
+        level.tag = "Level_Controller";
+        level.enabled = false;
         level.defaultPlayer = player;
         level.possiblePlayerParts = startingParts;
         level.playerPartsToGive = startingParts.Length;
-        Level_Controller._instance = level;
-        typeof(Level_Controller).GetMethod("InitializePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(level, null);
+        level.gameObject.SetActive(true);
         cameraController = BuildCamera(new Vector3(0f, 3f, -6f));
     }
 
@@ -480,6 +543,7 @@ public class PlayerTests : IDisposable
             {
                 State(go.AddComponent<Telly_Walk_State>(), CharacterState.StateType.WALK, -1f, "walk", "idle", "run"),
                 State(go.AddComponent<Telly_FallRecovery_State>(), CharacterState.StateType.FALL_RECOVERY, 0.3f, "landing"),
+                State(go.AddComponent<Telly_Death_State>(), CharacterState.StateType.DEATH, -1f, "death"),
                 jump, second, fall, stun, knockDown,
             };
         });
