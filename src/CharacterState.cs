@@ -483,12 +483,11 @@ public class CharacterState : MonoBehaviour
         {
             int rand = UnityEngine.Random.Range(0, clips.Length);
             AudioClip clipToPlay = clips[rand];
-            // This avoids playing the same clip twice in a row by taking a neighbour. Index 0 is
-            // never picked as the lower neighbour because the check is rand - 1 > 0, and with a
+            // This avoids playing the same clip twice in a row by taking a neighbour; with a
             // single clip the repeat stays.
             if (clipToPlay == previouslyPlayed)
             {
-                if (rand - 1 > 0)
+                if (rand - 1 >= 0)
                 {
                     clipToPlay = clips[rand - 1];
                 }
@@ -510,7 +509,7 @@ public class CharacterState : MonoBehaviour
             AudioClip clipToPlay = clips[rand];
             if (clipToPlay == previouslyPlayed)
             {
-                if (rand - 1 > 0)
+                if (rand - 1 >= 0)
                 {
                     clipToPlay = clips[rand - 1];
                 }
@@ -535,7 +534,7 @@ public class CharacterState : MonoBehaviour
             AudioClip clipToPlay = clips[rand];
             if (clipToPlay == previouslyPlayed)
             {
-                if (rand - 1 > 0)
+                if (rand - 1 >= 0)
                 {
                     clipToPlay = clips[rand - 1];
                 }
@@ -566,7 +565,7 @@ public class CharacterState : MonoBehaviour
             AudioClip clipToPlay = clips[rand];
             if (clipToPlay == previouslyPlayed)
             {
-                if (rand - 1 > 0)
+                if (rand - 1 >= 0)
                 {
                     clipToPlay = clips[rand - 1];
                 }
@@ -591,7 +590,7 @@ public class CharacterState : MonoBehaviour
                 AudioClip clipToPlay = clips[rand];
                 if (clipToPlay == previouslyPlayed)
                 {
-                    if (rand - 1 > 0)
+                    if (rand - 1 >= 0)
                     {
                         clipToPlay = clips[rand - 1];
                     }

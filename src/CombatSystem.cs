@@ -766,15 +766,13 @@ public static class CombatSystem {
         }
         particle.Play(enemy.position_lowerBody.position, Quaternion.LookRotation(dir, enemy.transform.up), enemy.transform);
 
-        enemy.ReceiveDamage(finalAmount, type, Hit_Strength.MEDIUM);
-        
         bool wasKill = false;
-        // Checked after ReceiveDamage, so this reads the reduced health. Example: 10 health taking
-        // 6 leaves 4, and 4 <= 6 reports a kill. Whether it is right depends on what ReceiveDamage
-        // subtracts.
+        // Checked before ReceiveDamage, on the health that the blow takes.
         if (enemy.currentHealth <= finalAmount && enemy.currentHealth > 0) {
             wasKill = true;
         }
+
+        enemy.ReceiveDamage(finalAmount, type, Hit_Strength.MEDIUM);
 
         Level_Controller.player.EnemyHurt(enemy, finalAmount, wasKill);
 

@@ -128,6 +128,23 @@ public class AudioTests : IDisposable
         NoErrors();
     }
 
+    // A state draws its sounds at random but never plays one clip twice in a row.
+    [Fact]
+    public void AStateNeverPlaysTheSameOfItsClipsTwiceInARow()
+    {
+        Player();
+        CharacterState state = new GameObject("Jump").AddComponent<Telly_Jump_State>();
+        AudioSource source = new GameObject("Voice").AddComponent<AudioSource>();
+        AudioClip[] clips = { Clip("grunt", 1f), Clip("shout", 2f) };
+        float previous = 0f;
+        for (int i = 0; i < 40; i++)
+        {
+            float played = state.PlaySoundLength(source, clips, new StateAudioEditor.StateAudioSetting());
+            Assert.NotEqual(previous, played);
+            previous = played;
+        }
+    }
+
     // ---- the scene
 
     string AudioFile

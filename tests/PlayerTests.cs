@@ -196,6 +196,30 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
+    // Only the blow that kills counts as a kill: the worn scavenger head drops its health pickup then.
+    [Fact]
+    public void TheKillingBlowAloneIsReportedAsAKill()
+    {
+        BuildLevel(Katana(CombatSystem.Hit_Strength.SOFT));
+        player.SetNewPart((CollectiblePart)UnityEngine.Object.Instantiate(Scavenger()));
+        Enemy_CharacterController enemy = BuildEnemy(new Vector3(0f, 0f, 1.8f), false);
+        Frames(10);
+        enemy.currentHealth = 6;
+
+        Press(KeyCode.Mouse0);
+        Frames(30);
+        Assert.Equal(3, enemy.currentHealth);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<HealthPickup>());
+
+        Press(KeyCode.Mouse0);
+        Frames(2);
+        for (int i = 0; i < 30 && enemy.currentHealth > 0; i++)
+        {
+            Frames(1);
+        }
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<HealthPickup>());
+    }
+
     // Worn armour takes its resistance off a blow; a blow that lands leaves the player
     // invulnerable for CombatSystem.invulnerabilityLength.
     [Fact]
@@ -577,6 +601,18 @@ public class PlayerTests : IDisposable
         {
             armour.resistances = new UpgradeInt(resistance, 1);
             Set(armour.GetComponent<UpgradeManager>(), "upgrades", new[] { new UpgradeInfo { Level = 0, Cost = 1, Name = "Thicker" } });
+            return new CharacterState[0];
+        });
+    }
+
+    // A head that drops a health pickup at every kill.
+    UpgradeBehaviours.ScavengerHead Scavenger()
+    {
+        return Part<UpgradeBehaviours.ScavengerHead>("Scavenger", CollectiblePart.PartType.HEAD, head =>
+        {
+            head.killsToGive = new UpgradeInt(16);
+            head.resistancesToTake = new UpgradeInt(0);
+            head.healthpickup = Prefab<HealthPickup>("Test/Health", null).gameObject;
             return new CharacterState[0];
         });
     }
