@@ -158,6 +158,27 @@ public class StartupTests : IDisposable
         Assert.Equal(LanguageName.French, Translator.CurrentLanguage);
     }
 
+    // The loading screen's tip field shows a tip from the tips file in the chosen language, and
+    // another one when it refreshes.
+    [Fact]
+    public void TheLoadingScreensTipFieldShowsATranslatedTipAndAnotherAtItsRefresh()
+    {
+        Translator.CurrentLanguage = LanguageName.French;
+        TipField field = new GameObject("Tip").AddComponent<TipField>();
+        EngineLoop.Step(0.02f);
+        string first = field.text;
+        Assert.StartsWith("ASTUCE : ", first);
+        Assert.DoesNotContain("{", first);
+        Assert.True(first.Length > "ASTUCE : ".Length, first);
+
+        for (int i = 0; i < 280; i++)
+        {
+            EngineLoop.Step(0.02f);
+        }
+        Assert.StartsWith("ASTUCE : ", field.text);
+        Assert.NotEqual(first, field.text);
+    }
+
     [Fact]
     public void TextsMissingInTheLanguageFallBackToEnglishAndUnknownIdsStayAsWritten()
     {
