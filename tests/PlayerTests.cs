@@ -443,6 +443,25 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
+    // ---- the tester GUI
+
+    [Fact]
+    public void AClickOnAStateButtonOfTheTesterGUISetsThePlayersState()
+    {
+        BuildLevel();
+        new GameObject("Tester").AddComponent<PlayerStateOverride>();
+        Frames(1);
+        CharacterState[] states = player.GetAllStates().ToArray();
+        int index = Array.FindIndex(states, s => s.stateType == CharacterState.StateType.KNOCKED_DOWN);
+        int width = (Screen.width - 100) / 8;
+
+        Input.mousePosition = new Vector3(60 + (index % 8) * width, Screen.height - (110 + 50 * (index / 8)), 0f);
+        Press(KeyCode.Mouse0);
+
+        Assert.Same(states[index], player.currentState);
+        NoErrors();
+    }
+
     // ---- the level: floor, player, camera, input, menus and the prefabs the code loads
 
     void BuildLevel(params CollectiblePart[] startingParts)

@@ -290,17 +290,38 @@ public class SavingTests : IDisposable
         Assert.DoesNotContain("Unscathed", QuestSystem.GetIncompleteQuestsNames());
     }
 
+    // The cheats menu lists its groups ("Unlocks", then "Navigation"); in a group, a click on a
+    // persistent cheat switches it on, the next one off, and the back button returns to the groups.
     [Fact]
-    public void MinimapShowSecretsCheatTurnsTheSecretsOnAndOff()
+    public void TheCheatsMenuOpensAGroupWhoseCheatAClickSwitchesOnAndOff()
     {
+        Resources.Load<Cheater>("Cheats/Cheats").gameObject.AddComponent<UnlockCharacters>();
         var cheat = HoldCheatButtons<MinimapShowSecrets>();
 
-        cheat.Execute();
+        Click(175f);
+        Assert.False(cheat.IsActive);
+        Click(175f);
         Assert.True(cheat.IsActive);
         Assert.True(MinimapSinks.ShowSecretsSink.LastValue);
-        cheat.Execute();
+        Click(175f);
         Assert.False(cheat.IsActive);
         Assert.False(MinimapSinks.ShowSecretsSink.LastValue);
+
+        Click(125f);
+        Click(125f);
+        Assert.Equal(0, Value("ALL_CHARACTERS_UNLOCKED"));
+        Click(175f);
+        Assert.Equal(1, Value("ALL_CHARACTERS_UNLOCKED"));
+    }
+
+    // A left click at the menu's buttons' left edge, at the given height from the top of the screen.
+    static void Click(float y)
+    {
+        Input.mousePosition = new Vector3(60f, Screen.height - y, 0f);
+        Input.SetKey(KeyCode.Mouse0, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Mouse0, false);
+        Frames(1);
     }
 
     [Fact]

@@ -23,6 +23,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The mouse in screen pixels, from the bottom left; it stays until set again.</summary>
+        public static Vector3 mousePosition { get; set; }
+
         /// <summary>Sets a named axis; GetAxis reads it until it is set again.</summary>
         public static void SetAxis(string axisName, float value)
         {
@@ -47,6 +50,7 @@ namespace UnityEngine
             EndFrame();
             keys.Clear();
             axes.Clear();
+            mousePosition = Vector3.zero;
         }
 
         // ---- Reading ----

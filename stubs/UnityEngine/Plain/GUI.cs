@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): immediate-mode GUI, gizmos and fonts; they draw nothing.
+// Stand-in for the Unity engine (UnityEngine): immediate-mode GUI, gizmos and fonts; they draw nothing, and a
+// button answers the mouse.
 
 namespace UnityEngine
 {
@@ -8,7 +9,14 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static bool Button(Rect position, string text) { return false; }
+        // Pressed during OnGUI by a left mouse-button press inside its rect (GUI y runs down from the top).
+        public static bool Button(Rect position, string text)
+        {
+            Vector3 mouse = Input.mousePosition;
+            float y = Screen.height - mouse.y;
+            return Event.current.isMouse && Event.current.button == 0
+                && mouse.x >= position.xMin && mouse.x < position.xMax && y >= position.yMin && y < position.yMax;
+        }
         public static void Label(Rect position, string text) { }
     }
 
