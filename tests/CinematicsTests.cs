@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using Camera_GUI.GUI.HUD;
 using Cinematics.Dialog;
-using Cinematics.Dialog.Test;
 using Cinematics.Events;
 using Cinematics.Events.Containers;
 using Sequences;
@@ -267,13 +266,15 @@ public class CinematicsTests : IDisposable
 
     // ---- Dialog ----
 
-    // The scene's speech box: its text writer types into a text area two lines high and fifteen
-    // letters wide; the speaker's name goes into a label inside the box. The project's only text
-    // area, TestTextArea, logs each text it is given, so the log shows what the area displays.
-    static HeartSlash_SpeechBox SpeechBox(out UILabel nameLabel, out GameObject box)
+    // The scene's speech box: its text writer types into the text label, which holds two lines of
+    // fifteen letters; the speaker's name goes into a label inside the box.
+    static HeartSlash_SpeechBox SpeechBox(out UILabel nameLabel, out GameObject box, out UILabel text)
     {
-        TestTextArea area = new GameObject("text area").AddComponent<TestTextArea>();
-        Set(area, "height", 2);
+        text = new GameObject("text").AddComponent<UILabel>();
+        text.width = 120;
+        text.height = 32;
+        LabelTextArea area = text.gameObject.AddComponent<LabelTextArea>();
+        Set(area, "label", text);
         Cinematics.Dialog.TextWriter writer = new GameObject("text writer").AddComponent<Cinematics.Dialog.TextWriter>();
         Set(writer, "timePerLetter", 0.05f);
         Set(writer, "textArea", new ITextAreaProxy { Result = area });
@@ -298,19 +299,15 @@ public class CinematicsTests : IDisposable
         return dialog;
     }
 
-    // The log with line breaks as '|': "|the test|dialog.|" is that block shown whole.
-    string Log
-    {
-        get { return log.ToString().Replace(Environment.NewLine, "|"); }
-    }
-
+    // The first speech is three lines long, so it takes two pages of the two-line label, the second
+    // scrolled up by a line.
     [Fact]
     public void DialogIsTypedBlockByBlockIntoTheSpeechBoxAndGoesOnAtTheContinueInput()
     {
         StartInput();
-        UILabel nameLabel;
+        UILabel nameLabel, text;
         GameObject box;
-        SpeechBox(out nameLabel, out box);
+        SpeechBox(out nameLabel, out box, out text);
         SpeechSequence dialog = Dialog("Test/Test");
         List<TerminationState> ends = Watch(dialog);
         EngineLoop.Step(0.05f);
@@ -319,26 +316,26 @@ public class CinematicsTests : IDisposable
         Frames(4);
         Assert.True(box.activeSelf);
         Assert.Equal("Speaker A", nameLabel.text);
-        Assert.Contains("|Fir|", Log);
-        Assert.DoesNotContain("|First line of|", Log);
+        Assert.Equal("Fir", text.text);
 
         Frames(40);
-        Assert.Contains("|First line of|the test|", Log);
+        Assert.Equal("First line of\nthe test", text.text);
         Frames(40);
-        Assert.DoesNotContain("|dialog.|", Log);
+        Assert.Equal("First line of\nthe test", text.text);
 
         Press(KeyCode.Space);
         Frames(40);
-        Assert.Contains("|the test|dialog.|", Log);
-        Assert.DoesNotContain("|The same|", Log);
+        Assert.Equal("the test\ndialog.", text.text);
 
+        List<string> pages = new List<string>();
         for (int i = 0; i < 10 && ends.Count == 0; i++)
         {
             Press(KeyCode.Space);
             Frames(40);
+            pages.Add(text.text);
         }
-        Assert.Contains("|The same|speaker goes|", Log);
-        Assert.Contains("|And starts|over.|", Log);
+        Assert.Contains("The same\nspeaker goes", pages);
+        Assert.Equal("And starts\nover.", text.text);
         Assert.Equal("Speaker B", nameLabel.text);
         Assert.False(box.activeSelf);
         Assert.Equal(new[] { TerminationState.Success }, ends);
@@ -350,9 +347,9 @@ public class CinematicsTests : IDisposable
         StartInput();
         HUDFade._instance = new GameObject("fade").AddComponent<HUDFade>();
         HUDFade._instance.widgets = new UIWidget[] { new GameObject("fade sprite").AddComponent<UISprite>() };
-        UILabel nameLabel;
+        UILabel nameLabel, text;
         GameObject box;
-        HeartSlash_SpeechBox speechBox = SpeechBox(out nameLabel, out box);
+        HeartSlash_SpeechBox speechBox = SpeechBox(out nameLabel, out box, out text);
         GameObject prompt = Inactive("skip prompt");
         Set(speechBox, "skipPrompt", prompt);
         SpeechSequence dialog = Dialog("Test/Test");
@@ -372,16 +369,16 @@ public class CinematicsTests : IDisposable
         Assert.False(prompt.activeSelf);
         Assert.False(box.activeSelf);
         Assert.Equal(new[] { TerminationState.Success }, ends);
-        Assert.DoesNotContain("|The same|", Log);
+        Assert.StartsWith("First", text.text);
     }
 
     [Fact]
     public void SpeechWhoseEventEndsGoesOnWithoutInput()
     {
         StartInput();
-        UILabel nameLabel;
+        UILabel nameLabel, text;
         GameObject box;
-        SpeechBox(out nameLabel, out box);
+        SpeechBox(out nameLabel, out box, out text);
         SpeechSequence dialog = Dialog("Test/Test");
         SpeechSequence.SpeechConfig option = new SpeechSequence.SpeechConfig();
         Set(option, "associatedEvent", new IEventProxy { Result = Wait(2f) });
@@ -391,14 +388,17 @@ public class CinematicsTests : IDisposable
 
         dialog.Run();
         Frames(30);
-        Assert.Contains("|First line of|the test|", Log);
-        Assert.DoesNotContain("|dialog.|", Log);
+        Assert.Equal("First line of\nthe test", text.text);
 
-        Frames(40);
-        Assert.Contains("|the test|dialog.|", Log);
-        Assert.Contains("|The same|", Log);
-        Frames(40);
-        Assert.DoesNotContain("|on.|", Log);
+        // The second page shows, and the next speech then waits for the continue input.
+        List<string> shown = new List<string>();
+        for (int i = 0; i < 80; i++)
+        {
+            Frames(1);
+            shown.Add(text.text);
+        }
+        Assert.Contains("the test\ndialog.", shown);
+        Assert.Equal("The same\nspeaker goes", text.text);
     }
 
     [Fact]

@@ -1,4 +1,6 @@
-// Stand-in for the NGUI interface kit: a text label keeps its text, fonts and effect and draws nothing.
+// Stand-in for the NGUI interface kit: a text label keeps its text, fonts and effect, wraps text to its size
+// and draws nothing.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UILabel : UIWidget
@@ -87,5 +89,32 @@ public class UILabel : UIWidget
     {
         get { return mOverflow; }
         set { mOverflow = value; }
+    }
+
+    /// <summary>
+    /// Wraps the text to the label's width, breaking at spaces (a word wider than the label at its
+    /// width), and tells whether its lines fit in the height; final holds the lines that fit. No font
+    /// is rendered: a character is half the font size wide and a line the font size high.
+    /// </summary>
+    public bool Wrap(string text, out string final, int height)
+    {
+        int size = Mathf.Max(1, fontSize);
+        int perLine = Mathf.Max(1, width * 2 / size);
+        List<string> lines = new List<string>();
+        foreach (string paragraph in text.Split('\n'))
+        {
+            string rest = paragraph;
+            while (rest.Length > perLine)
+            {
+                int cut = rest.LastIndexOf(' ', perLine);
+                if (cut <= 0) cut = perLine;
+                lines.Add(rest.Substring(0, cut));
+                rest = rest.Substring(cut).TrimStart(' ');
+            }
+            lines.Add(rest);
+        }
+        int fitting = Mathf.Min(lines.Count, height / size);
+        final = string.Join("\n", lines.GetRange(0, fitting));
+        return fitting == lines.Count;
     }
 }
