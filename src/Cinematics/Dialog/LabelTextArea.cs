@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using QuavoVio.Extensions;
 using UnityEngine;
 
 namespace Cinematics.Dialog
@@ -33,19 +34,14 @@ namespace Cinematics.Dialog
         {
             string wrapped, fitted;
             label.Wrap(text, out wrapped, int.MaxValue);
+            label.Wrap(wrapped, out fitted, label.height);
+            string[] lines = wrapped.Split('\n');
+            int linesPerPage = fitted.Split('\n').Length;
             List<string[]> pages = new List<string[]>();
-            List<string> page = new List<string>();
-            foreach (string line in wrapped.Split('\n'))
+            for (int i = 0; i < lines.Length; i += linesPerPage)
             {
-                page.Add(line);
-                if (page.Count > 1 && !label.Wrap(string.Join("\n", page.ToArray()), out fitted, label.height))
-                {
-                    page.RemoveAt(page.Count - 1);
-                    pages.Add(page.ToArray());
-                    page = new List<string> { line };
-                }
+                pages.Add(lines.Slice(i, Mathf.Min(i + linesPerPage, lines.Length)));
             }
-            pages.Add(page.ToArray());
             return pages;
         }
     }
