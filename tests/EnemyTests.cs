@@ -62,6 +62,8 @@ public class EnemyTests
         body.layer = LayerMask.NameToLayer("Player");
         player = body.AddComponent<Player_CharacterController>();
         player.enabled = false;
+        player.model = new GameObject("Model").transform;
+        player.model.parent = body.transform;
         var weapon = Prefab("weapon");
         var state = weapon.AddComponent<CharacterState>();
         state.SetPart(weapon.AddComponent<CollectiblePart>());

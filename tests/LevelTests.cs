@@ -146,6 +146,8 @@ public class LevelTests : IDisposable
 
         Level_Controller.player = new GameObject("Player").AddComponent<Player_CharacterController>();
         Level_Controller.player.enabled = false;
+        Level_Controller.player.model = new GameObject("Model").transform;
+        Level_Controller.player.model.parent = Level_Controller.player.transform;
         Set(Level_Controller.player, "part_default", Prefab<CollectiblePart>("DefaultPart"));
         SetStatic(typeof(Level_Controller), "equipmentProvider", EquipmentProviderFactory.BuildProvider(new CollectiblePart[0]));
 
