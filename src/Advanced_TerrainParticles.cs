@@ -109,12 +109,13 @@ public class Advanced_TerrainParticles : MonoBehaviour {
 					Rigidbody = go.GetComponent<Rigidbody>()
 				};
 			} else {
-				// info is built but not stored in trackedObjects.
+				// info is built without a Rigidbody, so no trail is emitted.
 				info = new TrackingInfo {
 					LastTime = time,
 					Rigidbody = null
 				};
 			}
+			trackedObjects.Add(go, info);
 		}
 	}
 	private void OnTriggerExit(Collider other) {
