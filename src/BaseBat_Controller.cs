@@ -24,8 +24,8 @@ public class BaseBat_Controller : BladeOnAStick_Controller {
         }
         
         // A repeat pick moves to a neighbour. The edges step inward and the middle goes up or down
-        // at even odds. With a single state the index goes to 1, past the end of the list.
-        if (randomStates[index] == nextState) {
+        // at even odds. With a single state the pick is kept.
+        if (randomStates.Count > 1 && randomStates[index] == nextState) {
             if (index == 0) {
                 index++;
             } else if (index == randomStates.Count - 1) {
