@@ -51,9 +51,9 @@ public class BigGrunt_KnockDown_EnemyState : EnemyState {
         animationsSpeeds[1] = (animationLoops * animations[1].length) / hitGroundAnimLength;
         enemy.model_animation[animations[1].name].speed = animationsSpeeds[1] * enemy.speedFactor;
 
-        // Unlike the other slots this is duration * 0.4, not a clip-length ratio; with duration 3
-        // the stand clip plays at 1.2.
-        animationsSpeeds[2] = duration * (1-standAnimePoint);
+        // The stand clip plays animationLoops times over the stand-up window, the last 40% of
+        // duration.
+        animationsSpeeds[2] = (animationLoops * animations[2].length) / (duration * (1-standAnimePoint));
         enemy.model_animation[animations[2].name].speed = animationsSpeeds[2] * enemy.speedFactor;
 
         // animationLoops is left out here, so the air-hit clip always plays exactly once over
