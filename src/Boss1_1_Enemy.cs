@@ -41,6 +41,9 @@ public class Boss1_1_Enemy : Enemy_CharacterController
 	public int section2DamageBoost = 2;
 	
 	private Boss1_1_Part bosspart;
+	// Kept apart from previousPos, which the base class moves up to the current position before
+	// ProcessAI.
+	private Vector3 particlesPreviousPos;
 	public Boss1_HeadBox headbox;
 	
 	
@@ -59,6 +62,7 @@ public class Boss1_1_Enemy : Enemy_CharacterController
 	{
 		this.model.gameObject.SetActive(true);		
 		previousPos = transform.position;
+		particlesPreviousPos = transform.position;
 		
 		CapCollider = (CapsuleCollider) gameObject.GetComponent<CapsuleCollider>();
 		
@@ -96,10 +100,10 @@ public class Boss1_1_Enemy : Enemy_CharacterController
 		
 		base.ProcessAI();
 		
-		previousPos = transform.position;
-		// Built from position, not a movement delta, so this depends on distance from the world
-		// origin.
-		Vector3 delta = new Vector3(previousPos.x, 0, previousPos.y);
+		// Horizontal movement since the previous update.
+		Vector3 delta = transform.position - particlesPreviousPos;
+		delta.y = 0;
+		particlesPreviousPos = transform.position;
 		
 		if (delta.magnitude > 0.1f)
 		{
