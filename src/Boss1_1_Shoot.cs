@@ -38,9 +38,9 @@ public class Boss1_1_Shoot : Enemy_AdvancedState {
 			Transform muzzle = muzzles[i];
 			Quaternion shotRotation = Quaternion.LookRotation(Level_Controller.targetPos.position + Vector3.up - muzzle.transform.position,Vector3.Cross(Level_Controller.targetPos.position-muzzle.transform.position, muzzle.transform.right)); 
 			
-			// This second rotation replaces the first one, and it aims from the shot prefab's
-			// position rather than from the muzzle.
-			Vector3 direction = Level_Controller.targetPos.position + Vector3.up - shot.transform.position;
+			// This second rotation replaces the first one, and it aims from the muzzle's
+			// position.
+			Vector3 direction = Level_Controller.targetPos.position + Vector3.up - muzzle.transform.position;
 			shotRotation = Quaternion.LookRotation(direction,Vector3.Cross(direction, shot.transform.right));
 			muzzle.transform.rotation = shotRotation;
 			
