@@ -45,9 +45,9 @@ public class Boss1_Breakable : MonoBehaviour {
 			GetComponent<Renderer>().material.color = c;
 		}
 		foreach(Renderer renderer in GetComponentsInChildren<Renderer>()){
-			if(GetComponent<Renderer>()){
+			if(renderer){
 				Color c = renderer.material.color;
-				GetComponent<Renderer>().material = new Material(GetComponent<Renderer>().material);
+				renderer.material = new Material(renderer.material);
 				renderer.material.shader = dissapearShader;
 				renderer.material.color = c;
 			}
