@@ -41,7 +41,7 @@ public class Boss1_JumpShockwave : Enemy_AdvancedAttack {
 		time = Mathf.Clamp01(time);
 		
 		Vector3 velocity = Vector3.zero;
-		if(time < 1){
+		if(time > 0 && time < 1){
 			velocity = moveDir * meanSpeed * enemy.speedFactor;
 		}
 		enemy.RigidBody.velocity = Vector3.zero;
