@@ -45,15 +45,15 @@ public class BossWorm_FinalExplodable : BossWorm_Explodable
 		}
 		int accumulatedWeight = 0;
 		// Weighted loot roll: the total weight is scaled by a random value in [0,1]. For example,
-		// with weights 2 and 3 and a roll of 2, the first entry covers (0,2] and the second covers
-		// (2,5].
+		// with weights 2 and 3, the first entry covers rolls in [0,2) and the second covers
+		// [2,5).
 		totalWeight = (int)(UnityEngine.Random.value * (float)totalWeight);
 		for (int i = 0; i < this.spawnables.Length; i++)
 		{
 			accumulatedWeight += this.spawnables[i].weight;
-			// The strict < on the lower bound means a roll that lands exactly on a boundary,
-			// including 0, spawns nothing.
-			if (accumulatedWeight > totalWeight && accumulatedWeight - this.spawnables[i].weight < totalWeight && this.spawnables[i].collectible)
+			// The inclusive lower bound means a roll that lands exactly on a boundary,
+			// including 0, spawns the entry that starts there.
+			if (accumulatedWeight > totalWeight && accumulatedWeight - this.spawnables[i].weight <= totalWeight && this.spawnables[i].collectible)
 			{
 				UnityEngine.Object.Instantiate(this.spawnables[i].collectible, base.transform.position, base.transform.rotation);
 			}
