@@ -441,6 +441,7 @@ public sealed class CameraController : MonoBehaviour
         // The sweep starts two radii behind the start point so surfaces already touching it are
         // found. It reaches only as far as the requested distance from that shifted start.
         RaycastHit[] hits = Physics.SphereCastAll(beggining - direction * cameraWallDistance*2, cameraWallDistance, direction, (beggining - end).magnitude, groundLayer);
+        Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
         for (int i = 0; i < hits.Length; i++)
         {
@@ -460,8 +461,8 @@ public sealed class CameraController : MonoBehaviour
             normal.Normalize();
             normal *= cameraWallDistance;
 
-            // Takes the first remaining entry in array order and places the camera one wall
-            // distance off that surface along its normal.
+            // Takes the nearest remaining hit and places the camera one wall distance off that
+            // surface along its normal.
             Vector3 checked_pos = hits[i].point + normal;
 
             return checked_pos;
@@ -484,6 +485,7 @@ public sealed class CameraController : MonoBehaviour
         v[1] = beggining;
 
         RaycastHit[] hits = Physics.SphereCastAll(beggining - direction * advanced_cameraWallDistance * 2, advanced_cameraWallDistance, direction, (beggining - end).magnitude, groundLayer);
+        Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
         for (int i = 0; i < hits.Length; i++)
         {
@@ -643,8 +645,8 @@ public sealed class CameraController : MonoBehaviour
         }
         else
         {
-            // Also taken when there is no player, so forcedState is used then, even if it is null.
-            if (currentCameraState != forcedState)
+            // Also taken when there is no player; a null forcedState keeps the current state.
+            if (forcedState != null && currentCameraState != forcedState)
             {
                 currentCameraState.EndState();
                 currentCameraState = forcedState;
