@@ -111,6 +111,21 @@ namespace Camera_GUI.GUI.HUD
 					if (current != prevQuality)
 					{
 						prevQuality = current;
+						switch (current)
+						{
+							case Quality.Good:
+								HideFPS();
+								HideWarning();
+								break;
+							case Quality.Average:
+								ShowFPS((int)avgFPS);
+								HideWarning();
+								break;
+							case Quality.Bad:
+								ShowFPS((int)avgFPS);
+								ShowWarning(warningMessage);
+								break;
+						}
 					}
 					else if(current != Quality.Good)
 					{
