@@ -80,7 +80,9 @@ namespace Camera_GUI.GUI.HUD
 			{				
 				// Eases the displayed value toward the real heart count (health/2) at a rate of
 				// twice the frame time, so lost health drains visibly.
-				camera_Health = Mathf.Lerp(camera_Health, c.CurrentHealth / 2.0f, 2.0f * seconds);
+				float eased = Mathf.Lerp(camera_Health, c.CurrentHealth / 2.0f, 2.0f * seconds);
+				// A step too small to move the value means the ease has stalled; settle on the target.
+				camera_Health = (eased == camera_Health && seconds > 0f) ? c.CurrentHealth / 2.0f : eased;
 
 	            mainAlpha = globalHUDAlpha;
 				
