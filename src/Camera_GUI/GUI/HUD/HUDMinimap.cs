@@ -33,7 +33,7 @@ namespace Camera_GUI.GUI.HUD
 				UnityEngine.Rect area = Area;
 				// Converts the HUD rect to NGUI's centre-origin coordinates for the bottom-left
 				// pivot the widgets use.
-				return new UnityEngine.Rect(area.x - Screen.width / 2, area.y - Screen.height / 2 + area.height, area.width, area.height);
+				return new UnityEngine.Rect(area.x - Screen.width / 2, Screen.height / 2 - area.y - area.height, area.width, area.height);
 			}
 		}
 		
@@ -43,7 +43,7 @@ namespace Camera_GUI.GUI.HUD
 				// inset of 3.84 pixels on each side.
 				float border = this.minimapBorderSize * 0.001f * (float)Screen.width;
 				UnityEngine.Rect area = Area;
-				return new UnityEngine.Rect(area.x - Screen.width / 2 + border, area.y - Screen.height / 2 + area.height + border, area.width - 2f * border, area.height - 2f * border);
+				return new UnityEngine.Rect(area.x - Screen.width / 2 + border, Screen.height / 2 - area.y - area.height + border, area.width - 2f * border, area.height - 2f * border);
 			}
 		}
 		
