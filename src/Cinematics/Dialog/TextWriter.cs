@@ -87,14 +87,22 @@ namespace Cinematics.Dialog
             MarkupString rawText = MarkupString.Create(Translator.Translate(processedText));
             List<string[]> wrappedText = TextArea.WrapText(rawText.CleanText);
             blocks = new SpeechBlock[wrappedText.Count];
+            int searchFrom = 0;
             for (int i = 0; i < blocks.Length; i++)
             {
                 string[] block = wrappedText[i];
                 string[] markedLines = new string[block.Length];
                 for (int j = 0; j < block.Length; j++)
                 {
-                    int o = rawText.CleanText.IndexOf(block[j]);
-                    markedLines[j] = rawText.Substring(o, block[j].Length);
+                    int o = rawText.CleanText.IndexOf(block[j], searchFrom, StringComparison.Ordinal);
+                    int length = block[j].Length;
+                    if (o < 0)
+                    {
+                        o = searchFrom;
+                        length = Math.Min(length, rawText.CleanText.Length - o);
+                    }
+                    markedLines[j] = rawText.Substring(o, length);
+                    searchFrom = o + length;
                 }
                 blocks[i] = new SpeechBlock(markedLines);
             }
