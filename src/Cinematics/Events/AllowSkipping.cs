@@ -45,7 +45,7 @@ namespace Cinematics.Events
                 // Only acts while the player is not in control and the HUD reports a skip. The
                 // check runs every frame, so Skip can be called on several frames while the flag
                 // stays set.
-                if (!Game_Controller.isInControl && GUI_HUD.Instance.cinematicHUD.cinematicSkipped)
+                if (!Game_Controller.isInControl && GUI_HUD.Instance.cinematicHUD.cinematicSkipped && Skippable != null)
                 {
                     Skippable.Skip();
                 }
