@@ -151,7 +151,7 @@ namespace Cinematics.Events
 		{
 			startPosition = controlled.localPosition;
 			startRotation = controlled.localRotation.eulerAngles;
-			startScale = controlled.lossyScale;
+			startScale = controlled.localScale;
 
 			StartCoroutine(Execution());
 		}
