@@ -79,8 +79,11 @@ namespace Cinematics.Events.Containers {
 			}
 
 			events.Remove(toRemove);
-			startChangedUnsubscribers[toRemove].Dispose();
-			startChangedUnsubscribers.Remove(toRemove);
+			IDisposable startUnsubscriber;
+			if (startChangedUnsubscribers.TryGetValue(toRemove, out startUnsubscriber)) {
+				startUnsubscriber.Dispose();
+				startChangedUnsubscribers.Remove(toRemove);
+			}
 		}
 
 		/// <summary>
@@ -162,6 +165,7 @@ namespace Cinematics.Events.Containers {
 			IList<TakeEvent> nonNullEvents = NonNullEvents;
 			List<TakeEvent> eventsToRun = new List<TakeEvent>(nonNullEvents.StableSort(TakeEventSorting));
 			Skipping = false;
+			composedTermination = TerminationState.Success;
 
 			StartCoroutine(Execution(eventsToRun));
 		}
