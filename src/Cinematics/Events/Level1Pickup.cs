@@ -15,9 +15,11 @@ namespace Cinematics.Events
 			get { return true; }
 		}
 		
+		Coroutine execution;
+		
 		protected override void Execute()
 		{
-			StartCoroutine(Execution());
+			execution = StartCoroutine(Execution());
 		}
 		
 		IEnumerator Execution()
@@ -35,6 +37,11 @@ namespace Cinematics.Events
 		protected override void DoSkip()
 		{
 			// A skip completes at once without waiting for the pickup.
+			if(execution != null)
+			{
+				StopCoroutine(execution);
+				execution = null;
+			}
 			this.Complete(TerminationState.Success);
 		}
 	}
