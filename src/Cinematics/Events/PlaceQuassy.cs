@@ -38,8 +38,10 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
-            // Skipping before Execute leaves q null and Place throws.
+            // If Execution has not run, q is not captured yet, so capture it here.
             StopAllCoroutines();
+            if (q == null)
+                q = Quassy_Part._instance.enemy.gameObject;
             Place();
             Complete(Sequences.TerminationState.Success);
         }
