@@ -72,9 +72,19 @@ namespace Cinematics.Events
 		
 		private void SkipEvent(IEvent ev)
 		{
-			// If the branch does not run on skip, this returns without calling Complete.
+			// A branch that does not run on skip is not run again. It is still running from
+			// Execute, so it is skipped, and its completion completes the fork.
 			if(!ev.RunIfSkipping)
 			{
+				var started = ev as ITimedEvent;
+				if(started != null)
+				{
+					started.Skip();
+				}
+				if(Running)
+				{
+					Complete(TerminationState.Success);
+				}
 				return;
 			}
 			
