@@ -60,7 +60,7 @@ namespace Cinematics.Events
 				{
 					// Skip requests are honoured only while the player is not in control.
 					// Skippable is null when no proxy is assigned.
-					if(!Game_Controller.isInControl && GUI_HUD.Instance.cinematicHUD.cinematicSkipped)
+					if(!Game_Controller.isInControl && GUI_HUD.Instance.cinematicHUD.cinematicSkipped && Skippable != null)
 					{
 						Skippable.Skip();
 					}
