@@ -9,9 +9,10 @@ public class WaitForCameraAction : FixedTimeEventBehaviour
 {
 	private float angles = 30f;
 	private bool done = true;
+	private Coroutine execution;
 	public override bool RunIfSkipping { get { return true; } }
 	protected override void Execute(){
-		StartCoroutine(Execution());
+		execution = StartCoroutine(Execution());
 	}
 	
 	IEnumerator Execution(){
@@ -24,9 +25,10 @@ public class WaitForCameraAction : FixedTimeEventBehaviour
 	}
 	
 	/// <summary>
-	/// Skip does not stop the coroutine, so a later press can call Complete a second time.
+	/// Skip stops the waiting coroutine, then completes the event.
 	/// </summary>
 	protected override void DoSkip(){
+		if(execution != null) StopCoroutine(execution);
 		Complete(TerminationState.Success);
 	}
 
