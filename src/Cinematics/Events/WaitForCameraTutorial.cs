@@ -8,12 +8,13 @@ namespace Cinematics.Events
 public class WaitForCameraTutorial : FixedTimeEventBehaviour 
 {
 	private Vector3 originalVector;
+	private Coroutine execution;
 	private float timeBetweenReads;
 	private int numberReads = 3;
 	private float angles = 30f;
 	public override bool RunIfSkipping { get { return true; } }
 	protected override void Execute(){
-		StartCoroutine(Execution());
+		execution = StartCoroutine(Execution());
 	}
 	
 	IEnumerator Execution(){
@@ -40,6 +41,10 @@ public class WaitForCameraTutorial : FixedTimeEventBehaviour
 	}
 	
 	protected override void DoSkip(){
+		if(execution != null){
+			StopCoroutine(execution);
+			execution = null;
+		}
 		Complete(TerminationState.Success);
 	}
 
