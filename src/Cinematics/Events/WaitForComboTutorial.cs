@@ -25,9 +25,11 @@ namespace Cinematics.Events
             get { return true; }
         }
 
+        private Coroutine execution;
+
         protected override void Execute()
         {
-            StartCoroutine(Execution());
+            execution = StartCoroutine(Execution());
         }
 
         private IEnumerator Execution()
@@ -107,6 +109,12 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            if (execution != null)
+            {
+                StopCoroutine(execution);
+                execution = null;
+            }
+
             Complete(TerminationState.Success);
         }
     }
