@@ -55,6 +55,7 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            StopAllCoroutines();
             Complete(TerminationState.Success);
         }
     }
