@@ -22,9 +22,11 @@ namespace Cinematics.Events
             get { return true; }
         }
 
+        private Coroutine execution;
+
         protected override void Execute()
         {
-            StartCoroutine(Execution());
+            execution = StartCoroutine(Execution());
         }
 
         private IEnumerator Execution()
@@ -44,6 +46,11 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            if (execution != null)
+            {
+                StopCoroutine(execution);
+                execution = null;
+            }
             Complete(TerminationState.Success);
         }
     }
