@@ -25,6 +25,8 @@ namespace Cinematics.Events
         [SerializeField]
         private int requiredOptional = 1;
 
+        private Coroutine execution;
+
         public override bool RunIfSkipping
         {
             get { return true; }
@@ -32,7 +34,7 @@ namespace Cinematics.Events
 
         protected override void Execute()
         {
-            StartCoroutine(Execution());
+            execution = StartCoroutine(Execution());
         }
 
         private IEnumerator Execution()
@@ -81,6 +83,11 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            if (execution != null)
+            {
+                StopCoroutine(execution);
+                execution = null;
+            }
             Complete(TerminationState.Success);
         }
     }
