@@ -24,9 +24,11 @@ namespace Cinematics.Events
             get { return true; }
         }
 
+        private Coroutine _execution;
+
         protected override void Execute()
         {
-            StartCoroutine(Execution());
+            _execution = StartCoroutine(Execution());
         }
 
         private IEnumerator Execution()
@@ -43,6 +45,11 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            if (_execution != null)
+            {
+                StopCoroutine(_execution);
+                _execution = null;
+            }
             Complete(TerminationState.Success);
         }
     }
