@@ -800,8 +800,8 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 		{
 			// Set widget and Texture
 			widgets[1].SetRect(rect.x + rect.width - size*1, rect.y + rect.height - size*1, size, size);
-			widgets[1].width = (int) rect.width;
-			widgets[1].height = (int) rect.height;
+			widgets[1].width = (int) size;
+			widgets[1].height = (int) size;
 			widgets[1].color = new Color(1, 1, 1, amm);
 			UISprite lvl1 = (UISprite) widgets[1];
 			lvl1.spriteName = GUI_HUD.Instance.levelIndicatorTexture.name;
@@ -816,8 +816,8 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 		{
 			// Set widget and Texture
 			widgets[2].SetRect(rect.x + rect.width - size*2, rect.y + rect.height - size*1, size, size);
-			widgets[2].width = (int) rect.width;
-			widgets[2].height = (int) rect.height;
+			widgets[2].width = (int) size;
+			widgets[2].height = (int) size;
 			widgets[2].color = new Color(1, 1, 1, amm);
 			UISprite lvl2 = (UISprite) widgets[2];
 			lvl2.spriteName = GUI_HUD.Instance.levelIndicatorTexture.name;
@@ -832,8 +832,8 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 		{
 			// Set widget and Texture
 			widgets[3].SetRect(rect.x + rect.width - size*3, rect.y + rect.height - size*1, size, size);
-			widgets[3].width = (int) rect.width;
-			widgets[3].height = (int) rect.height;
+			widgets[3].width = (int) size;
+			widgets[3].height = (int) size;
 			widgets[3].color = new Color(1, 1, 1, amm);
 			UISprite lvl3 = (UISprite) widgets[3];
 			lvl3.spriteName = GUI_HUD.Instance.levelIndicatorTexture.name;
