@@ -92,10 +92,10 @@ public class CombatLeg_Ground_HardSlashContinue_State : CharacterState {
 			}
 			else{
 
-				// Before the window opens this value is negative, which gives more than 180
-				// degrees and scale above 2, until the window starts.
+				// Before the window opens this value is negative, so the blades are held at rest
+				// until the window starts.
 				float animTime = (currentTimeInOperation - 1.3f*duration/2f)/bladeRetractSpeed;
-				if(animTime>1){
+				if(animTime>1 || animTime<0){
 					animTime = 1;
 				}
 				rightBlade.localEulerAngles = new Vector3(180*(1-animTime), 0, 0);
@@ -103,7 +103,7 @@ public class CombatLeg_Ground_HardSlashContinue_State : CharacterState {
 
 
 				animTime = (currentTimeInOperation - 1.3f*duration/2f)/bladeRetractSpeed;
-				if(animTime>1){
+				if(animTime>1 || animTime<0){
 					animTime = 1;
 				}
 				leftBlade.localEulerAngles = new Vector3(180*(1-animTime), 0, 0);
