@@ -85,17 +85,17 @@ public class CombatLeg_Ground_HardSlash_State : CharacterState {
 			}
 			else{
 
-				// Before duration/5 this is negative, so blades show past 180 degrees and beyond
-				// scale 2 until the window opens.
+				// Before duration/5 this is negative, so blades are held retracted until the
+				// window opens.
 				float animTime = (currentTimeInOperation - 1.8f*duration/2f)/bladeRetractSpeed;
-				if(animTime>1){
+				if(animTime>1 || animTime<0){
 					animTime = 1;
 				}
 				rightBlade.localEulerAngles = new Vector3(180*(1-animTime), 0, 0);
 				rightBlade.localScale = new Vector3(1+(1-animTime), 1+(1-animTime), 1+(1-animTime));
 
 				animTime = (currentTimeInOperation - 1.8f*duration/2f)/bladeRetractSpeed;
-				if(animTime>1){
+				if(animTime>1 || animTime<0){
 					animTime = 1;
 				}
 				leftBlade.localEulerAngles = new Vector3(180*(1-animTime), 0, 0);
