@@ -79,10 +79,13 @@ public class CombatLeg_Ground_SoftSlash_State : CharacterState {
 			}
 			else{
 				
-				// Before duration/6 this is negative and the angle goes past 180 degrees; it
-				// settles once time reaches duration/6.
+				// Before duration/6 this is negative, so the blade is held at rest until time
+				// reaches duration/6.
 				float animTime = (currentTimeInOperation - duration/2f)/bladeRetractSpeed;
 				if(animTime>1){
+					animTime = 1;
+				}
+				if(animTime<0){
 					animTime = 1;
 				}
 				rightBlade.localEulerAngles = new Vector3(180*(1-animTime), 0, 0);
