@@ -65,7 +65,8 @@ public class DuelistGun_Controller : CollectibleWeapon {
         }
         upgradeManager.Upgrades = upgrades;
 
-        // Sprites are made only once and reused on later collections; they start invisible.
+        // Sprites are made when missing: on the first collection and after PartIsCollectible
+        // destroyed them. They start invisible.
         if (centerSprite == null)
         {
             centerSprite = NGUITools.AddWidget<UISprite>(Camera_GUI.GUI.HUD.GUI_NGUI_Manager._instance.panel.gameObject);
@@ -85,10 +86,14 @@ public class DuelistGun_Controller : CollectibleWeapon {
     public override void PartIsCollectible()
     {
         base.PartIsCollectible();
-        // Removing the widgets from the panel leaves the sprite fields set, so the null check will
-        // not recreate them.
+        // The widgets are removed and destroyed and the sprite fields cleared, so the null check
+        // recreates them on the next collection.
         Camera_GUI.GUI.HUD.GUI_NGUI_Manager._instance.panel.RemoveWidget(centerSprite);
         Camera_GUI.GUI.HUD.GUI_NGUI_Manager._instance.panel.RemoveWidget(arrowSprite);
+        if (centerSprite != null) Object.Destroy(centerSprite.gameObject);
+        if (arrowSprite != null) Object.Destroy(arrowSprite.gameObject);
+        centerSprite = null;
+        arrowSprite = null;
     }
 
     /// <summary>
