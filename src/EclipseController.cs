@@ -15,14 +15,14 @@ public class EclipseController : Player_CharacterController {
     }
 
     /// <summary>
-    /// An ignored state type first switches to walk. It does not return, so the requested state is
-    /// still set afterwards.
+    /// An ignored state type switches to walk and returns, so the requested state is not set.
     /// </summary>
     public override void SetState(CharacterState state)
     {
         if (FlagsHelper.IsSet(statesToIgnore, state.stateType))
         {
             SetWalk();
+            return;
         }
 
         if (FlagsHelper.IsSet(statesToOverride, state.stateType))
