@@ -82,12 +82,13 @@ namespace Enemies.EnemyTypes.Satellite {
                 // currentAngle sweeps from -spread/2 to +spread/2 over the attack duration.
                 float currentAngle = Mathf.Lerp(start, end, spreadTime / duration);
 
-                var shot = shots.Provide(muzzle.position, muzzle.rotation);
+                Quaternion shotRotation = Quaternion.AngleAxis(currentAngle, muzzle.up) * muzzle.rotation;
+                var shot = shots.Provide(muzzle.position, shotRotation);
 
                 shot.GetComponent<Rigidbody>().isKinematic = false;
                 // The shot is made non-kinematic before its velocity is set, and the random jitter
                 // of up to shotSpread varies each shot.
-                shot.GetComponent<Rigidbody>().velocity = muzzle.forward * shotVelocity + (Random.insideUnitSphere * shotSpread);
+                shot.GetComponent<Rigidbody>().velocity = (shotRotation * Vector3.forward) * shotVelocity + (Random.insideUnitSphere * shotSpread);
                 shot.gameObject.SetActive(true);
 
                 nextShotTime += duration / numShots;
