@@ -240,6 +240,8 @@ public class EnemyAttack : MonoBehaviour
 		HitBlocker block = null;
 		//Track the hit enemies.
 		List<Collider> tempList = new List<Collider>();
+		//Track the blocker found for each hit collider.
+		Dictionary<Collider, HitBlocker> targetBlockers = new Dictionary<Collider, HitBlocker>();
 		// Starts from the enemies already hit during this attack, so an enemy hit by an earlier
 		// box is not hit again.
 		List<Enemy_CharacterController> tempList2 = new List<Enemy_CharacterController>(enemiesHit);
@@ -271,6 +273,7 @@ public class EnemyAttack : MonoBehaviour
 				if (block == null)
 				{
 					tempList.Add(e);
+					targetBlockers[e] = null;
 					Enemy_CharacterController t = CombatSystem.GetEnemyController(e);
 					if (t)
 					{
@@ -294,6 +297,7 @@ public class EnemyAttack : MonoBehaviour
 					if (!hit)
 					{
 						tempList.Add(e);
+						targetBlockers[e] = block;
 						Enemy_CharacterController t = CombatSystem.GetEnemyController(e);
 						if (t)
 						{
@@ -319,9 +323,10 @@ public class EnemyAttack : MonoBehaviour
 		foreach (Collider e in tempList)
 		{
 			Enemy_CharacterController enemyTemp = CombatSystem.GetEnemyController(e);
-			// block holds only the blocker found for the last collider examined, and that same
-			// blocker is used for every target in this pass.
-			if (block && block.DoBlock(enemy, attack_Strength) && hitShake > 0)
+			// Each target uses only the blocker that was found for its own collider.
+			HitBlocker targetBlock;
+			targetBlockers.TryGetValue(e, out targetBlock);
+			if (targetBlock && targetBlock.DoBlock(enemy, attack_Strength) && hitShake > 0)
 			{
 				//If the block nullifies the attack, then play shake and collision stuff.
 				Level_Controller.ShakeCam(hitShake, transform.position);
