@@ -782,13 +782,15 @@ public class EnemyState : MonoBehaviour {
                         // scheduled on the DSP clock right after the previous one to avoid a gap.
                         if (previousLoopTime < 0)
                         {
-                            loopSoundLength = PlaySoundLength(enemy.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio, previousLoopDsp + loopSoundLength);
+                            double startDsp = previousLoopDsp + loopSoundLength;
+                            loopSoundLength = PlaySoundLength(enemy.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio, startDsp);
+                            previousLoopDsp = startDsp;
                         }
                         else
                         {
                             loopSoundLength = PlaySoundLength(enemy.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio);
+                            previousLoopDsp = AudioSettings.dspTime;
                         }
-                        previousLoopDsp = AudioSettings.dspTime;
                     }
 
                     previousLoopTime += Time.deltaTime;
