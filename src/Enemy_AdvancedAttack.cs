@@ -12,9 +12,8 @@ public class Enemy_AdvancedAttack : Enemy_AdvancedState
                 bool valued = false;
                 foreach (EnemyAttack a in attacks)
                 {
-                    // Each pass overwrites valued, so only the last attack's reach check decides
-                    // the score.
-                    valued = a.CheckPlayerAtCollision();
+                    // Any attack whose reach check succeeds marks the state as valued.
+                    valued |= a.CheckPlayerAtCollision();
                 }
                 if (valued)
                 {
