@@ -108,7 +108,7 @@ public class Enemy_AdvancedState : EnemyState {
 		}
 
 
-		if (weaponAnimator && weaponAnimator.IsPlaying(weaponAnimations[0].name)){
+		if (weaponAnimator && weaponAnimations.Length > 0 && weaponAnimator.IsPlaying(weaponAnimations[0].name)){
 			weaponAnimator.Stop(weaponAnimations[0].name);
 		}
 		if (weaponAnimator != null && weaponAnimations.Length > 0){
