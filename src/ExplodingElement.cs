@@ -108,12 +108,12 @@ public class ExplodingElement : Movable_Element {
 			probabilitySum += c.weight;
 		}
 		int sum = 0;
-		// Weighted pick: with weights 3 and 1, values 0 to 3 are drawn; the strict lower bound
-		// means a value equal to a running sum picks nothing.
+		// Weighted pick: with weights 3 and 1, values 0 to 3 are drawn; the inclusive lower bound
+		// means a value equal to a running sum picks the next entry.
 		int randomValue = (int)(UnityEngine.Random.value * probabilitySum);
 		for(int i = 0; i < spawnables.Length;i++){
 			sum += spawnables[i].weight;
-			if(sum > randomValue && sum - spawnables[i].weight < randomValue && spawnables[i].collectible){
+			if(sum > randomValue && sum - spawnables[i].weight <= randomValue && spawnables[i].collectible){
 				GameObject.Instantiate(spawnables[i].collectible,this.transform.position,this.transform.rotation);
 			}
 		}
