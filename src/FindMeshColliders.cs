@@ -53,7 +53,7 @@ public class FindMeshColliders : MonoBehaviour
             {
                 // Trigger
                 l_allTriggers.Add(col);
-                if (!col.convex)
+                if (col.convex)
                 {
                     l_convexTriggers.Add(col);
                 }
@@ -62,7 +62,7 @@ public class FindMeshColliders : MonoBehaviour
             {
                 // Physical
                 l_allPhysical.Add(col);
-                if (!col.convex)
+                if (col.convex)
                 {
                     l_convexPhysical.Add(col);
                 }
