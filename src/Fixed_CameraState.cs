@@ -25,11 +25,11 @@ public class Fixed_CameraState : CameraState
 	public override void SetPosition ()
 		                     {
 
-		currentVector = Level_Controller.player.transform.forward * distance;
+		currentVector = Level_Controller.player.transform.forward;
 
 		
-		// currentVector already holds distance, so the offset scales by distance squared: 4 gives
-		// 16 units back.
+		// currentVector is a unit direction, so the offset is scaled once by distance: 4 gives
+		// 4 units back.
 		Vector3 direction = currentVector * -distance + camera_target;
 		
 		camera_position = direction;
