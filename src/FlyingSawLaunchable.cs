@@ -216,12 +216,12 @@ public class FlyingSawLaunchable : LaunchableAttack
                 Enemy_CharacterController c = col.gameObject.GetComponentInAncestor<Enemy_CharacterController>();
                 HitBlocker b = col.GetComponent<Collider>().GetComponent<HitBlocker>();
 
-                if (c)
+                if (c && c.CapCollider)
                 {
-                    if (target == null || Vector3.Distance(c.GetComponent<Collider>().bounds.center, lastPos) < Vector3.Distance(targetCol.bounds.center, lastPos))
+                    if (target == null || Vector3.Distance(c.CapCollider.bounds.center, lastPos) < Vector3.Distance(targetCol.bounds.center, lastPos))
                     {
                         target = c;
-                        targetCol = c.GetComponent<Collider>();
+                        targetCol = c.CapCollider;
                     }
 
                 }
