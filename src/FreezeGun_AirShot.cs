@@ -55,7 +55,7 @@ public class FreezeGun_AirShot : OldShooter_AirShoot_State
 								hitFX.GetComponent<ParticleSystem> ().Play ();
 
 								if (damage > 0)
-										CombatSystem.DoExplosion (transform.position, explosionSize, damage, attack_Strength, attack_Type, shotLayers, 0.25f);
+										CombatSystem.DoExplosion (pos, explosionSize, damage, attack_Strength, attack_Type, shotLayers, 0.25f);
 
 								// Every enemy in the blast gets its own modifier instance,
 								// parented to it and lasting slowdownDuration.
