@@ -99,7 +99,7 @@ namespace GameFlow.Level3 {
                     movementTime = floatTime + 2 * accelTime;
 
                     var accelHeight = minDistance / Mathf.Abs(distance);
-                    var accelTimeF = accelTime / movementTime;
+                    var accelTimeF = accelTime / (2 * movementTime);
 
                     // The curve reaches 1 at time 0.5 and returns to 0 at 1, so one cycle covers
                     // the trip out and back.
