@@ -61,7 +61,7 @@ namespace GameFlow.Level3 {
         public override Quaternion MinimapRotation {
             get {
                 Vector3 lookDir = (room.MinimapPosition - connectsTo.room.MinimapPosition).normalized;
-                return Quaternion.Euler(lookDir);
+                return Quaternion.LookRotation(lookDir);
             }
         }
 
