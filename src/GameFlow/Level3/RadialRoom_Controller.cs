@@ -235,9 +235,9 @@ namespace GameFlow.Level3
 		{
 			get
 			{
-				// Each X step is 120 degrees, so three slots fill a circle; the value goes to
-				// Cos/Sin unconverted, which take radians.
-				float angle = -90 + Position.X * -120;
+				// Each X step is 120 degrees, so three slots fill a circle; the value is converted
+				// to radians for Cos/Sin.
+				float angle = (-90 + Position.X * -120) * Mathf.Deg2Rad;
 				return new Vector3(Mathf.Cos(angle), Position.Y + Height / 2f, Mathf.Sin(angle));
 			}
 		}
