@@ -126,8 +126,8 @@ namespace GameFlow.Quests {
 
         //UNSAFE method. Just to be used on quests that haven't compleated
         public static Quest CompleteQuest(string questName) {
-            // Uses the raw field, so it throws if the quests have not been loaded yet.
-            var originalQuest = questsByName[questName];
+            // Uses the property, so the quests load first if they have not been loaded yet.
+            var originalQuest = QuestsByName[questName];
             if (!originalQuest.IsComplete) {
                 // Both maps get the completed copy, because a struct cannot be changed in place
                 // through the dictionary.
@@ -141,7 +141,7 @@ namespace GameFlow.Quests {
 
         //UNSAFE method. Just to be used on quests that haven't compleated
         public static Quest CompleteQuest(int id) {
-            var originalQuest = questsById[id];
+            var originalQuest = QuestsById[id];
             if (!originalQuest.IsComplete) {
                 Quest newQuest = originalQuest.CloneCompleted();
                 QuestsByName[originalQuest.Name] = newQuest;
