@@ -152,11 +152,11 @@ public class GrenadeLaunchable : LaunchableAttack
             {
                 Explode();
             }
-            else if(!GetComponent<Collider>().gameObject.GetComponent<Player_CharacterController>() && explodesOnContact)
+            else if(!col.collider.gameObject.GetComponent<Player_CharacterController>() && explodesOnContact)
             {
                 Explode();
             }
-            else if(!GetComponent<Collider>().gameObject.GetComponent<Player_CharacterController>())
+            else if(!col.collider.gameObject.GetComponent<Player_CharacterController>())
             {
                 Vector3 contNormal = ContactNormal(col.contacts[0].point, transform.position);
                 // The vertical part is removed so the bounce stays horizontal and never sends the
