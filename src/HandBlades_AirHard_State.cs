@@ -78,7 +78,7 @@ public class HandBlades_AirHard_State : ChampionshipGloves_AirAttack_State
                 float tempA = Vector3.Angle(c.transform.position - transform.position, moveDir);
                 float tempD = Vector3.Distance(c.transform.position, transform.position);
 
-                if (checkInp && tempA < tempAngle)
+                if (checkInp && tempA < tempAngle && c.gameObject.GetComponent<Enemy_CharacterController>())
                 {
                     tempAngle = tempA;
                     target = c.gameObject.GetComponent<Enemy_CharacterController>();
