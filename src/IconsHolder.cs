@@ -68,6 +68,7 @@ public class IconsHolder : MonoBehaviour {
 
 	/// <summary>Clears this holder up, destroying all instances of icons.</summary>
 	public void Clear() {
+		this.StopAllCoroutines();
 		foreach(var ii in this.icons)
 			Destroy(ii.renderer.gameObject);
 		this.icons.Clear();
