@@ -257,7 +257,11 @@ public class InputHubPC : IVirtualInputDevice, InputHub
     public void ShiftActiveDeviceRight()
     {
         // With no active gamepad IndexOf gives -1, so shifting right picks index 0; with no
-        // gamepads at all the indexer throws.
+        // gamepads at all nothing changes.
+        if (gamepadDevices.Count == 0)
+        {
+            return;
+        }
         int i = gamepadDevices.IndexOf(activeGamepad);
 
         i++;
@@ -270,6 +274,10 @@ public class InputHubPC : IVirtualInputDevice, InputHub
 
     public void ShiftActiveDeviceLeft()
     {
+        if (gamepadDevices.Count == 0)
+        {
+            return;
+        }
         int i = gamepadDevices.IndexOf(activeGamepad);
 
         i--;
@@ -389,14 +397,13 @@ public class InputHubPC : IVirtualInputDevice, InputHub
 
     public HybridContent ReplaceButtonNames(string text)
     {
-        if(isUsingKeyboard)
+        if(isUsingKeyboard || !GamepadAvailable)
         {
             return Keyboard.ReplaceButtonNames(text);
         }
         else
         {
-            // Unlike GetControl, this does not check GamepadAvailable, so ActiveGamepad may be
-            // null here.
+            // With no active gamepad, the keyboard names are used above.
             return ActiveGamepad.ReplaceButtonNames(text);
         }
     }
