@@ -17,8 +17,8 @@ public class ItalianBoots_Dive_State : CharacterAttackState
 
 		public override void GroundCollision (Collision collision)
 		{
-				// Damage and recovery run once per contact point, so one collision with several
-				// contacts can hit several times.
+				// Damage and recovery run once, on the first contact point that counts as
+				// ground.
 				foreach (ContactPoint contact in collision.contacts) {		
 						if (CheckGround ()) {
 								Vector3 normal = GetGroundNormal (contact.point, transform.position + transform.up / 2);
@@ -28,6 +28,7 @@ public class ItalianBoots_Dive_State : CharacterAttackState
 								GetComponent<ItalianBoots_Controller>().DoDamage();
 								CharacterState.player.SetFallRecovery ();		
 								Level_Controller.ShakeCam (0.15f, transform.position);
+								break;
 						}
 				}
 		}
@@ -43,6 +44,7 @@ public class ItalianBoots_Dive_State : CharacterAttackState
 								GetComponent<ItalianBoots_Controller>().DoDamage();
 								CharacterState.player.SetFallRecovery ();		
 								Level_Controller.ShakeCam (0.15f, transform.position);
+								break;
 						}
 				}
 		}
