@@ -24,9 +24,8 @@ public class Katana_AirDownSlash_State : Katana_StandardAttack_State
 		
 		if(target != null)
 		{
-			// Rotates toward the negated direction to the target, away from it rather than toward
-			// it.
-			moveDir = Vector3.RotateTowards(moveDir,-(target.transform.position - transform.position),maximumRotation *Time.deltaTime*CharacterState.player.speedFactor, 1f);
+			// Rotates toward the direction to the target.
+			moveDir = Vector3.RotateTowards(moveDir,(target.transform.position - transform.position),maximumRotation *Time.deltaTime*CharacterState.player.speedFactor, 1f);
 		}
 		
 		// Removes the world-up part so the horizontal move stays in the world horizontal plane,
