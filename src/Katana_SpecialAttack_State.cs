@@ -60,6 +60,7 @@ public class Katana_SpecialAttack_State : CharacterState {
 	public override void SetBehaviour() {
 		doneAttack = false;
 		attackStarted = false;
+		attackTime = 0;
 
 		// The weapon bonus is added here and subtracted in EndBehaviour; dm and sp are stored so
 		// the exact same amounts are undone.
