@@ -137,6 +137,11 @@ public class KineticRepulser_Controller : CollectiblePart {
                 active = true;
                 repulseSphere.ActivateSphere();
             }
+            else if (active && repulseTimer < (float)timeToRepulse * 0.9f)
+            {
+                active = false;
+                repulseSphere.DeActivateSphere();
+            }
         }
         else
         {
