@@ -85,11 +85,11 @@ public class Laser_Shot : MonoBehaviour {
 				// A collider with both components takes both kinds of damage.
 				Player_CharacterController p =  c.GetComponent<Player_CharacterController>();
 				if(p){
-					CombatSystem.DoPlayerDamage(p,dm,attack_Strength,attack_Type,transform.position + c.gameObject.transform.position/2f,true);
+					CombatSystem.DoPlayerDamage(p,dm,attack_Strength,attack_Type,(transform.position + c.gameObject.transform.position)/2f,true);
 				}
 				Enemy_CharacterController e = CombatSystem.GetEnemyController(c);
 				if(e){
-					CombatSystem.DoEnemyDamageWithPause(e,dm,attack_Strength,attack_Type,c.gameObject.transform.position-transform.position,transform.position + c.gameObject.transform.position/2f,true);
+					CombatSystem.DoEnemyDamageWithPause(e,dm,attack_Strength,attack_Type,c.gameObject.transform.position-transform.position,(transform.position + c.gameObject.transform.position)/2f,true);
 				}
 			}
 		}
