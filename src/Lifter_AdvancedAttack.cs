@@ -43,7 +43,7 @@ public class Lifter_AdvancedAttack : Enemy_AdvancedAttack
 
             foreach (var att in attacks)
             {
-                nearPlayer = att.CheckPlayerAtCollision();
+                nearPlayer |= att.CheckPlayerAtCollision();
             }
 
             if (nearPlayer)
@@ -133,7 +133,7 @@ public class Lifter_AdvancedAttack : Enemy_AdvancedAttack
 
         // Law of cosines for the angle at the middle joint. If a is not less than c + d, the
         // argument leaves [-1, 1] and Acos returns NaN.
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
@@ -194,7 +194,7 @@ public class Lifter_AdvancedAttack : Enemy_AdvancedAttack
         float c = Vector3.Distance(enemy.position_leftArm.position, enemy.position_leftForeArm.position);
         float a = Vector3.Distance(enemy.position_leftArm.position, rice);
 
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
@@ -252,7 +252,7 @@ public class Lifter_AdvancedAttack : Enemy_AdvancedAttack
         float c = Vector3.Distance(enemy.position_leftLeg.position, enemy.position_leftForeLeg.position);
         float a = Vector3.Distance(enemy.position_leftLeg.position, rice);
 
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
