@@ -32,7 +32,7 @@ public class Lifter_AdvancedHardAttack : Lifter_AdvancedAttack
             {
                 foreach (var att in attacks)
                 {
-                    nearPlayer = att.CheckPlayerAtCollision();
+                    nearPlayer = nearPlayer || att.CheckPlayerAtCollision();
                 }
 
                 if (nearPlayer)
