@@ -84,7 +84,7 @@ public class Lifter_GroundSlam_EnemyState : EnemyState
 
             foreach (var att in attacks)
             {
-                nearPlayer = att.CheckPlayerAtCollision();
+                nearPlayer |= att.CheckPlayerAtCollision();
             }
 
             // The state is not re-offered while it is already running. Scores range from 0.8 to 3.
