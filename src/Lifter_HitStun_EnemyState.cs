@@ -79,7 +79,7 @@ public class Lifter_HitStun_EnemyState : EnemyState
         float c = Vector3.Distance(enemy.position_rightArm.position, enemy.position_rightForeArm.position);
         float a = Vector3.Distance(enemy.position_rightArm.position, rice);
 
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
@@ -124,7 +124,7 @@ public class Lifter_HitStun_EnemyState : EnemyState
         float c = Vector3.Distance(enemy.position_leftArm.position, enemy.position_leftForeArm.position);
         float a = Vector3.Distance(enemy.position_leftArm.position, rice);
 
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
@@ -172,7 +172,7 @@ public class Lifter_HitStun_EnemyState : EnemyState
         float c = Vector3.Distance(enemy.position_leftLeg.position, enemy.position_leftForeLeg.position);
         float a = Vector3.Distance(enemy.position_leftLeg.position, rice);
 
-        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d));
+        float angleABC = Mathf.Acos((c * c + d * d - a * a) / (2 * c * d)) * Mathf.Rad2Deg;
 
         //rotations
 
