@@ -72,10 +72,10 @@ public class Lifter_Walk_EnemyState : EnemyState {
 		enemy.model_animation[animations[1].name].speed=animationsSpeeds[1]*enemy.speedFactor;
 
 		animationsSpeeds[2]=animationLoops*animations[2].length/rotationTime;
-		enemy.model_animation[animations[2].name].speed=animationsSpeeds[1]*enemy.speedFactor;
+		enemy.model_animation[animations[2].name].speed=animationsSpeeds[2]*enemy.speedFactor;
 		
 		animationsSpeeds[3]=animationLoops*animations[3].length/rotationTime;
-		enemy.model_animation[animations[3].name].speed=animationsSpeeds[1]*enemy.speedFactor;
+		enemy.model_animation[animations[3].name].speed=animationsSpeeds[3]*enemy.speedFactor;
 	}
 	
 	public override void UpdateBehaviour()
@@ -281,7 +281,7 @@ public class Lifter_Walk_EnemyState : EnemyState {
 		float C=Mathf.Acos((b*b+a*a-c*c)/(2*b*a));
 		
 		Vector3 dirToTarget=(part.part_rightHand.position-part.part_rightForeArm.position);
-		Quaternion rotQ=Quaternion.AngleAxis(C,-part.part_rightForeArm.forward);
+		Quaternion rotQ=Quaternion.AngleAxis(C*Mathf.Rad2Deg,-part.part_rightForeArm.forward);
 		dirToTarget=rotQ*dirToTarget;
 		dirToTarget=dirToTarget.normalized*b;
 		part.part_rightArm.rotation=Quaternion.LookRotation(part.part_rightArm.forward,Vector3.Cross(part.part_rightHand.position-part.part_rightArm.position,-part.part_rightArm.forward)); 
@@ -334,7 +334,7 @@ public class Lifter_Walk_EnemyState : EnemyState {
 		float C=Mathf.Acos((b*b+a*a-c*c)/(2*b*a));
 		
 		Vector3 dirToTarget=(part.part_leftHand.position-part.part_leftForeArm.position);
-		Quaternion rotQ=Quaternion.AngleAxis(C,-part.part_leftForeArm.forward);
+		Quaternion rotQ=Quaternion.AngleAxis(C*Mathf.Rad2Deg,-part.part_leftForeArm.forward);
 		dirToTarget=rotQ*dirToTarget;
 		dirToTarget=dirToTarget.normalized*b;
 		part.part_leftArm.rotation=Quaternion.LookRotation(part.part_leftArm.forward,Vector3.Cross(part.part_leftHand.position-part.part_leftArm.position, part.part_leftArm.forward)); 
@@ -389,7 +389,7 @@ public class Lifter_Walk_EnemyState : EnemyState {
 		float C=Mathf.Acos((b*b+a*a-c*c)/(2*b*a));
 		
 		Vector3 dirToTarget=(part.part_leftFoot.position-part.part_leftForeLeg.position);
-		Quaternion rotQ=Quaternion.AngleAxis(C,-part.part_leftForeLeg.forward);
+		Quaternion rotQ=Quaternion.AngleAxis(C*Mathf.Rad2Deg,-part.part_leftForeLeg.forward);
 		dirToTarget=rotQ*dirToTarget;
 		dirToTarget=dirToTarget.normalized*b;
 		part.part_leftLeg.rotation=Quaternion.LookRotation(part.part_leftLeg.forward,Vector3.Cross(-(part.part_leftFoot.position - part.part_leftLeg.position),part.part_leftForeLeg.right)); 
