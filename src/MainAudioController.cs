@@ -237,6 +237,7 @@ public class MainAudioController : MonoBehaviour
         if (sourceCombatMusic) {
         	_sourceCombatMusic = sourceCombatMusic;
         	_sourceCombatMusic.ignoreListenerPause = true;
+        	_sourceCombatMusic.ignoreListenerVolume = true;
         }
 
         if (this.combatSoundSource) {
