@@ -117,13 +117,13 @@ public class MenuCharacterHolder : MonoBehaviour
 	
 	/// <summary>
 	/// Returns the character's pieces and the equipment's pieces to their own CollectiblePart
-	/// roots, then stops both idle animations. This assumes both instantiated objects exist,
-	/// because GetComponent is called on each of them directly.
+	/// roots, then stops both idle animations. This assumes the character copy exists, because
+	/// GetComponent is called on it directly; a missing equipment copy is skipped.
 	/// </summary>
 	public void Deactivate ()
 	{
 		this.DeactivatePart (this.character.instantiatedpart.GetComponent<CollectiblePart> ());
-		this.DeactivatePart (this.character.instantiatedequiment.GetComponent<CollectiblePart> ());
+		this.DeactivatePart (this.character.instantiatedequiment ? this.character.instantiatedequiment.GetComponent<CollectiblePart> () : null);
 		model_Animation.Stop ();
 		dog_model_Animation.Stop ();
 	}
