@@ -189,7 +189,10 @@ public class Mine_Launchable : LaunchableAttack
     void OnTriggerEnter(Collider coll)
     {
         if (canExplode)
+        {
+            canExplode = false;
             Explode();
+        }
     }
 
     void Stick(Collider coll, Vector3 point)
