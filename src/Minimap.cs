@@ -428,10 +428,13 @@ public class Minimap : MonoBehaviour
     }
 
     bool isInteractive;
+    Coroutine zoomRoutine;
     public void EnableInteractiveMap()
     {
         isInteractive = true;
-        StartCoroutine(ControlMinimapZoom());
+        if (zoomRoutine != null)
+            StopCoroutine(zoomRoutine);
+        zoomRoutine = StartCoroutine(ControlMinimapZoom());
     }
     public void DisableInteractiveMap()
     {
