@@ -31,7 +31,7 @@ public class NimbleBot_SpeedUpBackpack : NimbleBot_BackPack {
             }
         }
 
-		
+		base.Shoot(direction, position);
 
 	}
 
