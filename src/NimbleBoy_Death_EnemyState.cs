@@ -110,12 +110,12 @@ public class NimbleBoy_Death_EnemyState : EnemyState {
 					}
 				}else{	
 					
-					// Leaving the ground after landing resets fallTime and clamps the clock to
-					// arcDuration so the arc is not replayed.
+					// Leaving the ground after landing resets fallTime and keeps the clock at or
+					// past arcDuration so the arc is not replayed.
 					if(!inAir){
 						inAir = true;
 						fallTime =0;
-						currentTimeInOperation = arcDuration;
+						currentTimeInOperation = Mathf.Max(currentTimeInOperation, arcDuration);
 					}
 					
 					fallTime+=Time.deltaTime*enemy.speedFactor;
