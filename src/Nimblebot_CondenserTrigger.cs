@@ -47,7 +47,7 @@ public class Nimblebot_CondenserTrigger : MonoBehaviour {
 			explosionParticles.Play();
 			on = false;
 
-			CombatSystem.DoPlayerDamage(coll.gameObject.GetComponent<Player_CharacterController>(), 2, CombatSystem.Hit_Strength.HARD, CombatSystem.Damage_Type.ELECTRICITY, transform.position + coll.gameObject.transform.position/2, true);
+			CombatSystem.DoPlayerDamage(coll.gameObject.GetComponent<Player_CharacterController>(), 2, CombatSystem.Hit_Strength.HARD, CombatSystem.Damage_Type.ELECTRICITY, (transform.position + coll.gameObject.transform.position)/2, true);
 		}
 	}
 }
