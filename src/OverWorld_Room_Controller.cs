@@ -62,7 +62,7 @@ public class OverWorld_Room_Controller : SquareRoom_Controller
       overworldSkybox = null;
       if(overWorldLights)
       {
-         Destroy(overWorldLights);
+         Destroy(overWorldLights.gameObject);
          overWorldLights = null;
       }
     }
