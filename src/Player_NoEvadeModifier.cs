@@ -48,7 +48,9 @@ public class Player_NoEvadeModifier : Player_Modifier {
 	}
 
 	public override void DoEnd (Player_CharacterController player) {
-		EndEvent.Run();
+		if (EndEvent != null) {
+			EndEvent.Run();
+		}
 		// Unlocks
 		SlashQuestController.SetUnlocks(2,true,false);
 	}
