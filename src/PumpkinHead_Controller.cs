@@ -29,6 +29,7 @@ public class PumpkinHead_Controller : HeadPart
 		// Removes exactly the health that was added last time, so collecting and dropping the part
 		// leaves the maximum unchanged.
 		Level_Controller.player.ModifyMaxHealth (-prevExtraLife);
+		prevExtraLife = 0;
 		
 		base.PartIsCollectible ();
 	}
