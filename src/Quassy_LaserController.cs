@@ -110,14 +110,14 @@ public class Quassy_LaserController : MonoBehaviour
 
             upVector = Quaternion.AngleAxis(rotationYCurve.Evaluate(timeInPattern) * 360, referenceUp) * upVector;
             forwardVector = Quaternion.AngleAxis(rotationYCurve.Evaluate(timeInPattern) * 360, referenceUp) * forwardVector;
-            rightVector = Quaternion.AngleAxis(rotationYCurve.Evaluate(timeInPattern) * 360, referenceRight) * rightVector;
+            rightVector = Quaternion.AngleAxis(rotationYCurve.Evaluate(timeInPattern) * 360, referenceUp) * rightVector;
 
             upVector = Quaternion.AngleAxis(rotationZCurve.Evaluate(timeInPattern) * 360, forwardVector) * upVector;
             forwardVector = Quaternion.AngleAxis(rotationZCurve.Evaluate(timeInPattern) * 360, forwardVector) * forwardVector;
             rightVector = Quaternion.AngleAxis(rotationZCurve.Evaluate(timeInPattern) * 360, forwardVector) * rightVector;
 
             upVector = Quaternion.AngleAxis(rotationXCurve.Evaluate(timeInPattern) * 360, rightVector) * upVector;
-            forwardVector = Quaternion.AngleAxis(rotationXCurve.Evaluate(timeInPattern) * 360, referenceRight) * forwardVector;
+            forwardVector = Quaternion.AngleAxis(rotationXCurve.Evaluate(timeInPattern) * 360, rightVector) * forwardVector;
 
             // Curve values are fractions of a full turn, so 0.25 means 90 degrees.
             option.transform.rotation = Quaternion.Slerp(option.transform.rotation, Quaternion.LookRotation(forwardVector, upVector), rotationInterpolationSpeed * Time.deltaTime);
