@@ -15,7 +15,7 @@ namespace QuavoVio.Rx {
 		/// </summary>
 		public OptionalValue<T> ApplyPolicy(IEnumerable<T> elements, T lastEmission) {
 			T t = this.evaluationPredicate(elements);
-			if (t.Equals(lastEmission)) {
+			if (EqualityComparer<T>.Default.Equals(t, lastEmission)) {
 				return OptionalValue<T>.Empty;
 			} else {
 				return OptionalValue.Create(t);
