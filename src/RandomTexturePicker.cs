@@ -12,13 +12,13 @@ public class RandomTexturePicker : MonoBehaviour {
 			GetComponent<Renderer>().material.mainTexture = t;
 			Vector3 localScale = transform.localScale;
 			
-			// Example: a 200×100 texture with x 2 gives scale (2, 4, 1); z is always forced to 1.
+			// Example: a 200×100 texture with x 2 gives scale (4, 2, 1); z is always forced to 1.
 			if(t.width > t.height){
 				float ratio = (float) t.width/t.height;
-				localScale = new Vector3(localScale.x, localScale.x * ratio, 1);
+				localScale = new Vector3(localScale.x * ratio, localScale.x, 1);
 			}else{
 				float ratio = (float) t.height/t.width;
-				localScale = new Vector3(localScale.y * ratio, localScale.y, 1);
+				localScale = new Vector3(localScale.y, localScale.y * ratio, 1);
 			}
 			
 			transform.localScale = localScale;
