@@ -34,9 +34,9 @@ public class Rocket_FlyCameraState : CameraState
 	
 	public override void SetPosition()
 	{
-		// currentVector already holds distance, and it is scaled by distance again, so the offset
-		// is distance squared: 16 units at distance 4.
-		currentVector = Level_Controller.player.transform.forward*distance;
+		// currentVector holds the unit forward direction, and it is scaled by distance once, so the offset
+		// is distance: 4 units at distance 4.
+		currentVector = Level_Controller.player.transform.forward;
 		Vector3 wantedPosition = (-distance*currentVector)+camera_target;
 		
 		camera_position = wantedPosition;
