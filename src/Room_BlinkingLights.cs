@@ -19,7 +19,7 @@ public class Room_BlinkingLights : Room_Lights {
 
         // With time 0 the sine is 1, so lights sit at full intensity; blinking sweeps between
         // minIntensity and full, with the cycle lasting 4 * blinkPeriod.
-        float newIntensity = minIntensityScaled + (currentIntensity - minIntensityScaled) * Mathf.Sin((Mathf.PI / 2.0f) + ((Mathf.PI / 2.0f) * (time / blinkPeriod)));
+        float newIntensity = minIntensityScaled + (currentIntensity - minIntensityScaled) * 0.5f * (1.0f + Mathf.Sin((Mathf.PI / 2.0f) + ((Mathf.PI / 2.0f) * (time / blinkPeriod))));
         // Lights are pushed only when the value changes.
         if (!Mathf.Approximately(prevIntensity, newIntensity)) {
             prevIntensity = newIntensity;
