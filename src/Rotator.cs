@@ -14,6 +14,7 @@ public class Rotator : MonoBehaviour
 
     void Start()
     {
+        previousRot = transform.rotation;
     }
 
     void Update()
