@@ -43,9 +43,10 @@ public class SmallBot_Death_AdvancedState : Enemy_AdvancedState {
 	public override void UpdateMovement() {
 		enemy.speedFactor = 1;
 		if(activeState) {
-			// Fade amount runs 1 before timeToStartDestroying down to 0 at timeToDestroy; with 2
-			// and 2 the divisor is zero.
-			amm = 1f-(currentTimeInOperation-timeToStartDestroying)/(timeToDestroy-timeToStartDestroying);
+			// Fade amount runs 1 before timeToStartDestroying down to 0 at timeToDestroy; when the
+			// two are equal it drops straight from 1 to 0 at timeToDestroy.
+			float fadeSpan = timeToDestroy-timeToStartDestroying;
+			amm = fadeSpan > 0 ? 1f-(currentTimeInOperation-timeToStartDestroying)/fadeSpan : (currentTimeInOperation < timeToDestroy ? 1f : 0f);
 			if(amm < 0) amm = 0;
 			// Destruction waits half a second past full fade, and the dying flag keeps DoDeath to
 			// a single call.
