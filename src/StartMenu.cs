@@ -34,7 +34,10 @@ public class StartMenu : Menu
 			else if (progressAvailable)
 			{
 				ClearMaximap();
-				alternativeMap.gameObject.SetActive(true);
+				if (alternativeMap)
+				{
+					alternativeMap.gameObject.SetActive(true);
+				}
 			}
 		}
 		else
