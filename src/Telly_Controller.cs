@@ -84,8 +84,9 @@ public class Telly_Controller : CollectiblePart {
         base.PartIsCollectible();
         SetCollectible();
         // Removes the cost multiplier from the player when the part becomes collectible;
-        // extraScrapCostApplied is not reset here.
-        Level_Controller.player.LifePerPartCostMultiplier -= (float)extraScrapCostMultiplier;
+        // extraScrapCostApplied is reset here.
+        Level_Controller.player.LifePerPartCostMultiplier -= extraScrapCostApplied;
+        extraScrapCostApplied = 0.0f;
     }
 
     /// <summary>
@@ -163,7 +164,8 @@ public class Telly_Controller : CollectiblePart {
 
         // A fall lasting over 3 seconds with under 0.05 units moved in one step is treated as
         // stuck, and a double jump is granted.
-        if (Level_Controller.player.currentState.stateType == CharacterState.StateType.FALL && Level_Controller.player.currentState.currentTimeInOperation > 3f && 
+        if (Level_Controller.player && Level_Controller.player.currentState &&
+            Level_Controller.player.currentState.stateType == CharacterState.StateType.FALL && Level_Controller.player.currentState.currentTimeInOperation > 3f && 
             Vector3.Distance(previousPos, transform.position) < 0.05f) {
             canDoubleJump = true;
             Level_Controller.player.SetDoubleJump();
