@@ -118,9 +118,9 @@ public class Telly_KnockDown_State : CharacterState
             if (!inGround)
             {
 
-            // Velocity against gravityVector means still rising, so the hit clip plays; otherwise
+            // Velocity along gravityVector means still rising, so the hit clip plays; otherwise
             // the falling clip plays.
-            if (Vector3.Dot(player.RigidBody.velocity, player.gravityVector) < 0)
+            if (Vector3.Dot(player.RigidBody.velocity, player.gravityVector) > 0)
                 {
 
                     if (!player.model.GetComponent<Animation>().IsPlaying(animations[1].name))
