@@ -98,7 +98,7 @@ namespace Terrain.Particles {
 			// speed ratio.
 			var dist = r * (maxCloudDistance - minCloudDistance);
 			var horComponent = UnityEngine.Random.insideUnitCircle * dist;
-			var targetPos = new Vector3(horComponent.x, Transform.position.y, horComponent.y);
+			var targetPos = new Vector3(Transform.position.x + horComponent.x, Transform.position.y, Transform.position.z + horComponent.y);
 			var angle = Transform.AngleTo(targetPos, Transform.up, Transform.forward);
 			var rot = Quaternion.Euler(0f, angle, 0f);
 			var localTargetPos = targetPos.InverseTransformPoint(Transform.position, rot);
