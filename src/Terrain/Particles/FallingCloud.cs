@@ -17,6 +17,7 @@ namespace Terrain.Particles {
 		private float maxSpeed = 50f;
 
 		private Coroutine coroutine;
+		private float[] baseAlphas;
 
 		private void Awake() {
 			if (Transform == null) {
@@ -53,11 +54,14 @@ namespace Terrain.Particles {
 			}
 			// Base alphas come from the shared materials and are read before any per-instance
 			// change.
-			var mats = rend.sharedMaterials;
-			var initialAlphas = new float[mats.Length];
-			for (var i = 0; i < mats.Length; i++) {
-				initialAlphas[i] = mats[i].color.a;
+			if (baseAlphas == null) {
+				var mats = rend.sharedMaterials;
+				baseAlphas = new float[mats.Length];
+				for (var i = 0; i < mats.Length; i++) {
+					baseAlphas[i] = mats[i].color.a;
+				}
 			}
+			var initialAlphas = baseAlphas;
 			while (dst < distance) {
 				var delta = speed * Time.deltaTime;
 				dst += delta;
