@@ -23,7 +23,7 @@ namespace Terrain.Triggers
 			foreach (Collider col in hitColliders)
 			{
 				Enemy_CharacterController enemy = col.gameObject.GetComponent<Enemy_CharacterController>();
-				if(enemy != null)
+				if(enemy != null && !affectedEnemies.ContainsKey(enemy))
 				{
 					float distanceToPlayer = player.transform.position.distance(enemy.transform.position);
 					float relativeDistance = distanceToPlayer / wellRadius;
@@ -32,7 +32,7 @@ namespace Terrain.Triggers
 					float speedFactor = slowDownFactor + (1 - slowDownFactor) * relativeDistance;
 					enemy.speedFactor *= speedFactor;
 					// Stores the factor so it can be divided back out; an enemy hit by two
-					// colliders makes Add throw on the duplicate key.
+					// colliders is slowed only once.
 					affectedEnemies.Add(enemy, speedFactor);
 				}
 			}
