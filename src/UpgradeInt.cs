@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A whole number that upgrade levels raise or replace; Value is always Base plus Modifier.
+/// A whole number that upgrade levels raise or replace; Value is Base plus Modifier, or the override alone.
 /// </summary>
 [Serializable]
 public class UpgradeInt : UpgradeValue<int>
@@ -41,9 +41,16 @@ public class UpgradeInt : UpgradeValue<int>
 
     public override int Value
     {
-        // With Override this adds Base to the override value: Base 3 with an override of 5 reads
-        // as 8.
-        get { return this.Base + this.Modifier; }
+        // With Override and any level acquired this is the override value alone: Base 3 with an
+        // override of 5 reads as 5.
+        get
+        {
+            if(this.operation == Operation.Override && this.upgrades != null && Array.Exists(this.upgrades, u => u != null && u.Activated)) {
+                return this.Modifier;
+            }
+
+            return this.Base + this.Modifier;
+        }
     }
 
     protected override GenericUnlock[] Upgrades
@@ -124,7 +131,7 @@ public class UpgradeInt : UpgradeValue<int>
                         prev += unlock.Value;
                         break;
                     case Operation.Override:
-                        // Override stores the absolute value, which Value then adds to Base.
+                        // Override stores the absolute value, which Value then reports alone.
                         unlock.Value = values[i + 1];
                         prev = unlock.Value;
                         break;
