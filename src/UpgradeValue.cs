@@ -97,6 +97,7 @@ public abstract class UpgradeValue<T> : SimpleRx.IObservable<T>, IUpgradableValu
 
     public IDisposable Subscribe(SimpleRx.IObserver<T> observer)
     {
+        this.subject.OnNext(this.Value);
         return this.subject.Subscribe(observer);
     }
 
@@ -111,7 +112,7 @@ public abstract class UpgradeValue<T> : SimpleRx.IObservable<T>, IUpgradableValu
     protected abstract T CalculateMod(T acc, T value);
 
     /// <summary>
-    /// Starts at default(T), so a new subscriber sees that until Base or a level changes.
+    /// Starts at default(T); the current Value is published before each new subscriber attaches.
     /// </summary>
     private SimpleRx.Subjects.BehaviorSubject<T> subject = new SimpleRx.Subjects.BehaviorSubject<T>(default(T));
 }
