@@ -83,13 +83,13 @@ public class Water_Particles : MonoBehaviour {
         transform.rotation = Quaternion.identity;
         Vector3 distanceToPlayer = (Level_Controller.player != null) ? Level_Controller.player.transform.position - transform.position : Vector3.zero;
         distanceToPlayer.y = 0;
-        // Moves in fixed steps of movefactor per axis, not by the full distance. With the default
-        // -2 the test is always true and the step points away from the player.
-        if (Mathf.Abs(distanceToPlayer.x) > movefactor) {
-            transform.position = transform.position + Vector3.right * Mathf.Sign(distanceToPlayer.x) * movefactor;
+        // Moves in fixed steps of movefactor per axis, not by the full distance. Only the size of
+        // movefactor is used, so the step always points toward the player.
+        if (Mathf.Abs(distanceToPlayer.x) > Mathf.Abs(movefactor)) {
+            transform.position = transform.position + Vector3.right * Mathf.Sign(distanceToPlayer.x) * Mathf.Abs(movefactor);
         }
-        if (Mathf.Abs(distanceToPlayer.z) > movefactor) {
-            transform.position = transform.position + Vector3.forward * Mathf.Sign(distanceToPlayer.z) * movefactor;
+        if (Mathf.Abs(distanceToPlayer.z) > Mathf.Abs(movefactor)) {
+            transform.position = transform.position + Vector3.forward * Mathf.Sign(distanceToPlayer.z) * Mathf.Abs(movefactor);
         }
 
         plane.material.mainTextureOffset = new Vector2(time * xWaterSpeed, time * yWaterSpeed);
