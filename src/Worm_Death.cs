@@ -29,9 +29,14 @@ public class Worm_Death : Enemy_AdvancedState {
 		
 		if (activeState) {
 			
-		// amm fades 1 to 0 between timeToStartDestroying and timeToDestroy; with both set to 2 the
-		// divisor is zero.
-		amm = 1 - ((currentTimeInOperation - timeToStartDestroying) / (timeToDestroy - timeToStartDestroying));	
+		// amm fades 1 to 0 between timeToStartDestroying and timeToDestroy; with both set to 2 there
+		// is no fade span and amm drops straight from 1 to 0.
+		float fadeSpan = timeToDestroy - timeToStartDestroying;
+		if (fadeSpan > 0) {
+			amm = 1 - ((currentTimeInOperation - timeToStartDestroying) / fadeSpan);
+		} else {
+			amm = currentTimeInOperation < timeToStartDestroying ? 1 : 0;
+		}
 		
 		if (amm < 0) {
 			amm = 0;
