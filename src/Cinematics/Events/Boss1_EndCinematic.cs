@@ -81,6 +81,7 @@ namespace Cinematics.Events{
 		/// </summary>
 		protected override void DoSkip ()
 		{
+			StopAllCoroutines();
 			levelLoadCinematic.SetActive(true);
 			upDoor.transform.localPosition = new Vector3(upDoor.transform.localPosition.x, originalUpY+(openCurve.Evaluate(1.0f)*(upAmount)), upDoor.transform.localPosition.z);
 			downDoor.transform.localPosition = new Vector3(downDoor.transform.localPosition.x, originalDownY-((openCurve.Evaluate(1.0f)*(downAmount))), downDoor.transform.localPosition.z);

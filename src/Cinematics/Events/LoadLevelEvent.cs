@@ -35,6 +35,7 @@ namespace Cinematics.Events
         protected override void DoSkip()
         {
             // Skipping loads at once, with no frame delay.
+            StopAllCoroutines();
             FindObjectOfType<LevelLoader>().LoadLevel(levelToLoad);
             Complete(Sequences.TerminationState.Success);
         }

@@ -71,6 +71,7 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            StopAllCoroutines();
             Complete(TerminationState.Success);
         }
     }

@@ -70,6 +70,7 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            StopAllCoroutines();
             Complete(TerminationState.Success);
         }
     }

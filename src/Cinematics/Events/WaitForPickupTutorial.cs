@@ -60,6 +60,7 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            StopAllCoroutines();
             Complete(TerminationState.Success);
         }
     }

@@ -48,6 +48,7 @@ namespace Cinematics.Events
 
         protected override void DoSkip()
         {
+            StopAllCoroutines();
             Complete(TerminationState.Success);
         }
     }
