@@ -417,17 +417,18 @@ public class CharacterState : MonoBehaviour
                 {
                     hasPlayedLoop = true;
 
-                    // This branch needs previousLoopTime below zero, which nothing in this class
-                    // sets. It schedules the next clip right where the last one ends, on the DSP
-                    // clock.
+                    // previousLoopTime is set negative by the wrap below, so the next clip is
+                    // scheduled on the DSP clock right after the previous one to avoid a gap.
                     if (previousLoopTime < 0.0f)
                     {
-                        loopSoundLength = PlaySoundLength(player.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio, (previousLoopDsp + loopSoundLength));
+                        double startDsp = previousLoopDsp + loopSoundLength;
+                        loopSoundLength = PlaySoundLength(player.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio, startDsp);
+                        previousLoopDsp = startDsp;
                     } else
                     {
                         loopSoundLength = PlaySoundLength(player.audioSource, LoopingAudio.clipsToChooseFrom, LoopingAudio);
+                        previousLoopDsp = AudioSettings.dspTime;
                     }
-                    previousLoopDsp = AudioSettings.dspTime;
                 }
                 previousLoopTime += Time.deltaTime;
                 // The next loop clip is started 0.2 s before the current one ends, and the
