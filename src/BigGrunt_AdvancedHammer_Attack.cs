@@ -7,9 +7,9 @@ public class BigGrunt_AdvancedHammer_Attack : Enemy_AdvancedState
 	{
 		if(enemy && enemy.isInCamera() && (!checkAgainstFalls || CheckGround())) {
 			bool frontPlayer =false;
-			// Only the last attack's check counts, since each pass overwrites frontPlayer.
+			// Any attack whose reach check succeeds counts.
 			foreach(EnemyAttack attack in attacks) {
-				frontPlayer = attack.CheckPlayerAtCollision();
+				frontPlayer |= attack.CheckPlayerAtCollision();
 			}
 			if(frontPlayer)
 				return Random.Range(standardValuation/2, standardValuation);

@@ -59,9 +59,9 @@ public class BigGrunt_ChainSaw_Slash_EnemyState : EnemyState {
 		if (enemy && enemy.isInCamera ()) {
 			
 			bool check = false;
-			// Only the last attack's check decides the result.
+			// Any attack whose reach check succeeds counts.
 			foreach (EnemyAttack attack in attacks) {
-				check = attack.CheckPlayerAtCollision();
+				check |= attack.CheckPlayerAtCollision();
 			}
 			if(check && !activeState)
 				return Random.Range (standardValuation / 2, standardValuation);

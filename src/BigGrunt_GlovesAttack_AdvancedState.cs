@@ -16,8 +16,8 @@ public class BigGrunt_GlovesAttack_AdvancedState : Enemy_AdvancedState
 		if(enemy && enemy.isInCamera() && (!checkAgainstFalls || CheckGround())) {
 			bool frontPlayer =false;
 			foreach(EnemyAttack attack in attacks) {
-				// Only the last attack's check decides, since each pass overwrites frontPlayer.
-				frontPlayer = attack.CheckPlayerAtCollision();
+				// Any attack whose reach check succeeds counts.
+				frontPlayer |= attack.CheckPlayerAtCollision();
 			}
 			if(frontPlayer)
 				return Random.Range(standardValuation/2, standardValuation);

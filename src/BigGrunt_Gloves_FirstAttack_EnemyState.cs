@@ -82,8 +82,8 @@ public class BigGrunt_Gloves_FirstAttack_EnemyState : EnemyState
             foreach (EnemyAttack e in attacks)
             {
 
-                // Overwritten each pass, so only the last attack in the list decides the result.
-                b = e.CheckPlayerAtCollision();
+                // Any attack whose reach check succeeds counts.
+                b |= e.CheckPlayerAtCollision();
 
             }
 

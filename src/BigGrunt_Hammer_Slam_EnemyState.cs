@@ -66,11 +66,11 @@ public class BigGrunt_Hammer_Slam_EnemyState : EnemyState
         {
             bool b = false;
 
-            // As with the first punch, only the last attack's check survives the loop.
+            // As with the first punch, any attack whose reach check succeeds counts.
             foreach (EnemyAttack e in attacks)
             {
 
-                b = e.CheckPlayerAtCollision();
+                b |= e.CheckPlayerAtCollision();
 
             }
 

@@ -61,8 +61,8 @@ public class BigGrunt_Punch_EnemyState : EnemyState
 				
 				foreach(EnemyAttack att in attacks)
 				{
-					// Each attack overwrites hit, so only the last attack's check counts.
-					hit = att.CheckPlayerAtCollision();
+					// Any attack whose reach check succeeds counts.
+					hit |= att.CheckPlayerAtCollision();
 				}
 				if ( hit )
 				{

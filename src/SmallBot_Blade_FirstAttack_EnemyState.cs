@@ -70,9 +70,9 @@ public class SmallBot_Blade_FirstAttack_EnemyState : EnemyState {
 		
 		if(enemy && enemy.isInCamera()) {
 			bool beginAttack = false;
-			// Only the last attack's check decides, since each loop pass overwrites the flag.
+			// Any attack whose reach check succeeds counts.
 			foreach(EnemyAttack a in attacks) {
-				beginAttack = a.CheckPlayerAtCollision();
+				beginAttack |= a.CheckPlayerAtCollision();
 			}
 			if(beginAttack && !activeState) {
 				// Valued between half and full standardValuation, and never while this state is
