@@ -119,10 +119,9 @@ public static class CombatSystem {
                 if (collController)
                 {
 
-                    // The position passed is explosionposition + half the player's position, not
-                    // their midpoint. It only drives the feedback direction and the knockback
-                    // direction.
-                    DoPlayerDamage(collController, damage, attack_Strength, attack_Type, explosionposition + coll.transform.position / 2, true);
+                    // The position passed is the midpoint of the explosion and the player. It only
+                    // drives the feedback direction and the knockback direction.
+                    DoPlayerDamage(collController, damage, attack_Strength, attack_Type, (explosionposition + coll.transform.position) / 2, true);
 
                 }
 

@@ -51,7 +51,7 @@ public class NimbleBoy_Condenser_EnemyPart : EnemyPart {
 		            if (overlapedTarget.gameObject.GetComponent<Player_CharacterController>())
 		            {
 		                CombatSystem.DoPlayerDamage(overlapedTarget.gameObject.GetComponent<Player_CharacterController>(), 
-							damage, attack_Strength, attack_Type, transform.position + overlapedTarget.gameObject.transform.position / 2, true);
+							damage, attack_Strength, attack_Type, (transform.position + overlapedTarget.gameObject.transform.position) / 2, true);
 		            }
 		            
 					Enemy_CharacterController e = CombatSystem.GetEnemyController(overlapedTarget);
