@@ -18,7 +18,7 @@ namespace QuavoVio.Rx {
 			// seed. Example: seed 0 with addition over 2 and 3 gives 5.
 			T t = elements.Aggregate(this.seedValue, this.aggregateFunction);
 
-			if (t.Equals(lastEmission)) {
+			if (EqualityComparer<T>.Default.Equals(t, lastEmission)) {
 				return OptionalValue<T>.Empty;
 			} else {
 				return OptionalValue.Create(t);
