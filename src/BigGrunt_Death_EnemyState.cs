@@ -43,8 +43,10 @@ public class BigGrunt_Death_EnemyState : Enemy_AdvancedState
 		if(activeState) {
 			
 			// amm falls from 1 to 0 between timeToStartDestroying and timeToDestroy; before the
-			// start it exceeds 1 and is left unclamped.
-			amm = 1 - (currentTimeInOperation - timeToStartDestroying) / (timeToDestroy - timeToStartDestroying);
+			// start it exceeds 1 and is left unclamped. When the two are equal it drops straight
+			// from 1 to 0 at timeToDestroy.
+			float fadeSpan = timeToDestroy - timeToStartDestroying;
+			amm = fadeSpan > 0 ? 1 - (currentTimeInOperation - timeToStartDestroying) / fadeSpan : (currentTimeInOperation < timeToDestroy ? 1 : 0);
 			if(amm < 0)
 				amm = 0;
 			// Destroyed half a second after fully faded; dying stops a second Destroy.

@@ -33,7 +33,8 @@ public class Boss1_Death : Enemy_AdvancedState {
 			
 			// With the defaults (2, 2) the divisor is zero, so amm jumps straight from 1 to 0 once
 			// the time passes 2 s.
-			amm = 1.0f - (currentTimeInOperation - timeToStartDestroying)/(timeToDestroy-timeToStartDestroying);
+			float fadeSpan = timeToDestroy-timeToStartDestroying;
+			amm = fadeSpan > 0.0f ? 1.0f - (currentTimeInOperation - timeToStartDestroying)/fadeSpan : (currentTimeInOperation < timeToDestroy ? 1.0f : 0.0f);
 			if(amm < 0.0f)
 				amm = 0.0f;
 			
