@@ -165,7 +165,7 @@ public class NinjaStarLaunchable : LaunchableAttack
             {
                 Enemy_CharacterController enem = c.gameObject.GetComponentInAncestor<Enemy_CharacterController>();
                 HitBlocker b1 = c.GetComponent<HitBlocker>();
-                if (enem)
+                if (enem && enem.CapCollider)
                 {
                     if (e == null || Vector3.Distance(enem.CapCollider.bounds.center, lastPos) < Vector3.Distance(lowestColl.bounds.center, lastPos))
                     {
