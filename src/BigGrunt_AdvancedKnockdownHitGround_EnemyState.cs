@@ -11,8 +11,7 @@ public class BigGrunt_AdvancedKnockdownHitGround_EnemyState : Enemy_AdvancedStat
 		// Hit animation speed fits its loops into the share of duration before normalizedHitTime;
 		// zero there divides by zero.
 		animationsSpeeds[0] = (animationLoops * (animations[0].length))/(duration * normalizedHitTime);
-		// The hit speed is written onto animations[1]'s clip, then overwritten by the next line.
-		enemy.model_animation[animations[1].name].speed = animationsSpeeds[0] * enemy.speedFactor;
+		enemy.model_animation[animations[0].name].speed = animationsSpeeds[0] * enemy.speedFactor;
 		// Ground animation fits into the time left after normalizedGroundTime; with duration 2,
 		// ground time 0.5, a 1 s clip looped once plays at speed 1.
 		animationsSpeeds[1] = (animationLoops * (animations[1].length))/(duration - (duration * normalizedGroundTime));
