@@ -200,6 +200,8 @@ public class GrenadeLaunchable : LaunchableAttack
 
     protected virtual void Explode()
     {
+        // Destroy is deferred, so a second contact in the same step must not explode it again.
+        inLaunch = false;
         explosionParticles.transform.parent = null;
         
         explosionParticles.Simulate(0.0005f, true);
