@@ -77,7 +77,7 @@ public class AdvancedHomingAttack : AdvancedWeaponAttack
 
 	        	if(usesInput)
 	        	{
-		        	if(enemAngle < angle)
+		        	if(enemAngle < angle && collider.gameObject.GetComponent<Enemy_CharacterController>())
 		        	{
 		        		angle = enemAngle;
 		        		target = collider.gameObject.GetComponent<Enemy_CharacterController>();

@@ -68,7 +68,7 @@ public class Katana_Air_HardSlashDown_State : CharacterState {
 			
 			foreach(Collider col in cols) {
 				float currentAngle = Vector3.Angle(col.transform.position - transform.position, inputDir);
-				if(currentAngle < angle) {
+				if(currentAngle < angle && col.gameObject.GetComponent<Enemy_CharacterController>()) {
 					angle = currentAngle;
 					target = col.gameObject.GetComponent<Enemy_CharacterController>();
 				}

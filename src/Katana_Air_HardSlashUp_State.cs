@@ -54,7 +54,7 @@ public class Katana_Air_HardSlashUp_State : CharacterState {
 			
 			foreach(Collider col in cols) {
 				float currentAngle = Vector3.Angle(col.transform.position - transform.position, inputDir);
-				if(currentAngle < angle) {
+				if(currentAngle < angle && col.gameObject.GetComponent<Enemy_CharacterController>()) {
 					angle = currentAngle;
 					target = col.gameObject.GetComponent<Enemy_CharacterController>();
 				}

@@ -71,7 +71,7 @@ public class Katana_Air_SoftSlashContinue_State : CharacterState
 			// test and the last one found with angle 0 is kept.
 			float angle = Vector3.Angle(other.transform.position - transform.position, userInput);
 			
-			if(angle < newAngle){
+			if(angle < newAngle && other.gameObject.GetComponent<Enemy_CharacterController>()){
 				newAngle = angle;
 				target = other.gameObject.GetComponent<Enemy_CharacterController>();
 			}

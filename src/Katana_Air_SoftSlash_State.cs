@@ -68,7 +68,7 @@ public class Katana_Air_SoftSlash_State : CharacterState
 			// still picked.
 			float angle = Vector3.Angle(other.transform.position - transform.position, userInput);
 			
-			if(angle < newAngle){
+			if(angle < newAngle && other.gameObject.GetComponent<Enemy_CharacterController>()){
 				newAngle = angle;
 				target = other.gameObject.GetComponent<Enemy_CharacterController>();
 			}

@@ -75,7 +75,7 @@ public class Katana_Ground_HardSlash_State : CharacterState
 			foreach (Collider other in closeEnemies) {
 				float angle = Vector3.Angle(other.transform.position - transform.position, moveDir);
 				
-				if(angle < newAngle){
+				if(angle < newAngle && other.gameObject.GetComponent<Enemy_CharacterController>()){
 					newAngle = angle;
 					target = other.gameObject.GetComponent<Enemy_CharacterController>();
 				}

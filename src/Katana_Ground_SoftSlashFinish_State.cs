@@ -64,7 +64,7 @@ public class Katana_Ground_SoftSlashFinish_State : CharacterState
 
                 float angle = Vector3.Angle(coll.transform.position - this.transform.position, moveDir);
 
-                if (angle < candidateAngle)
+                if (angle < candidateAngle && coll.gameObject.GetComponent<Enemy_CharacterController>())
                 {
                     candidateAngle = angle;
                     target = coll.gameObject.GetComponent<Enemy_CharacterController>();
