@@ -224,6 +224,46 @@ public class CinematicsTests : IDisposable
     }
 
     [Fact]
+    public void ATakeRunAgainReportsThatRunsResultNotAnEarlierFailure()
+    {
+        WaitForEquipmentTutorial tutorial = Event<WaitForEquipmentTutorial>("tutorial");
+        Take take = Event<Take>("take");
+        Set(take, "events", new List<TakeEvent> { At(tutorial, 0f) });
+        List<TerminationState> ends = Watch(take);
+
+        take.Run();
+        Frames(5);
+        Assert.Equal(new[] { TerminationState.Cancelled }, ends);
+
+        StartInput();
+        take.Run();
+        Frames(5);
+        Press(KeyCode.Tab);
+        Frames(2);
+        Assert.Equal(new[] { TerminationState.Cancelled, TerminationState.Success }, ends);
+    }
+
+    [Fact]
+    public void ASkippedForkSkipsItsRunningBranchAndCompletesOnce()
+    {
+        WaitTime branch = Wait(10f);
+        SequenceForkUnlock fork = Event<SequenceForkUnlock>("fork");
+        Set(fork, "unlock", "NotUnlocked");
+        Set(fork, "eventNo", new IEventProxy { Result = branch });
+        Set(fork, "eventYes", new IEventProxy { Result = Wait(1f) });
+        List<TerminationState> ends = Watch(fork);
+
+        fork.Run();
+        Frames(5);
+        fork.Skip();
+        Assert.Equal(new[] { TerminationState.Success }, ends);
+        Assert.False(branch.Running);
+
+        Frames(250);
+        Assert.Equal(new[] { TerminationState.Success }, ends);
+    }
+
+    [Fact]
     public void EventsSequenceStopsAtACancelledEventAndReportsIt()
     {
         GameObject door = Inactive("door");
@@ -423,6 +463,20 @@ public class CinematicsTests : IDisposable
         Press(KeyCode.Space);
         Assert.Empty(ends);
 
+        Press(KeyCode.Tab);
+        Assert.Equal(new[] { TerminationState.Success }, ends);
+    }
+
+    [Fact]
+    public void ASkippedTutorialCompletesOnceAndNoLongerWaitsForItsInput()
+    {
+        StartInput();
+        WaitForEquipmentTutorial wait = Event<WaitForEquipmentTutorial>("tutorial");
+        List<TerminationState> ends = Watch(wait);
+
+        wait.Run();
+        Frames(5);
+        wait.Skip();
         Press(KeyCode.Tab);
         Assert.Equal(new[] { TerminationState.Success }, ends);
     }
