@@ -364,6 +364,21 @@ public class MenuInputTests : IDisposable
     }
 
     [Fact]
+    public void APadUnpluggedWhileInUseLeavesTheKeyboardsButtonNames()
+    {
+        BuildLevelInterface();
+        AttachPad();
+        InControl.InputControl a = pad.GetControl(InControl.InputControlType.Action1);
+        Push(a, 1f);
+        Assert.Equal("LeftTrigger", GameInput.ReplaceControllers("LEFT_WEAPON").ProcessedText);
+
+        InControl.InputManager.DetachDevice(pad);
+        Frames();
+        Assert.Equal("Q", GameInput.ReplaceControllers("LEFT_WEAPON").ProcessedText);
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void ThePromptTakesAPadControlOnlyWhenPushedFar()
     {
         BuildLevelInterface();
