@@ -552,7 +552,11 @@ public class EnemyTests
         var part = Part<Boss1_1_Part>("Boss1_1_Body", boss);
         State<Boss1_Spawn>(part, EnemyState.StateType.SPAWN, 1f);
         var run = State<Boss1_Run>(part, EnemyState.StateType.WALK, 1f);
+        run.timeToStartWalk = 0f;
+        run.movementSpeedHorizontal = 6f;
+        run.movementCurveHorizontal = AnimationCurve.Linear(0f, 1f, 1f, 1f);
         var saw = State<Boss1_SawAttack>(part, EnemyState.StateType.ATTACK, 1f, 10f);
+        run.nextState = saw;
         State<Boss1_HitStun>(part, EnemyState.StateType.HIT_STUN, 0.5f);
         State<Boss1_Death>(part, EnemyState.StateType.DEATH, -1f);
         part.section1moves = part.section2moves = part.section3moves = new List<EnemyState> { run };
@@ -560,7 +564,10 @@ public class EnemyTests
         Live(boss, Vector3.zero);
         PlayerAt(new Vector3(0f, 0f, 5f), -Vector3.forward);
 
-        Assert.Equal(SpawnWalkAttack, Flow(boss, EnemyState.StateType.ATTACK));
+        Assert.Equal(new[] { EnemyState.StateType.SPAWN, EnemyState.StateType.WALK }, Flow(boss, EnemyState.StateType.WALK));
+        Frames(3);
+        Assert.True(boss.bossGroundParticles.isPlaying);
+        Assert.Equal(new[] { EnemyState.StateType.WALK, EnemyState.StateType.ATTACK }, Flow(boss, EnemyState.StateType.ATTACK));
 
         // A heavy blow below both health thresholds goes through both sections, each faster than the last.
         PlayerAt(boss.transform.position - boss.transform.forward * 1.5f, boss.transform.forward);
