@@ -338,6 +338,22 @@ public class EnemyTests
     }
 
     [Fact]
+    public void AnEnemyAttacksWhenAnyOfItsStatesAttacksReachesThePlayer()
+    {
+        Enemy_CharacterController prefab = BigGrunt();
+        EnemyState punch = prefab.possibleParts[0].GetComponent<BigGrunt_Punch_EnemyState>();
+        var backKick = punch.gameObject.AddComponent<EnemyAttack>();
+        backKick.collisionPositions = new[] { new Vector3(0f, 1f, -3f) };
+        backKick.collisionSizes = new[] { Vector3.one };
+        backKick.activationPoints = new[] { 0.5f };
+        punch.attacks = new[] { punch.attacks[0], backKick };
+        Enemy_CharacterController enemy = Spawned(prefab, Vector3.zero);
+        PlayerAt(new Vector3(0f, 0f, 3f), -Vector3.forward);
+
+        Assert.Equal(SpawnWalkAttack, Flow(enemy, EnemyState.StateType.ATTACK));
+    }
+
+    [Fact]
     public void PlayerHitsHurtStunKnockDownAndKillAsTheirStrengthSays()
     {
         Enemy_CharacterController enemy = Spawned(BigGrunt(), Vector3.zero);
