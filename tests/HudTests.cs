@@ -98,6 +98,11 @@ public class HudTests : IDisposable
         Assert.Equal((1, 4), Lit(xp));
         Frames(300);
         Assert.Equal((2, 2), Lit(xp));
+
+        // Healed: once the fill has risen, every heart shows its current layer again.
+        player.CurrentHealth = 12;
+        Frames(400);
+        Assert.All(Shown(health), h => Assert.True(h[2].alpha > 0f));
         NoErrors();
     }
 
