@@ -113,6 +113,25 @@ public class GraphicsTests : IDisposable
         NoErrors();
     }
 
+    [Fact]
+    public void TheFpsCounterWarnsWhileTheGameRunsSlowAndHidesWhenItRecovers()
+    {
+        HUDFPSCounter counter = FpsCounter();
+        Hud().hudElements = new HUDElement[] { counter };
+        UILabel fps = (UILabel)Get(counter, "fpsLabel");
+        UILabel warning = (UILabel)Get(counter, "warningLabel");
+
+        Frames(400, 0.1f);
+        Assert.True(warning.enabled);
+        Assert.True(fps.enabled);
+        Assert.Equal(Color.red, fps.color);
+
+        Frames(400, 0.02f);
+        Assert.False(warning.enabled);
+        Assert.False(fps.enabled);
+        NoErrors();
+    }
+
     // ---- the scene
 
     GraphicsConfiguration Options()
