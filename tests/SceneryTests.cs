@@ -243,6 +243,8 @@ public class SceneryTests : IDisposable
     {
         BuildPlayer(new Vector3(0f, 0f, 10f));
         Enemy_CharacterController near = Enemy(new Vector3(2f, 0f, 0f)), far = Enemy(new Vector3(0f, 0f, -6f)), outside = Enemy(new Vector3(30f, 0f, 0f));
+        // The near enemy has a second collider, as an enemy with a hit box beside its body does.
+        near.gameObject.AddComponent<SphereCollider>();
         GravityWellModifier well = Resources.Load<GravityWellModifier>("Test/Well");
         well.modifierLength = 0.5f;
         Set(well, "wellRadius", 10f);
