@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Fields;
 
-// Enemies and bosses (issue 9): spawning, the AI's walk and attack, hits through CombatSystem, modifiers,
+// Enemies and bosses: spawning, the AI's walk and attack, hits through CombatSystem, modifiers,
 // death and drops, and one boss of each kind from its spawn to an attack and to its death.
 public class EnemyTests
 {

@@ -7,7 +7,7 @@ using VirtualFiles;
 using Xunit;
 using static Fields;
 
-// Menus, key remapping and input (issue 6): keys read by GameInput through the keyboard device,
+// Menus, key remapping and input: keys read by GameInput through the keyboard device,
 // remapping through the key fields, the in-game menus and their dialogs, and the galleries.
 public class MenuInputTests : IDisposable
 {
@@ -142,7 +142,7 @@ public class MenuInputTests : IDisposable
         }
     }
 
-    // ---- job 6: input ----
+    // ---- input ----
 
     [Fact]
     public void KeysReachGameInputAsTheGamesActions()
@@ -407,7 +407,7 @@ public class MenuInputTests : IDisposable
         AssertNoExceptions();
     }
 
-    // ---- job 5: menus ----
+    // ---- menus ----
 
     [Fact]
     public void EscapeOpensThePauseMenuWhichTakesKeyNavigation()
@@ -561,7 +561,7 @@ public class MenuInputTests : IDisposable
         AssertNoExceptions();
     }
 
-    // ---- job 20: galleries ----
+    // ---- galleries ----
 
     static EnemyHolder.SelectableEnemy Enemy(string name, string unlock, GameObject model)
     {

@@ -12,7 +12,7 @@ using VirtualFiles;
 using Xunit;
 using static Fields;
 
-// Issue 7: progress kept through the VirtualFiles classes, quests, and the cheats that change progress.
+// Progress kept through the VirtualFiles classes, quests, and the cheats that change progress.
 public class SavingTests : IDisposable
 {
     readonly string dir;

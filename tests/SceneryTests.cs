@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static Fields;
 
-// Moving scenery, activators and the lasers they switch, terrain modifier zones and magnetic pickups (job 18).
+// Moving scenery, activators and the lasers they switch, terrain modifier zones and magnetic pickups.
 public class SceneryTests : IDisposable
 {
     readonly TextWriter console = Console.Out;
