@@ -40,7 +40,7 @@ public class Lid_FastParry : CharacterState
 	{
 		// The explicit bool cast is Unity's null check, so a destroyed particle system is also
 		// skipped.
-		if ((bool)effectParticles)
+		if (effectParticles)
 		{
 			effectParticles.Simulate(0.0005f, withChildren: false);
 			effectParticles.Play(withChildren: false);
@@ -100,16 +100,15 @@ public class Lid_FastParry : CharacterState
 			}
 			if (inLock)
 			{
-				Vector3 vector = GameInput.GetCameraInput();
-				Collider[] array = Physics.OverlapSphere(player.transform.position, lockTargetDistance, player.enemy_LayerMask);
+				Vector3 cameraInput = GameInput.GetCameraInput();
+				Collider[] enemiesInLockRange = Physics.OverlapSphere(player.transform.position, lockTargetDistance, player.enemy_LayerMask);
 				// A sideways stick push past 0.3 switches targets, choosing the nearest enemy by
 				// angle on the side the stick points to, which is found from the sign of the cross
 				// product against up.
-				if (vector.x > 0.3f || vector.x < -0.3f)
+				if (cameraInput.x > 0.3f || cameraInput.x < -0.3f)
 				{
-					float num = 180f;
-					Collider[] array2 = array;
-					foreach (Collider collider in array2)
+					float bestAngle = 180f;
+					foreach (Collider collider in enemiesInLockRange)
 					{
 						// The enemy that is already locked is skipped, so a switch always moves to
 						// a different enemy.
@@ -117,18 +116,18 @@ public class Lid_FastParry : CharacterState
 						{
 							continue;
 						}
-						Vector3 vector2 = moveDir;
-						if ((bool)target)
+						Vector3 lookDir = moveDir;
+						if (target)
 						{
-							vector2 = target.transform.position - base.transform.position;
+							lookDir = target.transform.position - base.transform.position;
 						}
-						float num2 = Vector3.Angle(collider.transform.position - base.transform.position, vector2);
-						if (num2 < num)
+						float angle = Vector3.Angle(collider.transform.position - base.transform.position, lookDir);
+						if (angle < bestAngle)
 						{
-							Vector3 vector3 = Vector3.Cross(collider.transform.position - base.transform.position, moveDir);
-							if ((Vector3.Dot(vector3, upDir) > 0f && vector.x < 0f) || (Vector3.Dot(vector3, upDir) < 0f && vector.x > 0f))
+							Vector3 side = Vector3.Cross(collider.transform.position - base.transform.position, moveDir);
+							if ((Vector3.Dot(side, upDir) > 0f && cameraInput.x < 0f) || (Vector3.Dot(side, upDir) < 0f && cameraInput.x > 0f))
 							{
-								num = num2;
+								bestAngle = angle;
 								target = collider.gameObject.GetComponent<Enemy_CharacterController>();
 							}
 						}
@@ -138,14 +137,13 @@ public class Lid_FastParry : CharacterState
 				// closest enemy within 10 units.
 				if (target == null)
 				{
-					float num3 = 1000f;
-					Collider[] array2 = array;
-					foreach (Collider collider2 in array2)
+					float closestDistance = 1000f;
+					foreach (Collider nearCollider in enemiesInLockRange)
 					{
-						if ((collider2.transform.position - base.transform.position).magnitude < num3)
+						if ((nearCollider.transform.position - base.transform.position).magnitude < closestDistance)
 						{
-							num3 = (collider2.transform.position - base.transform.position).magnitude;
-							target = collider2.gameObject.GetComponent<Enemy_CharacterController>();
+							closestDistance = (nearCollider.transform.position - base.transform.position).magnitude;
+							target = nearCollider.gameObject.GetComponent<Enemy_CharacterController>();
 						}
 					}
 				}
@@ -166,8 +164,8 @@ public class Lid_FastParry : CharacterState
 			Vector3 groundNormal = GetGroundNormal(base.transform.position, base.transform.position + base.transform.up / 2f);
 			player.currentNormal = groundNormal;
 			upDir = player.gravityVector;
-			Vector3 vector4 = GameInput.GetAxisInput(player.gravityVector) * characterMoveSpeed;
-			if (vector4.magnitude < 0.05f)
+			Vector3 inputVelocity = GameInput.GetAxisInput(player.gravityVector) * characterMoveSpeed;
+			if (inputVelocity.magnitude < 0.05f)
 			{
 				moving = false;
 				player.RigidBody.velocity = Vector3.zero;
@@ -180,49 +178,49 @@ public class Lid_FastParry : CharacterState
 				moving = true;
 				// Only the part of the input along the ground plane sets the speed, so pushing
 				// into a slope does not add to it.
-				vector4 -= Vector3.Dot(vector4, player.currentNormal) * player.currentNormal;
-				velMagnitude = vector4.magnitude;
-				vector4 -= Vector3.Project(vector4, player.currentNormal);
-				vector4.Normalize();
+				inputVelocity -= Vector3.Dot(inputVelocity, player.currentNormal) * player.currentNormal;
+				velMagnitude = inputVelocity.magnitude;
+				inputVelocity -= Vector3.Project(inputVelocity, player.currentNormal);
+				inputVelocity.Normalize();
 				// While locked on a target the hero strafes: velocity follows the stick but the
 				// facing stays on the enemy.
 				if (!inLock || !(target != null))
 				{
-					moveDir = vector4;
+					moveDir = inputVelocity;
 				}
 				else
 				{
 					moveDir -= Vector3.Project(moveDir, player.currentNormal);
 					moveDir.Normalize();
 				}
-				player.RigidBody.velocity = vector4 * velMagnitude * player.speedFactor;
+				player.RigidBody.velocity = inputVelocity * velMagnitude * player.speedFactor;
 			}
 			// A small constant push along the negative ground normal keeps the hero pressed onto
 			// slopes and steps.
 			player.RigidBody.velocity = player.RigidBody.velocity - downwardsSpeed * player.currentNormal * player.speedFactor;
-			Vector3 vector5 = CheckCollision(player.transform.position + player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.GetComponent<CapsuleCollider>().radius * player.currentNormal, player.transform.position - player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.GetComponent<CapsuleCollider>().radius * player.currentNormal);
-			if (!(vector5 != Vector3.zero))
+			Vector3 wallPoint = CheckCollision(player.transform.position + player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.GetComponent<CapsuleCollider>().radius * player.currentNormal, player.transform.position - player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.GetComponent<CapsuleCollider>().radius * player.currentNormal);
+			if (!(wallPoint != Vector3.zero))
 			{
 				return;
 			}
-			Vector3 groundNormal2 = GetGroundNormal(vector5);
+			Vector3 wallNormal = GetGroundNormal(wallPoint);
 			// Only walls steeper than maxSlope are handled; an empty normal or walkable ground
 			// leaves the velocity unchanged.
-			if (!(groundNormal2 != Vector3.zero) || !(Vector3.Angle(groundNormal2, player.gravityVector) >= CharacterState.maxSlope))
+			if (!(wallNormal != Vector3.zero) || !(Vector3.Angle(wallNormal, player.gravityVector) >= CharacterState.maxSlope))
 			{
 				return;
 			}
-			groundNormal2 -= Vector3.Project(groundNormal2, player.currentNormal);
-			Vector3 vector6 = vector5 - player.transform.position;
+			wallNormal -= Vector3.Project(wallNormal, player.currentNormal);
+			Vector3 toWall = wallPoint - player.transform.position;
 			// A close wall cancels the velocity into it. A wall farther away subtracts that part
 			// twice, which reflects the velocity off the wall.
-			if (vector6.magnitude < player.RigidBody.velocity.magnitude)
+			if (toWall.magnitude < player.RigidBody.velocity.magnitude)
 			{
-				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, groundNormal2);
+				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, wallNormal);
 			}
 			else
 			{
-				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, groundNormal2) * 2f;
+				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, wallNormal) * 2f;
 			}
 		}
 		else
@@ -242,20 +240,19 @@ public class Lid_FastParry : CharacterState
 			{
 				GetComponent<Lid_Controller>().isParrying = false;
 			}
-			Collider[] array3 = Physics.OverlapSphere(player.transform.position, targetDistance, player.enemy_LayerMask);
+			Collider[] enemiesInReach = Physics.OverlapSphere(player.transform.position, targetDistance, player.enemy_LayerMask);
 			if (target == null)
 			{
-				float num4 = targetAngle;
-				Collider[] array2 = array3;
-				foreach (Collider collider3 in array2)
+				float coneAngle = targetAngle;
+				foreach (Collider enemyCollider in enemiesInReach)
 				{
-					float num5 = Vector3.Angle(collider3.transform.position - base.transform.position, moveDir);
+					float enemyAngle = Vector3.Angle(enemyCollider.transform.position - base.transform.position, moveDir);
 					// Among enemies inside the 75° cone, one already in its ATTACK state can
 					// replace an earlier pick.
-					if (num5 < num4 && (target == null || collider3.gameObject.GetComponent<Enemy_CharacterController>().currentState.type == EnemyState.StateType.ATTACK))
+					if (enemyAngle < coneAngle && (target == null || enemyCollider.gameObject.GetComponent<Enemy_CharacterController>().currentState.type == EnemyState.StateType.ATTACK))
 					{
-						num5 = num4;
-						target = collider3.gameObject.GetComponent<Enemy_CharacterController>();
+						enemyAngle = coneAngle;
+						target = enemyCollider.gameObject.GetComponent<Enemy_CharacterController>();
 					}
 				}
 			}
@@ -280,13 +277,13 @@ public class Lid_FastParry : CharacterState
 		{
 			// Walk animation speed follows the share of full move speed; for example a
 			// velMagnitude of 5 against a speed of 10 plays it at half rate.
-			float num = velMagnitude / characterMoveSpeed;
-			float num2 = (float)animationLoops * animations[0].length / (float)duration;
-			if (num2 < 0f)
+			float moveSpeedRatio = velMagnitude / characterMoveSpeed;
+			float walkAnimationSpeed = animationLoops * animations[0].length / (float)duration;
+			if (walkAnimationSpeed < 0f)
 			{
-				num2 *= -1f;
+				walkAnimationSpeed *= -1f;
 			}
-			player.model_animation[animations[1].name].speed = num2 * num * player.speedFactor;
+			player.model_animation[animations[1].name].speed = walkAnimationSpeed * moveSpeedRatio * player.speedFactor;
 			player.model_animation[animations[2].name].speed = player.speedFactor;
 			if (moving)
 			{
@@ -303,8 +300,8 @@ public class Lid_FastParry : CharacterState
 		else
 		{
 			// The parry clip is sped up to fit exactly into parryLength.
-			float num3 = animations[0].length / parryLength;
-			player.model_animation[animations[0].name].speed = num3 * player.speedFactor;
+			float parryAnimationSpeed = animations[0].length / parryLength;
+			player.model_animation[animations[0].name].speed = parryAnimationSpeed * player.speedFactor;
 		}
 	}
 
@@ -348,7 +345,7 @@ public class Lid_FastParry : CharacterState
 		GetComponent<Lid_Controller>().isParrying = false;
 		thisIsParrying = false;
 		DeActivateBlockers();
-		if ((bool)effectParticles)
+		if (effectParticles)
 		{
 			effectParticles.Stop();
 		}

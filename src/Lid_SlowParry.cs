@@ -38,7 +38,7 @@ public class Lid_SlowParry : CharacterState
 
 	public override void SetBehaviour()
 	{
-		if ((bool)effectParticles)
+		if (effectParticles)
 		{
 			effectParticles.Simulate(0.0005f, withChildren: false);
 			effectParticles.Play(withChildren: false);
@@ -94,32 +94,31 @@ public class Lid_SlowParry : CharacterState
 			}
 			if (inLock)
 			{
-				Vector3 vector = GameInput.GetCameraInput();
-				Collider[] array = Physics.OverlapSphere(player.transform.position, lockTargetDistance, player.enemy_LayerMask);
+				Vector3 cameraInput = GameInput.GetCameraInput();
+				Collider[] enemiesInLockRange = Physics.OverlapSphere(player.transform.position, lockTargetDistance, player.enemy_LayerMask);
 				// Flicking the camera stick sideways past 0.3 moves the lock to the angularly
 				// nearest enemy on that side.
-				if (vector.x > 0.3f || vector.x < -0.3f)
+				if (cameraInput.x > 0.3f || cameraInput.x < -0.3f)
 				{
-					float num = 180f;
-					Collider[] array2 = array;
-					foreach (Collider collider in array2)
+					float bestAngle = 180f;
+					foreach (Collider collider in enemiesInLockRange)
 					{
 						if (!(collider.gameObject.GetComponent<Enemy_CharacterController>() != target))
 						{
 							continue;
 						}
-						Vector3 vector2 = moveDir;
-						if ((bool)target)
+						Vector3 lookDir = moveDir;
+						if (target)
 						{
-							vector2 = target.transform.position - base.transform.position;
+							lookDir = target.transform.position - base.transform.position;
 						}
-						float num2 = Vector3.Angle(collider.transform.position - base.transform.position, vector2);
-						if (num2 < num)
+						float angle = Vector3.Angle(collider.transform.position - base.transform.position, lookDir);
+						if (angle < bestAngle)
 						{
-							Vector3 vector3 = Vector3.Cross(collider.transform.position - base.transform.position, moveDir);
-							if ((Vector3.Dot(vector3, upDir) > 0f && vector.x < 0f) || (Vector3.Dot(vector3, upDir) < 0f && vector.x > 0f))
+							Vector3 side = Vector3.Cross(collider.transform.position - base.transform.position, moveDir);
+							if ((Vector3.Dot(side, upDir) > 0f && cameraInput.x < 0f) || (Vector3.Dot(side, upDir) < 0f && cameraInput.x > 0f))
 							{
-								num = num2;
+								bestAngle = angle;
 								target = collider.gameObject.GetComponent<Enemy_CharacterController>();
 							}
 						}
@@ -128,14 +127,13 @@ public class Lid_SlowParry : CharacterState
 				// Otherwise the nearest enemy within lockTargetDistance becomes the target.
 				if (target == null)
 				{
-					float num3 = 1000f;
-					Collider[] array2 = array;
-					foreach (Collider collider2 in array2)
+					float closestDistance = 1000f;
+					foreach (Collider nearCollider in enemiesInLockRange)
 					{
-						if ((collider2.transform.position - base.transform.position).magnitude < num3)
+						if ((nearCollider.transform.position - base.transform.position).magnitude < closestDistance)
 						{
-							num3 = (collider2.transform.position - base.transform.position).magnitude;
-							target = collider2.gameObject.GetComponent<Enemy_CharacterController>();
+							closestDistance = (nearCollider.transform.position - base.transform.position).magnitude;
+							target = nearCollider.gameObject.GetComponent<Enemy_CharacterController>();
 						}
 					}
 				}
@@ -156,8 +154,8 @@ public class Lid_SlowParry : CharacterState
 			Vector3 groundNormal = GetGroundNormal(base.transform.position, base.transform.position + base.transform.up / 2f);
 			player.currentNormal = groundNormal;
 			upDir = player.gravityVector;
-			Vector3 vector4 = GameInput.GetAxisInput(player.gravityVector) * characterMoveSpeed;
-			if (vector4.magnitude < 0.05f)
+			Vector3 inputVelocity = GameInput.GetAxisInput(player.gravityVector) * characterMoveSpeed;
+			if (inputVelocity.magnitude < 0.05f)
 			{
 				moving = false;
 				player.RigidBody.velocity = Vector3.zero;
@@ -167,46 +165,46 @@ public class Lid_SlowParry : CharacterState
 			else
 			{
 				moving = true;
-				vector4 -= Vector3.Dot(vector4, player.currentNormal) * player.currentNormal;
-				velMagnitude = vector4.magnitude;
-				vector4 -= Vector3.Project(vector4, player.currentNormal);
-				vector4.Normalize();
+				inputVelocity -= Vector3.Dot(inputVelocity, player.currentNormal) * player.currentNormal;
+				velMagnitude = inputVelocity.magnitude;
+				inputVelocity -= Vector3.Project(inputVelocity, player.currentNormal);
+				inputVelocity.Normalize();
 				// Without a lock the facing follows the stick; with a lock it stays aimed at the
 				// target.
 				if (!inLock || !(target != null))
 				{
-					moveDir = vector4;
+					moveDir = inputVelocity;
 				}
 				else
 				{
 					moveDir -= Vector3.Project(moveDir, player.currentNormal);
 					moveDir.Normalize();
 				}
-				player.RigidBody.velocity = vector4 * velMagnitude * player.speedFactor;
+				player.RigidBody.velocity = inputVelocity * velMagnitude * player.speedFactor;
 			}
 			// A small push along the negative ground normal keeps the hero on the ground while
 			// guarding.
 			player.RigidBody.velocity = player.RigidBody.velocity - downwardsSpeed * player.currentNormal * player.speedFactor;
-			Vector3 vector5 = CheckCollision(player.transform.position + player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.CapCollider.radius * player.currentNormal, player.transform.position - player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.CapCollider.radius * player.currentNormal);
-			if (!(vector5 != Vector3.zero))
+			Vector3 wallPoint = CheckCollision(player.transform.position + player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.CapCollider.radius * player.currentNormal, player.transform.position - player.RigidBody.velocity * Time.deltaTime * player.speedFactor + player.CapCollider.radius * player.currentNormal);
+			if (!(wallPoint != Vector3.zero))
 			{
 				return;
 			}
-			Vector3 groundNormal2 = GetGroundNormal(vector5);
-			if (!(groundNormal2 != Vector3.zero) || !(Vector3.Angle(groundNormal2, player.gravityVector) >= CharacterState.maxSlope))
+			Vector3 wallNormal = GetGroundNormal(wallPoint);
+			if (!(wallNormal != Vector3.zero) || !(Vector3.Angle(wallNormal, player.gravityVector) >= CharacterState.maxSlope))
 			{
 				return;
 			}
-			groundNormal2 -= Vector3.Project(groundNormal2, player.currentNormal);
-			Vector3 vector6 = vector5 - player.transform.position;
+			wallNormal -= Vector3.Project(wallNormal, player.currentNormal);
+			Vector3 toWall = wallPoint - player.transform.position;
 			// A close wall cancels the velocity into it, and a farther wall reflects it.
-			if (vector6.magnitude < player.RigidBody.velocity.magnitude)
+			if (toWall.magnitude < player.RigidBody.velocity.magnitude)
 			{
-				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, groundNormal2);
+				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, wallNormal);
 			}
 			else
 			{
-				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, groundNormal2) * 2f;
+				player.RigidBody.velocity -= Vector3.Project(player.RigidBody.velocity, wallNormal) * 2f;
 			}
 		}
 		else
@@ -226,20 +224,19 @@ public class Lid_SlowParry : CharacterState
 				thisIsParrying = false;
 				GetComponent<Lid_Controller>().isParrying = false;
 			}
-			Collider[] array3 = Physics.OverlapSphere(player.transform.position, targetDistance, player.enemy_LayerMask);
+			Collider[] enemiesInReach = Physics.OverlapSphere(player.transform.position, targetDistance, player.enemy_LayerMask);
 			// The target is picked again every frame, so the parry keeps tracking whichever enemy
 			// is in the cone now.
 			target = null;
-			float num4 = targetAngle;
-			Collider[] array4 = array3;
-			foreach (Collider collider3 in array4)
+			float coneAngle = targetAngle;
+			foreach (Collider enemyCollider in enemiesInReach)
 			{
-				float num5 = Vector3.Angle(collider3.transform.position - base.transform.position, moveDir);
+				float enemyAngle = Vector3.Angle(enemyCollider.transform.position - base.transform.position, moveDir);
 				// An attacking enemy inside the 75° cone can replace a target picked earlier.
-				if (num5 < num4 && (target == null || collider3.gameObject.GetComponent<Enemy_CharacterController>().currentState.type == EnemyState.StateType.ATTACK))
+				if (enemyAngle < coneAngle && (target == null || enemyCollider.gameObject.GetComponent<Enemy_CharacterController>().currentState.type == EnemyState.StateType.ATTACK))
 				{
-					num5 = num4;
-					target = collider3.gameObject.GetComponent<Enemy_CharacterController>();
+					enemyAngle = coneAngle;
+					target = enemyCollider.gameObject.GetComponent<Enemy_CharacterController>();
 				}
 			}
 			if (target != null)
@@ -261,13 +258,13 @@ public class Lid_SlowParry : CharacterState
 		}
 		if (!thisIsParrying)
 		{
-			float num = velMagnitude / characterMoveSpeed;
-			float num2 = (float)animationLoops * animations[0].length / (float)duration;
-			if (num2 < 0f)
+			float moveSpeedRatio = velMagnitude / characterMoveSpeed;
+			float walkAnimationSpeed = animationLoops * animations[0].length / (float)duration;
+			if (walkAnimationSpeed < 0f)
 			{
-				num2 *= -1f;
+				walkAnimationSpeed *= -1f;
 			}
-			player.model_animation[animations[1].name].speed = num2 * num * player.speedFactor;
+			player.model_animation[animations[1].name].speed = walkAnimationSpeed * moveSpeedRatio * player.speedFactor;
 			player.model_animation[animations[2].name].speed = player.speedFactor;
 			if (moving)
 			{
@@ -284,8 +281,8 @@ public class Lid_SlowParry : CharacterState
 		else
 		{
 			// The parry clip speed is set so that one playthrough fills parryLength.
-			float num3 = animations[0].length / parryLength;
-			player.model_animation[animations[0].name].speed = num3 * player.speedFactor;
+			float parryAnimationSpeed = animations[0].length / parryLength;
+			player.model_animation[animations[0].name].speed = parryAnimationSpeed * player.speedFactor;
 		}
 	}
 
@@ -327,7 +324,7 @@ public class Lid_SlowParry : CharacterState
 		GetComponent<Shield_Lock_Indicator>().inLock = false;
 		GetComponent<Lid_Controller>().isParrying = false;
 		DeActivateBlockers();
-		if ((bool)effectParticles)
+		if (effectParticles)
 		{
 			effectParticles.Stop();
 		}
