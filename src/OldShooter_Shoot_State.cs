@@ -35,17 +35,17 @@ public class OldShooter_Shoot_State : CharacterState
     {
         // Pulls upgraded values from the controller each time the state starts and resets per-shot
         // targeting flags.
-        this.numberShots = (int)(UpgradeValue<int>) ((Component) this).GetComponent<OldShooter_Controller>().numberOfPellets;
-        this.spread = (float)(UpgradeValue<float>) ((Component) this).GetComponent<OldShooter_Controller>().spread;
-        this.shotTime = (float)(UpgradeValue<float>) ((Component) this).GetComponent<OldShooter_Controller>().standingShotDuration;
-        this.damage = (int)(UpgradeValue<int>) ((Component) this).GetComponent<OldShooter_Controller>().shotDamage;
-        this.targetIntStrength = (float)(UpgradeValue<float>) ((Component) this).GetComponent<OldShooter_Controller>().targetingSpeed;
-        this.attack_Type = (CombatSystem.Damage_Type)(UpgradeValue<CombatSystem.Damage_Type>) ((Component) this).GetComponent<OldShooter_Controller>().attackType;
+        this.numberShots = (int)(UpgradeValue<int>) GetComponent<OldShooter_Controller>().numberOfPellets;
+        this.spread = (float)(UpgradeValue<float>) GetComponent<OldShooter_Controller>().spread;
+        this.shotTime = (float)(UpgradeValue<float>) GetComponent<OldShooter_Controller>().standingShotDuration;
+        this.damage = (int)(UpgradeValue<int>) GetComponent<OldShooter_Controller>().shotDamage;
+        this.targetIntStrength = (float)(UpgradeValue<float>) GetComponent<OldShooter_Controller>().targetingSpeed;
+        this.attack_Type = (CombatSystem.Damage_Type)(UpgradeValue<CombatSystem.Damage_Type>) GetComponent<OldShooter_Controller>().attackType;
         // Scales the first animation so it lasts exactly shotTime: a 1.2 s clip with shotTime 0.6
         // plays at speed 2.
         this.animationsSpeeds[0] = this.animations[0].length / this.shotTime;
-        this.target = (GameObject) null;
-        this.targetPos = ((Component) this).transform.position;
+        this.target = null;
+        this.targetPos = transform.position;
         this.possibleTargets.Clear();
         this.checkTarget = true;
         this.hasShot = false;
@@ -59,7 +59,7 @@ public class OldShooter_Shoot_State : CharacterState
             return;
         // Slerps the camera toward the aim point, offset down by distanceUpTargetting so the view
         // looks over the target.
-        CameraState.currentVector = Vector3.Slerp(CameraState.currentVector, this.targetPos - ((Component) this).transform.position - ((Component) this).transform.up * this.distanceUpTargetting, Time.deltaTime * CharacterState.player.speedFactor * this.cameraRotSpeed).normalized;
+        CameraState.currentVector = Vector3.Slerp(CameraState.currentVector, this.targetPos - transform.position - transform.up * this.distanceUpTargetting, Time.deltaTime * CharacterState.player.speedFactor * this.cameraRotSpeed).normalized;
     }
 
     public override void UpdateBehaviour()
@@ -77,7 +77,7 @@ public class OldShooter_Shoot_State : CharacterState
         {
             // With a target and no horizontal camera or move input, keep the current target
             // instead of rescanning.
-            if (this.checkTarget && !((Object)this.target == (Object)null) && ((double) GameInput.GetCameraInput().x == 0.0 && (double) GameInput.GetAxisInput(CharacterState.player.gravityVector).x == 0.0))
+            if (this.checkTarget && !(this.target == null) && (GameInput.GetCameraInput().x == 0f && GameInput.GetAxisInput(CharacterState.player.gravityVector).x == 0f))
             {
                 this.checkTarget = false;
             }
@@ -89,22 +89,22 @@ public class OldShooter_Shoot_State : CharacterState
             }
             // Rescan is re-armed only after horizontal input returns to zero, so one stick flick
             // switches target once.
-            if ((double) GameInput.GetCameraInput().x == 0.0 && (double) GameInput.GetAxisInput(CharacterState.player.gravityVector).x == 0.0)
+            if (GameInput.GetCameraInput().x == 0f && GameInput.GetAxisInput(CharacterState.player.gravityVector).x == 0f)
                 this.checkTarget = true;
 
-            if ((bool)(Object)this.target)
+            if (this.target)
             {
                 targetController = this.target.GetComponent<Enemy_CharacterController>();
                 // Aims at the head when present, otherwise the upper body.
-                targetVector = (Object)targetController.position_head != (Object)null ? targetController.position_head.position : targetController.position_upperBody.position;
+                targetVector = targetController.position_head != null ? targetController.position_head.position : targetController.position_upperBody.position;
                 this.targetPos = Vector3.Lerp(this.targetPos, targetVector, Time.deltaTime * CharacterState.player.speedFactor * this.targetIntStrength);
-                this.moveDir = this.targetPos - ((Component)this).transform.position;
+                this.moveDir = this.targetPos - transform.position;
             }
             else
             {
-                this.targetPos = Vector3.Lerp(this.targetPos, ((Component)this).transform.position + this.moveDir * this.shotDistance, Time.deltaTime * CharacterState.player.speedFactor * this.targetIntStrength);
-                this.moveDir = this.targetPos - ((Component)this).transform.position;
-                if ((double)GameInput.GetAxisInput(character.currentNormal).x != 0.0)
+                this.targetPos = Vector3.Lerp(this.targetPos, transform.position + this.moveDir * this.shotDistance, Time.deltaTime * CharacterState.player.speedFactor * this.targetIntStrength);
+                this.moveDir = this.targetPos - transform.position;
+                if (GameInput.GetAxisInput(character.currentNormal).x != 0f)
                     this.moveDir = GameInput.GetAxisInput(character.currentNormal);
             }
             // Removes the ground-normal component so the facing stays in the walking plane.
@@ -114,21 +114,21 @@ public class OldShooter_Shoot_State : CharacterState
         else
         {
             Vector3 axisInput = GameInput.GetAxisInput(CharacterState.player.gravityVector);
-            if ((double) axisInput.magnitude > 0.0)
+            if (axisInput.magnitude > 0f)
             {
                 axisInput.Normalize();
                 axisInput = Vector3.Slerp(this.moveDir, axisInput, Time.deltaTime * CharacterState.player.speedFactor * this.noTargetRotationSpeed);
                 this.moveDir = axisInput;
             }
-            this.targetPos = ((Component)this).transform.position + this.moveDir * this.shotDistance;
+            this.targetPos = transform.position + this.moveDir * this.shotDistance;
         }
         if (GameInput.IsPressed(new InputButton[] { InputButton.AttackSoft }) || this.autoattack)
         {
             // Fires only after shotTime has passed in this state, and the state ends after one
             // attempt whether or not ammo remained.
-            if ((double)this.currentTimeInOperation > (double)this.shotTime)
+            if (this.currentTimeInOperation > this.shotTime)
             {
-                if (!((Component)this).GetComponent<OldShooter_Controller>().CheckBullets())
+                if (!GetComponent<OldShooter_Controller>().CheckBullets())
                 {
                     this.noAmmoParticles.Simulate(0.0005f, true);
                     this.noAmmoParticles.Play();
@@ -148,42 +148,42 @@ public class OldShooter_Shoot_State : CharacterState
                         RaycastHit hitInfo;
                         // Each pellet lands at a random point within a sphere of radius spread
                         // around the aim point.
-                        Vector3 vector3 = this.targetPos + Random.insideUnitSphere * this.spread;
+                        Vector3 impactPoint = this.targetPos + Random.insideUnitSphere * this.spread;
                         // Pellets stop at the first hit on shotLayers between the hand and the aim
                         // point.
-                        if (Physics.Linecast(character.position_rightHand.position, vector3, out hitInfo, this.shotLayers))
-                            vector3 = hitInfo.point;
-                        Vector3 normalized = (vector3 - CharacterState.player.position_rightHand.position).normalized;
-                        GameObject gameObject = Object.Instantiate<GameObject>(((Component)this.explosionParticles).gameObject);
-                        gameObject.transform.parent = (Transform)null;
-                        gameObject.transform.position = vector3;
-                        gameObject.GetComponent<ParticleSystem>().Simulate(0.0005f, true);
-                        gameObject.GetComponent<ParticleSystem>().Play();
-                        Collider[] colliderArray = Physics.OverlapSphere(vector3, this.explosionSize, this.shotLayers);
-                        bool flag = false;
+                        if (Physics.Linecast(character.position_rightHand.position, impactPoint, out hitInfo, this.shotLayers))
+                            impactPoint = hitInfo.point;
+                        Vector3 normalized = (impactPoint - CharacterState.player.position_rightHand.position).normalized;
+                        GameObject explosion = Object.Instantiate<GameObject>(this.explosionParticles.gameObject);
+                        explosion.transform.parent = null;
+                        explosion.transform.position = impactPoint;
+                        explosion.GetComponent<ParticleSystem>().Simulate(0.0005f, true);
+                        explosion.GetComponent<ParticleSystem>().Play();
+                        Collider[] colliderArray = Physics.OverlapSphere(impactPoint, this.explosionSize, this.shotLayers);
+                        bool blocked = false;
                         // Any active blocker in the blast absorbs the whole pellet; enemies in
                         // that blast then take no damage.
                         foreach (Collider collider in colliderArray)
                         {
-                            HitBlocker component = ((Component)collider).GetComponent<HitBlocker>();
-                            if ((bool)(Object)component && component.blockerActive)
+                            HitBlocker blocker = collider.GetComponent<HitBlocker>();
+                            if (blocker && blocker.blockerActive)
                             {
-                                flag = true;
-                                component.DoBlock(character, this.attack_Strength, false);
+                                blocked = true;
+                                blocker.DoBlock(character, this.attack_Strength, false);
                             }
                         }
-                        if (!flag)
+                        if (!blocked)
                         {
                             foreach (Collider col in colliderArray)
                             {
                                 Enemy_CharacterController enemyController = CombatSystem.GetEnemyController(col);
-                                if ((bool)(Object)enemyController)
-                                    CombatSystem.DoEnemyDamageWithPause(enemyController, this.damage, this.attack_Strength, this.attack_Type, this.moveDir, vector3, true);
+                                if (enemyController)
+                                    CombatSystem.DoEnemyDamageWithPause(enemyController, this.damage, this.attack_Strength, this.attack_Type, this.moveDir, impactPoint, true);
                             }
                         }
                     }
-                    Level_Controller.ShakeCam(0.15f, ((Component)this).transform.position);
-                    ((Component)this).GetComponent<OldShooter_Controller>().UseBullet();
+                    Level_Controller.ShakeCam(0.15f, transform.position);
+                    GetComponent<OldShooter_Controller>().UseBullet();
                 }
                 this.SetEndState();
             }
@@ -194,37 +194,37 @@ public class OldShooter_Shoot_State : CharacterState
 
     private void LateUpdate()
     {
-        if (!this.doTarget || !(bool)(Object)this.target)
+        if (!this.doTarget || !this.target)
             return;
-        float num = 1f;
-        if ((double)Vector3.Dot(CharacterState.player.currentNormal, Vector3.Project(this.targetPos - CharacterState.player.position_rightHand.position, CharacterState.player.currentNormal)) > 0.0)
-            num = -1f;
+        float tiltSign = 1f;
+        if (Vector3.Dot(CharacterState.player.currentNormal, Vector3.Project(this.targetPos - CharacterState.player.position_rightHand.position, CharacterState.player.currentNormal)) > 0f)
+            tiltSign = -1f;
         // Tilts the upper body toward the aim, ramping from 0 to the full angle over shotTime; the
         // sign flips when the aim point lies above the hand along the normal.
-        CharacterState.player.position_upperBody.RotateAround(CharacterState.player.position_lowerBody.position, ((Component)CharacterState.player.position_upperBody).transform.right, num * Vector3.Angle(((Component)CharacterState.player.position_rightHand).transform.right, this.targetPos - CharacterState.player.position_rightHand.position) * Mathf.Clamp(this.currentTimeInOperation / this.shotTime, 0.0f, 1f));
+        CharacterState.player.position_upperBody.RotateAround(CharacterState.player.position_lowerBody.position, CharacterState.player.position_upperBody.transform.right, tiltSign * Vector3.Angle(CharacterState.player.position_rightHand.transform.right, this.targetPos - CharacterState.player.position_rightHand.position) * Mathf.Clamp(this.currentTimeInOperation / this.shotTime, 0.0f, 1f));
     }
 
     public void FindTarget()
     {
         this.possibleTargets.Clear();
-        foreach (Collider col in Physics.OverlapSphere(((Component)this).transform.position, this.shotDistance, (int) CharacterState.player.enemy_LayerMask))
-            this.possibleTargets.Add(((Component)col).gameObject);
+        foreach (Collider col in Physics.OverlapSphere(transform.position, this.shotDistance, CharacterState.player.enemy_LayerMask))
+            this.possibleTargets.Add(col.gameObject);
         // Auto-aim accepts only living enemies within noTargetShotCorrectionAngle of the facing,
         // choosing the smallest angle.
-        if ((Object)this.target == (Object)null)
+        if (this.target == null)
         {
-            float num1 = this.noTargetShotCorrectionAngle;
+            float bestAngle = this.noTargetShotCorrectionAngle;
             foreach (GameObject possibleTarget in this.possibleTargets)
             {
-                float num2 = Vector3.Angle(this.moveDir, possibleTarget.transform.position - ((Component)this).transform.position);
-                if ((bool)(Object)possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && (double)num2 < (double)num1)
+                float angle = Vector3.Angle(this.moveDir, possibleTarget.transform.position - transform.position);
+                if (possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && angle < bestAngle)
                 {
-                    num1 = num2;
+                    bestAngle = angle;
                     this.target = possibleTarget;
                 }
             }
         }
-        if (!((Object)this.target != (Object)null))
+        if (!(this.target != null))
             return;
         // Aims half the enemy's up direction above its origin.
         this.targetPos = this.target.transform.position + this.target.GetComponent<Enemy_CharacterController>().currentState.upDir / 2f;
@@ -233,74 +233,74 @@ public class OldShooter_Shoot_State : CharacterState
     public void SetTarget()
     {
         this.possibleTargets.Clear();
-        foreach (Collider col in Physics.OverlapSphere(((Component)this).transform.position, this.shotDistance, (int) CharacterState.player.enemy_LayerMask))
-            this.possibleTargets.Add(((Component)col).gameObject);
-        if ((Object)this.target == (Object)null)
+        foreach (Collider col in Physics.OverlapSphere(transform.position, this.shotDistance, CharacterState.player.enemy_LayerMask))
+            this.possibleTargets.Add(col.gameObject);
+        if (this.target == null)
         {
             // Starts at 360 so any living enemy in range can be picked, the one closest to the
             // facing.
-            float num1 = 360f;
+            float bestAngle = 360f;
             foreach (GameObject possibleTarget in this.possibleTargets)
             {
-                float num2 = Vector3.Angle(this.moveDir, possibleTarget.transform.position - ((Component)this).transform.position);
-                if ((bool)(Object)possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && (double)num2 < (double)num1)
+                float angle = Vector3.Angle(this.moveDir, possibleTarget.transform.position - transform.position);
+                if (possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && angle < bestAngle)
                 {
-                    num1 = num2;
+                    bestAngle = angle;
                     this.target = possibleTarget;
                 }
             }
         }
         else
         {
-            GameObject gameObject1 = (GameObject)null;
+            GameObject nextTarget = null;
             // Adds 180 to candidates on the wrong side by the cross product's y, so targets in the
             // pressed direction rank first.
-            if (this.checkTarget && ((double) GameInput.GetCameraInput().x < 0.0 || (double) GameInput.GetAxisInput(CharacterState.player.gravityVector).x > 0.0))
+            if (this.checkTarget && (GameInput.GetCameraInput().x < 0f || GameInput.GetAxisInput(CharacterState.player.gravityVector).x > 0f))
             {
-                float num = 360f;
+                float bestAngle = 360f;
                 foreach (GameObject possibleTarget in this.possibleTargets)
                 {
-                    if ((Object)possibleTarget != (Object)this.target)
+                    if (possibleTarget != this.target)
                     {
-                        float num1 = Vector3.Angle(possibleTarget.transform.position - ((Component)this).transform.position, this.target.transform.position - ((Component)this).transform.position);
-                        if ((double) Vector3.Cross(possibleTarget.transform.position - ((Component)this).transform.position, this.target.transform.position - ((Component)this).transform.position).y < 0.0)
-                            num1 += 180f;
-                        if ((bool)(Object)possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && (double)num1 < (double)num)
+                        float angle = Vector3.Angle(possibleTarget.transform.position - transform.position, this.target.transform.position - transform.position);
+                        if (Vector3.Cross(possibleTarget.transform.position - transform.position, this.target.transform.position - transform.position).y < 0f)
+                            angle += 180f;
+                        if (possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && angle < bestAngle)
                         {
-                            num = num1;
-                            gameObject1 = possibleTarget;
+                            bestAngle = angle;
+                            nextTarget = possibleTarget;
                         }
                     }
                 }
             }
-            else if (this.checkTarget && ((double) GameInput.GetCameraInput().x > 0.0 || (double) GameInput.GetAxisInput(CharacterState.player.gravityVector).x < 0.0))
+            else if (this.checkTarget && (GameInput.GetCameraInput().x > 0f || GameInput.GetAxisInput(CharacterState.player.gravityVector).x < 0f))
             {
-                float num = 360f;
+                float bestAngle = 360f;
                 foreach (GameObject possibleTarget in this.possibleTargets)
                 {
-                    if ((Object)possibleTarget != (Object)this.target)
+                    if (possibleTarget != this.target)
                     {
-                        float num1 = Vector3.Angle(possibleTarget.transform.position - ((Component)this).transform.position, this.target.transform.position - ((Component)this).transform.position);
-                        if ((double) Vector3.Cross(possibleTarget.transform.position - ((Component)this).transform.position, this.target.transform.position - ((Component)this).transform.position).y > 0.0)
-                            num1 += 180f;
-                        if ((bool)(Object)possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && (double)num1 < (double)num)
+                        float angle = Vector3.Angle(possibleTarget.transform.position - transform.position, this.target.transform.position - transform.position);
+                        if (Vector3.Cross(possibleTarget.transform.position - transform.position, this.target.transform.position - transform.position).y > 0f)
+                            angle += 180f;
+                        if (possibleTarget.GetComponent<Enemy_CharacterController>() && possibleTarget.GetComponent<Enemy_CharacterController>().currentHealth > 0 && angle < bestAngle)
                         {
-                            num = num1;
-                            gameObject1 = possibleTarget;
+                            bestAngle = angle;
+                            nextTarget = possibleTarget;
                         }
                     }
                 }
             }
             // No other candidate: keep the current target.
-            if (!(bool)(Object)gameObject1)
+            if (!nextTarget)
                 return;
-            this.target = gameObject1;
+            this.target = nextTarget;
         }
     }
 
     public override void SetEndState()
     {
-        this.target = (GameObject) null;
+        this.target = null;
         // Recoil follows a real shot; an empty attempt returns straight to walking.
         if (this.hasShot)
             CharacterState.player.SetState(this.recoilState);
