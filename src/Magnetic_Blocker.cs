@@ -40,7 +40,7 @@ public class Magnetic_Blocker : Plank_Blocker
                 enemy.SetHitStun();
             MainAudioController.PlaySound(Audio.SoundType.Block, enemy.transform.position + enemy.transform.up + (this.transform.position - enemy.transform.position - enemy.transform.up) / 2f);
             // Particles are optional; a missing reference is skipped.
-            if ((bool)((Object)this.parryParticles))
+            if (this.parryParticles)
             {
                 this.parryParticles.Simulate(0.0005f, true);
                 this.parryParticles.Play();
@@ -48,7 +48,7 @@ public class Magnetic_Blocker : Plank_Blocker
             // Reuses an existing slow component and copies the settings from the template each
             // time, so a new parry resets the slow timer instead of stacking.
             Enemy_SlowDown_Modifier slowDownModifier = enemy.gameObject.GetComponent<Enemy_SlowDown_Modifier>();
-            if ((Object)slowDownModifier == (Object)null)
+            if (slowDownModifier == null)
             {
                 slowDownModifier = enemy.gameObject.AddComponent<Enemy_SlowDown_Modifier>();
             }
@@ -86,7 +86,7 @@ public class Magnetic_Blocker : Plank_Blocker
                 Level_Controller.player.SetHitStun();
             MainAudioController.PlaySound(Audio.SoundType.Block, enemy.transform.position + enemy.transform.up + (this.transform.position - enemy.transform.position - enemy.transform.up) / 2f);
             CombatSystem.PlayBlock(enemy.transform.position + enemy.transform.up + (this.transform.position - enemy.transform.position - enemy.transform.up) / 2f, CombatSystem.hit_Pause);
-            if ((bool)((Object)this.blockParticles))
+            if (this.blockParticles)
                 this.blockParticles.Play();
         }
         return true;

@@ -68,8 +68,8 @@ public class OnePerCentArms_Controller : CollectiblePart
 
     private int CalculateDamageBoost()
     {
-        float num1 = Level_Controller.player.playerXP.Ratio;
-        float num2 = (float) (int)(UpgradeValue<int>) this.maxDamageBoost * num1;
-        return (int) num2;
+        float xpRatio = Level_Controller.player.playerXP.Ratio;
+        float boost = (int)(UpgradeValue<int>) this.maxDamageBoost * xpRatio;
+        return (int) boost;
     }
 }

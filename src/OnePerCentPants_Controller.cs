@@ -72,8 +72,8 @@ public class OnePerCentPants_Controller : CollectiblePart
 
     private float CalculateSpeedBoost()
     {
-        float num = Level_Controller.player.playerXP.Ratio;
+        float xpRatio = Level_Controller.player.playerXP.Ratio;
         // speedBoost 0.5 at Ratio 0.4 gives a factor of 1.2.
-        return 1f + (float) (UpgradeValue<float>) this.speedBoost * num;
+        return 1f + (float) (UpgradeValue<float>) this.speedBoost * xpRatio;
     }
 }

@@ -41,17 +41,17 @@ public class OnePerCentSuit_Controller : CollectiblePart
         base.UpdatePart();
         if (!this.isCollectible)
         {
-            Player_CharacterController component = ((Component)((Component)this).transform.parent).GetComponent<Player_CharacterController>();
+            Player_CharacterController player = transform.parent.GetComponent<Player_CharacterController>();
             // Particles play only while the arm and leg slots both hold the matching set pieces;
             // the isPlaying check avoids restarting them each frame.
-            if ((Object)component.part_arm && (Object)component.part_leg && (Object)((Component)component.part_arm).GetComponent<OnePerCentArms_Controller>() && (Object)((Component)component.part_leg).GetComponent<OnePerCentPants_Controller>() && !this.particlesOnePerCent.isPlaying)
+            if (player.part_arm && player.part_leg && player.part_arm.GetComponent<OnePerCentArms_Controller>() && player.part_leg.GetComponent<OnePerCentPants_Controller>() && !this.particlesOnePerCent.isPlaying)
             {
                 this.particlesOnePerCent.Simulate(0.0005f, true);
                 this.particlesOnePerCent.Play();
             }
             else {
                 // Full set equipped and already playing: leave the particles running.
-                if ((Object)component.part_arm && (Object)component.part_leg && (Object)((Component)component.part_arm).GetComponent<OnePerCentArms_Controller>() && (Object)((Component)component.part_leg).GetComponent<OnePerCentPants_Controller>())
+                if (player.part_arm && player.part_leg && player.part_arm.GetComponent<OnePerCentArms_Controller>() && player.part_leg.GetComponent<OnePerCentPants_Controller>())
                     return;
                 this.particlesOnePerCent.Stop();
             }

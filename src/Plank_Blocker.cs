@@ -32,7 +32,7 @@ public class Plank_Blocker : Lid_Blocker
                     // hit-stun resistance cannot soak the blow. The direction is enemy-top minus
                     // shield-at-enemy-height, pointing away from the shield; the hit point is
                     // halfway between enemy chest and shield.
-                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, ((Component)enemy).transform.position + ((Component)enemy).transform.up - (((Component)this).transform.position + ((Component)enemy).transform.up), ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, true);
+                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, enemy.transform.position + enemy.transform.up - (transform.position + enemy.transform.up), enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, true);
                     // Knockdown is set after the damage call, while the hit-stun branch sets stun
                     // before damage; keep that order if either path is changed.
                     enemy.SetKnockDown();
@@ -40,7 +40,7 @@ public class Plank_Blocker : Lid_Blocker
                 else
                 {
                     enemy.SetHitStun();
-                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, ((Component)enemy).transform.position + ((Component)enemy).transform.up - (((Component)this).transform.position + ((Component)enemy).transform.up), ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, true);
+                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, enemy.transform.position + enemy.transform.up - (transform.position + enemy.transform.up), enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, true);
                 }
             }
             else if (this.knockdown)
@@ -53,20 +53,20 @@ public class Plank_Blocker : Lid_Blocker
             }
             // Sound and effect spawn at the midpoint between the enemy's upper body and the
             // shield.
-            MainAudioController.PlaySound(Audio.SoundType.Block, ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f);
-            CombatSystem.PlayParry(((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, CombatSystem.hit_Pause);
+            MainAudioController.PlaySound(Audio.SoundType.Block, enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f);
+            CombatSystem.PlayParry(enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, CombatSystem.hit_Pause);
             Lid_Parry_Modifier lidParryModifier;
             // An existing modifier is only re-initialized, so repeated parries refresh it rather
             // than stacking a second component.
-            if (((Component)enemy).GetComponent<Lid_Parry_Modifier>())
+            if (enemy.GetComponent<Lid_Parry_Modifier>())
             {
-                lidParryModifier = ((Component)enemy).GetComponent<Lid_Parry_Modifier>();
-                ((Component)enemy).GetComponent<Lid_Parry_Modifier>().InitializeModifier(enemy);
+                lidParryModifier = enemy.GetComponent<Lid_Parry_Modifier>();
+                enemy.GetComponent<Lid_Parry_Modifier>().InitializeModifier(enemy);
             }
             else
             {
-                ((Component)enemy).gameObject.AddComponent<Lid_Parry_Modifier>();
-                lidParryModifier = ((Component)enemy).GetComponent<Lid_Parry_Modifier>();
+                enemy.gameObject.AddComponent<Lid_Parry_Modifier>();
+                lidParryModifier = enemy.GetComponent<Lid_Parry_Modifier>();
                 // The particle is assigned only on first add; later parries keep the particle set
                 // then.
                 lidParryModifier.modifier_Particle = this.particles;
@@ -81,13 +81,13 @@ public class Plank_Blocker : Lid_Blocker
                 if (this.knockdown)
                 {
                     hitStunResistance = CombatSystem.Hit_Strength.UNBLOCKABLE;
-                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, ((Component)enemy).transform.position + ((Component)enemy).transform.up - (((Component)this).transform.position + ((Component)enemy).transform.up), ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, true);
+                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, enemy.transform.position + enemy.transform.up - (transform.position + enemy.transform.up), enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, true);
                     enemy.SetKnockDown();
                 }
                 else
                 {
                     enemy.SetHitStun();
-                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, ((Component)enemy).transform.position + ((Component)enemy).transform.up - (((Component)this).transform.position + ((Component)enemy).transform.up), ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, true);
+                    CombatSystem.DoEnemyDamageWithPause(enemy, this.damageAmmount, hitStunResistance, this.damageType, enemy.transform.position + enemy.transform.up - (transform.position + enemy.transform.up), enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, true);
                 }
             }
             else if (this.knockdown)
@@ -101,8 +101,8 @@ public class Plank_Blocker : Lid_Blocker
             // Compares enum ordinals, so Hit_Strength must be declared from weakest to strongest.
             if ((int)strength > (int)(CombatSystem.Hit_Strength)(UpgradeValue<CombatSystem.Hit_Strength>)((Lid_Blocker)this).lid.strengthToBlock)
                 Level_Controller.player.SetHitStun();
-            MainAudioController.PlaySound(Audio.SoundType.Block, ((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f);
-            CombatSystem.PlayBlock(((Component)enemy).transform.position + ((Component)enemy).transform.up + (((Component)this).transform.position - ((Component)enemy).transform.position - ((Component)enemy).transform.up) / 2f, CombatSystem.hit_Pause);
+            MainAudioController.PlaySound(Audio.SoundType.Block, enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f);
+            CombatSystem.PlayBlock(enemy.transform.position + enemy.transform.up + (transform.position - enemy.transform.position - enemy.transform.up) / 2f, CombatSystem.hit_Pause);
         }
         ((Lid_Blocker)this).lid.DoBlock();
         // Always reports the blow as blocked; the lid's DoBlock runs on both paths before
