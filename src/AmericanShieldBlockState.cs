@@ -128,14 +128,14 @@ public class AmericanShieldBlockState : CharacterState {
 			
 			//CHECK COLLISION AHEAD
 			Vector3 velocity = CharacterState.player.RigidBody.velocity;
-			Vector3 collision = CheckCollision(((Component)CharacterState.player).transform.position+velocity* Time.deltaTime * CharacterState.player.speedFactor + CharacterState.player.CapCollider.radius * CharacterState.player.currentNormal, ((Component)CharacterState.player).transform.position-velocity* Time.deltaTime * CharacterState.player.speedFactor + ((Component)CharacterState.player).GetComponent<CapsuleCollider>().radius * CharacterState.player.currentNormal);
+			Vector3 collision = CheckCollision(CharacterState.player.transform.position+velocity* Time.deltaTime * CharacterState.player.speedFactor + CharacterState.player.CapCollider.radius * CharacterState.player.currentNormal, CharacterState.player.transform.position-velocity* Time.deltaTime * CharacterState.player.speedFactor + CharacterState.player.GetComponent<CapsuleCollider>().radius * CharacterState.player.currentNormal);
 			if(collision != Vector3.zero){
 				Vector3 otherNormal = GetGroundNormal(collision);
 				// Only walls steeper than maxSlope deflect the movement. Close walls cancel the
 				// velocity into them, and farther ones reflect it.
 				if(otherNormal!=Vector3.zero && Vector3.Angle(otherNormal, CharacterState.player.gravityVector) >= CharacterState.maxSlope){
 					otherNormal -= Vector3.Project(otherNormal,CharacterState.player.currentNormal);
-					if((collision- ((Component)CharacterState.player).transform.position).magnitude < velocity.magnitude){
+					if((collision- CharacterState.player.transform.position).magnitude < velocity.magnitude){
 						CharacterState.player.RigidBody.velocity = velocity - Vector3.Project(velocity, otherNormal);
 					}else{
 						CharacterState.player.RigidBody.velocity = velocity - Vector3.Project(velocity, otherNormal)*2;

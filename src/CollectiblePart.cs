@@ -637,8 +637,8 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 				{
 					foreach (Transform grandchild in child)
 					{
-						if((grandchild).GetComponent<Renderer>() && ((Component)grandchild).GetComponentInChildren<Renderer>()){
-							((Component)grandchild).GetComponentInChildren<Renderer>().enabled = true; // turn on the renderer
+						if((grandchild).GetComponent<Renderer>() && grandchild.GetComponentInChildren<Renderer>()){
+							grandchild.GetComponentInChildren<Renderer>().enabled = true; // turn on the renderer
 						}
 					}
 				}
@@ -655,12 +655,12 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 						{
 							if((grandchild).GetComponent<Renderer>()){
 								if (sinusoidalWave > 0) {
-									if(((Component)grandchild).GetComponentInChildren<Renderer>()){
-										((Component)grandchild).GetComponentInChildren<Renderer>().enabled = false;
+									if(grandchild.GetComponentInChildren<Renderer>()){
+										grandchild.GetComponentInChildren<Renderer>().enabled = false;
 									}
 								} else {
-									if(((Component)grandchild).GetComponentInChildren<Renderer>()){
-										((Component)grandchild).GetComponentInChildren<Renderer>().enabled = true;
+									if(grandchild.GetComponentInChildren<Renderer>()){
+										grandchild.GetComponentInChildren<Renderer>().enabled = true;
 									}}
 								}
 							}
@@ -671,10 +671,10 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 						{
 							if((grandchild).GetComponent<Renderer>()){
 								if (sinusoidalWave <= 0) {
-									((Component)grandchild).GetComponentInChildren<Renderer>().enabled = false;
+									grandchild.GetComponentInChildren<Renderer>().enabled = false;
 
 								} else {
-									((Component)grandchild).GetComponentInChildren<Renderer>().enabled = true;
+									grandchild.GetComponentInChildren<Renderer>().enabled = true;
 								}
 							}
 						}
@@ -712,7 +712,7 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 							// while the part is equipped.
 							if((grandchild).GetComponent<Renderer>() && !(grandchild).GetComponent<ParticleSystem>()){
 								
-								((Component)grandchild).GetComponentInChildren<Renderer>().enabled = false;
+								grandchild.GetComponentInChildren<Renderer>().enabled = false;
 							}
 						}
 					}
@@ -728,7 +728,7 @@ public class CollectiblePart : MonoBehaviour, ISpawnable
 		// Pickups are ignored during the enable delay after spawning or dropping.
 		if (!isWaitingToEnable)
 		{
-			indicator.transform.position = ((Component)GetComponent<Collider>()).gameObject.transform.position;
+			indicator.transform.position = GetComponent<Collider>().gameObject.transform.position;
 			if (partType == PartType.WEAPON)
 			{
 				// A WEAPON part must be a CollectibleWeapon; the cast throws otherwise.
