@@ -164,7 +164,8 @@ public class CinematicsTests : IDisposable
         EventsSequence sequence = Sequence(Wait(10f), particles, Wait(10f), Activate(door));
         List<TerminationState> sequenceEnds = Watch(sequence);
         Take take = Event<Take>("take");
-        Set(take, "events", new List<TakeEvent> { At(sequence, 0f), At(SkipOf(sequence), 1f) });
+        Set(take, "events", new List<TakeEvent> { At(sequence, 0f) });
+        take.AddEvent(SkipOf(sequence), 1f);
         List<TerminationState> takeEnds = Watch(take);
 
         take.Run();

@@ -30,6 +30,7 @@ namespace Cinematics.Events.Containers
         
         public TakeEvent(IEvent ev, float startTime)
         {
+            this.eventToRun = new IEventProxy();
             this.Event = ev;
             this.startTime = startTime;
         }
