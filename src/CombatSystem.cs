@@ -285,11 +285,16 @@ public static class CombatSystem {
                 // because the player was invulnerable.
                 player.SetKnockDown();
 
-                // Here moveDir is set only in the degenerate case; otherwise the existing moveDir
-                // is kept.
+                // As for a lesser blow, the knockback follows the flattened source direction, or
+                // the player's facing when the source is directly above or below.
                 if ((position - player.transform.position - Vector3.Project(position - player.transform.position, player.transform.up)).magnitude < 0.025)
                 {
                     player.currentState.moveDir = player.transform.forward;
+                    player.currentState.moveDir.Normalize();
+                }
+                else
+                {
+                    player.currentState.moveDir = position - player.transform.position - Vector3.Project(position - player.transform.position, player.transform.up);
                     player.currentState.moveDir.Normalize();
                 }
 

@@ -121,21 +121,23 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
-    // A blow at the stun resistance staggers the player, one at the knock-down resistance throws
-    // them down; either way they are pushed away from it and get back to walking.
+    // A blow at the stun resistance staggers the player, one at the knock-down resistance or an
+    // unblockable one throws them down; either way they are pushed away from it, in front or
+    // behind, and get back to walking.
     [Theory]
-    [InlineData(CombatSystem.Hit_Strength.MEDIUM, CharacterState.StateType.HIT_STUN)]
-    [InlineData(CombatSystem.Hit_Strength.HARD, CharacterState.StateType.KNOCKED_DOWN)]
-    public void AStrongBlowStaggersOrFloorsThePlayerWhoThenGetsUp(CombatSystem.Hit_Strength strength, CharacterState.StateType reaction)
+    [InlineData(CombatSystem.Hit_Strength.MEDIUM, CharacterState.StateType.HIT_STUN, 2f)]
+    [InlineData(CombatSystem.Hit_Strength.HARD, CharacterState.StateType.KNOCKED_DOWN, 2f)]
+    [InlineData(CombatSystem.Hit_Strength.UNBLOCKABLE, CharacterState.StateType.KNOCKED_DOWN, -2f)]
+    public void AStrongBlowStaggersOrFloorsThePlayerWhoThenGetsUp(CombatSystem.Hit_Strength strength, CharacterState.StateType reaction, float source)
     {
         BuildLevel();
 
-        Assert.True(CombatSystem.DoPlayerDamage(player, 1, strength, CombatSystem.Damage_Type.PHYSICAL, new Vector3(0f, 1f, 2f)));
+        Assert.True(CombatSystem.DoPlayerDamage(player, 1, strength, CombatSystem.Damage_Type.PHYSICAL, new Vector3(0f, 1f, source)));
         Assert.Equal(reaction, player.currentState.stateType);
         Frames(100);
 
         Assert.Equal(CharacterState.StateType.WALK, player.currentState.stateType);
-        Assert.True(player.transform.position.z < -0.05f, "ended at " + player.transform.position);
+        Assert.True(player.transform.position.z * source < -0.1f, "ended at " + player.transform.position);
         Assert.Equal(9, player.CurrentHealth);
         NoErrors();
     }
