@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -108,6 +109,7 @@ public class Carronade_Cannon_Shot : MonoBehaviour
             // Collision explosions damage players and enemies alike inside the radius.
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, explosionSize, explosionLayers);
             Level_Controller.ShakeCam(0.25f, transform.position);
+            HashSet<Enemy_CharacterController> enemiesHit = new HashSet<Enemy_CharacterController>();
             foreach (Collider hitCollider in hitColliders)
             {
                 Player_CharacterController player_Controller = hitCollider.GetComponent<Player_CharacterController>();
@@ -118,7 +120,7 @@ public class Carronade_Cannon_Shot : MonoBehaviour
                     CombatSystem.DoPlayerDamage(player_Controller, dm, attack_Strength, attack_Type, transform.position + (hitCollider.gameObject.transform.position - transform.position) / 2);
                 }
                 Enemy_CharacterController enemy_Controller = CombatSystem.GetEnemyController(hitCollider);
-                if (enemy_Controller)
+                if (enemy_Controller && enemiesHit.Add(enemy_Controller))
                 {
                     CombatSystem.DoEnemyDamageWithPause(enemy_Controller, dm, attack_Strength, attack_Type, hitCollider.gameObject.transform.position - transform.position, 
                         transform.position + (hitCollider.gameObject.transform.position - transform.position) / 2, true);

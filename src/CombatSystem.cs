@@ -109,8 +109,7 @@ public static class CombatSystem {
 
         Level_Controller.ShakeCam(shake, explosionposition);
         // A collider can be both the player and an enemy part, so both checks run per collider. An
-        // enemy with several colliders in range can be hit more than once, since it stays alive
-        // after the first hit.
+        // enemy with several colliders in range is damaged once, by the first that lands.
         foreach (Collider coll in overlapped) {
 
             if (affectPlayer) {
@@ -134,7 +133,7 @@ public static class CombatSystem {
             {
 
                 // Dead enemies are skipped so a blast never re-kills or re-counts them.
-                if (enemyController.IsAlive)
+                if (enemyController.IsAlive && !enemyList.Contains(enemyController))
                 {
 
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -111,13 +112,14 @@ public class FreezeGun_Shot  : OldShooter_Shoot_State
 												hitFX.GetComponent<ParticleSystem> ().Play ();
 						
 												Collider[] hits = Physics.OverlapSphere (pos, explosionSize, shotLayers);									
+												HashSet<Enemy_CharacterController> enemiesHit = new HashSet<Enemy_CharacterController> ();
 						
 												foreach (Collider hit in hits) {
 														Enemy_CharacterController c = CombatSystem.GetEnemyController (hit);
 														// Unlike the air shot, damage here goes to each
 														// enemy in the blast with a pause, pushed along
 														// moveDir.
-														if (c) {
+														if (c && enemiesHit.Add (c)) {
 																if (enemyMod) {				
 																		GameObject mod = (GameObject)Instantiate (enemyMod, c.transform.position, Quaternion.identity);
 																		mod.transform.parent = c.transform;

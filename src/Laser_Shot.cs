@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -81,6 +82,7 @@ public class Laser_Shot : MonoBehaviour {
 			Collider[] explosion =  Physics.OverlapSphere(transform.position,explosionSize,explosionLayers);
 
 			Level_Controller.ShakeCam(0.25f,transform.position);
+			HashSet<Enemy_CharacterController> enemiesHit = new HashSet<Enemy_CharacterController>();
 			foreach(Collider c in explosion){
 				// A collider with both components takes both kinds of damage.
 				Player_CharacterController p =  c.GetComponent<Player_CharacterController>();
@@ -88,7 +90,7 @@ public class Laser_Shot : MonoBehaviour {
 					CombatSystem.DoPlayerDamage(p,dm,attack_Strength,attack_Type,(transform.position + c.gameObject.transform.position)/2f,true);
 				}
 				Enemy_CharacterController e = CombatSystem.GetEnemyController(c);
-				if(e){
+				if(e && enemiesHit.Add(e)){
 					CombatSystem.DoEnemyDamageWithPause(e,dm,attack_Strength,attack_Type,c.gameObject.transform.position-transform.position,(transform.position + c.gameObject.transform.position)/2f,true);
 				}
 			}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class NimbleBoy_Condenser_EnemyPart : EnemyPart {
@@ -45,6 +46,7 @@ public class NimbleBoy_Condenser_EnemyPart : EnemyPart {
 				jumpParticles.Play();
 				Collider[] overlapedTargets = Physics.OverlapSphere(transform.position, explosionSize, explosionLayers);
 				Level_Controller.ShakeCam(0.25f, transform.position);
+				HashSet<Enemy_CharacterController> enemiesHit = new HashSet<Enemy_CharacterController>();
 				
 		        foreach (var overlapedTarget in overlapedTargets)
 		        {
@@ -56,7 +58,7 @@ public class NimbleBoy_Condenser_EnemyPart : EnemyPart {
 		            
 					Enemy_CharacterController e = CombatSystem.GetEnemyController(overlapedTarget);
 
-		            if (e != null)
+		            if (e != null && enemiesHit.Add(e))
 		            {
 		                // The jumping enemy itself is skipped; other enemies take the jump damage
 		                // plus this enemy's damageBoost.

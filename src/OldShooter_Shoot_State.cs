@@ -174,10 +174,11 @@ public class OldShooter_Shoot_State : CharacterState
                         }
                         if (!blocked)
                         {
+                            HashSet<Enemy_CharacterController> enemiesHit = new HashSet<Enemy_CharacterController>();
                             foreach (Collider col in colliderArray)
                             {
                                 Enemy_CharacterController enemyController = CombatSystem.GetEnemyController(col);
-                                if (enemyController)
+                                if (enemyController && enemiesHit.Add(enemyController))
                                     CombatSystem.DoEnemyDamageWithPause(enemyController, this.damage, this.attack_Strength, this.attack_Type, this.moveDir, impactPoint, true);
                             }
                         }

@@ -396,6 +396,21 @@ public class EnemyTests
         Assert.Equal(1, Combat_Director.numberEnemiesKilledInLevel);
     }
 
+    // A blast hurts an enemy once, however many of its colliders it covers.
+    [Fact]
+    public void ABlastHurtsAnEnemyOnceHoweverManyOfItsCollidersItCovers()
+    {
+        Enemy_CharacterController enemy = Spawned(BigGrunt(), Vector3.zero);
+        enemy.gameObject.AddComponent<SphereCollider>().center = new Vector3(0f, 1f, 0f);
+        PlayerAt(new Vector3(0f, 0f, -8f), Vector3.forward);
+        Until(() => enemy.currentState.type == EnemyState.StateType.WALK);
+        CameraController._instance = Prefab("camera").AddComponent<CameraController>();
+        CameraController._instance.playerAndEnemyLayers = LayerMask.GetMask("Enemies");
+
+        CombatSystem.DoEnemyExplosion(new Vector3(0f, 1f, 1f), 2f, 2, CombatSystem.Hit_Strength.SOFT, CombatSystem.Damage_Type.PHYSICAL, 0);
+        Assert.Equal(8, enemy.currentHealth);
+    }
+
     [Fact]
     public void DyingLifterDropsItsDeathPartsAndExplosion()
     {
