@@ -67,9 +67,9 @@ public class GamepadInputDevice : IVirtualInputDevice
     }
 
     /// <summary>
-    /// Tries the file contents first, then the backup, then the defaults. If the contents fail and
-    /// there is no backup, the defaults are not loaded. Whatever lines were parsed before the
-    /// failure stay bound, because LoadConfiguration adds bindings as it goes.
+    /// Tries the file contents first, then the backup if there is one, then the defaults. Whatever
+    /// lines were parsed before the failure stay bound, because LoadConfiguration adds bindings as
+    /// it goes.
     /// </summary>
     private static void LoadConfiguration(GamepadInputDevice gamepad, IWritableFile file)
     {
@@ -93,6 +93,11 @@ public class GamepadInputDevice : IVirtualInputDevice
                     LoadReadOnlyConfiguration(gamepad,
                             VirtualFiles.FileProvider.Instance.GetDefaultFile(DataFile.Gamepad));
                 }
+            }
+            else
+            {
+                LoadReadOnlyConfiguration(gamepad,
+                        VirtualFiles.FileProvider.Instance.GetDefaultFile(DataFile.Gamepad));
             }
         }
     }

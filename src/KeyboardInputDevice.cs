@@ -103,7 +103,7 @@ public class KeyboardInputDevice : IVirtualInputDevice
     public void Initialize()
     {
 		// Fallback order is custom file, then its backup, then the default file. Each failure is
-		// only logged, so a device can come out of here with no mappings at all.
+		// only logged, so a broken default file leaves the device with no mappings at all.
 		if (FileProvider.Instance.ExistsCustomFile(DataFile.Keyboard))
 		{
 			IWritableFile keyboardFile = FileProvider.Instance.GetCustomFile(DataFile.Keyboard);
@@ -116,8 +116,6 @@ public class KeyboardInputDevice : IVirtualInputDevice
 			catch
 			{
 				Debug.LogError("Error loading custom keyboard configuration");
-				// Without a backup, a broken custom file leaves the mappings empty at this point,
-				// because the default file is only tried after the backup has failed.
 				if (keyboardFile.HasBackup)
 				{
 					try
@@ -135,6 +133,17 @@ public class KeyboardInputDevice : IVirtualInputDevice
 						{
 							Debug.LogError("Error loading default configuration");
 						}
+					}
+				}
+				else
+				{
+					try
+					{
+						LoadConfiguration(FileProvider.Instance.GetDefaultFile(DataFile.Keyboard).Contents);
+					}
+					catch
+					{
+						Debug.LogError("Error loading default configuration");
 					}
 				}
 

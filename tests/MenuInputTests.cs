@@ -306,23 +306,43 @@ public class MenuInputTests : IDisposable
         AssertNoExceptions();
     }
 
-    [Fact]
-    public void ABrokenKeyboardFileGivesWayToItsBackup()
+    // A broken keyboard file gives way to its backup, or to the defaults when it has none.
+    [Theory]
+    [InlineData(true, KeyCode.J, KeyCode.Space)]
+    [InlineData(false, KeyCode.Space, KeyCode.J)]
+    public void ABrokenKeyboardFileGivesWayToItsBackupOrTheDefaults(bool backup, KeyCode jump, KeyCode other)
     {
         string settings = Path.Combine(folder, "Settings");
         Directory.CreateDirectory(settings);
         File.WriteAllText(Path.Combine(settings, "inputKeyboard.brw"), "Jump:key,NoSuchKey,False\n");
-        File.WriteAllText(Path.Combine(settings, "inputKeyboard.brw.bak"), "Jump:key,J,False\n");
+        if (backup)
+        {
+            File.WriteAllText(Path.Combine(settings, "inputKeyboard.brw.bak"), "Jump:key,J,False\n");
+        }
         BuildLevelInterface();
         ActionProbe probe = new GameObject("probe").AddComponent<ActionProbe>();
 
-        Input.SetKey(KeyCode.J, true);
+        Input.SetKey(jump, true);
         Frames();
         Assert.Contains(InputButton.Jump, probe.pressed);
-        Input.SetKey(KeyCode.J, false);
-        Input.SetKey(KeyCode.Space, true);
+        Input.SetKey(jump, false);
+        Input.SetKey(other, true);
         Frames();
         Assert.DoesNotContain(InputButton.Jump, probe.pressed);
+    }
+
+    [Fact]
+    public void ABrokenPadFileWithoutABackupGivesWayToTheDefaults()
+    {
+        string settings = Path.Combine(folder, "Settings");
+        Directory.CreateDirectory(settings);
+        File.WriteAllText(Path.Combine(settings, "inputPad.brw"), "Jump:control,NoSuchControl,False,False,0.10\n");
+        BuildLevelInterface();
+        AttachPad();
+        ActionProbe probe = new GameObject("probe").AddComponent<ActionProbe>();
+
+        Push(pad.GetControl(InControl.InputControlType.Action1), 1f);
+        Assert.Contains(InputButton.Jump, probe.pressed);
     }
 
     // A pad with every control, attached before the add-on's manager starts up and reports it.
