@@ -320,7 +320,12 @@ public static class CombatSystem {
 
                     }
 
-                    player.AddModifier(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>());
+                    // A hit that lands while the window runs (direct damage does) only restarts it,
+                    // so the modifier is never in the player's list twice.
+                    if (!player.modifiers.Contains(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>()))
+                    {
+                        player.AddModifier(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>());
+                    }
 
                     player.gameObject.GetComponent<ExternalInvulneravility_Modifier>().timeEllapsed = 0.0f;
                     player.gameObject.GetComponent<ExternalInvulneravility_Modifier>().modifierLength = invulnerabilityLength;

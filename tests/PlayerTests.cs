@@ -239,6 +239,11 @@ public class PlayerTests : IDisposable
         Frames(150);
         Assert.True(CombatSystem.DoPlayerDamage(player, 3, CombatSystem.Hit_Strength.SOFT, CombatSystem.Damage_Type.PHYSICAL, front));
         Assert.Equal(8, player.CurrentHealth);
+
+        // Direct damage, as from falling off the level, gets through and does not lengthen it.
+        Assert.True(CombatSystem.DoPlayerDamage(player, 1, CombatSystem.Hit_Strength.SCRATCH, CombatSystem.Damage_Type.DIRECT, front));
+        Frames(160);
+        Assert.True(CombatSystem.DoPlayerDamage(player, 3, CombatSystem.Hit_Strength.SOFT, CombatSystem.Damage_Type.PHYSICAL, front));
         NoErrors();
     }
 
