@@ -60,7 +60,9 @@ public class OldShooter_AirShoot_State : CharacterState
 				}
 			}
 			
-			// An already assigned target is kept; it is cleared at the end of every shot.
+			// A shot cut short never reaches SetEndState, which clears the target, so a target
+			// left over from it is dropped here and every shot picks afresh.
+			target = null;
 			if(target == null)
 			{
 				// Picks the enemy with the smallest angle to the current facing, skipping dead

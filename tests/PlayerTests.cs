@@ -198,6 +198,38 @@ public class PlayerTests : IDisposable
         NoErrors();
     }
 
+    // The shotgun's air shot aims at an enemy in range even when the shot before it was cut short
+    // by a blow.
+    [Fact]
+    public void TheShotgunsAirShotAimsAfreshAfterOneWasCutShort()
+    {
+        BuildLevel();
+        Enemy_CharacterController first = BuildEnemy(new Vector3(0f, 0f, 1.8f), false);
+        cameraController.playerAndEnemyLayers = LayerMask.GetMask("Player", "Enemies");
+        SetStatic(typeof(Level_Controller), "cameraShakes", Activator.CreateInstance(Field(typeof(Level_Controller), "cameraShakes").FieldType));
+        OldShooter_Controller shotgun = Inactive<OldShooter_Controller>("Shotgun", typeof(UpgradeManager));
+        OldShooter_AirShoot_State shot = shotgun.airShotState = State(shotgun.gameObject.AddComponent<OldShooter_AirShoot_State>(), CharacterState.StateType.SOFT_ATTACK_AIR_START, 0.2f, "shoot");
+        shotgun.reloadState = State(shotgun.gameObject.AddComponent<OldShooter_Reload_State>(), CharacterState.StateType.SOFT_ATTACK_GROUND_START, 0.2f, "reload");
+        shotgun.gameObject.SetActive(true);
+        shot.shootParticles = shot.noAmmoParticles = shot.explosionParticles = Widget<ParticleSystem>(shotgun, "Flash");
+        shot.shotLayers = LayerMask.GetMask("Enemies");
+        player.position_rightHand = Child(player, "RightHand");
+        Frames(10);
+        shot.recoilState = player.currentState;
+
+        player.SetState(shot);
+        Frames(2);
+        CombatSystem.DoPlayerDamage(player, 1, CombatSystem.Hit_Strength.MEDIUM, CombatSystem.Damage_Type.PHYSICAL, new Vector3(0f, 1f, 2f));
+        first.transform.position = new Vector3(0f, 0f, 30f);
+        Enemy_CharacterController second = BuildEnemy(new Vector3(0f, 0f, 1.8f), false);
+        Frames(100);
+        player.SetState(shot);
+        Frames(20);
+
+        Assert.Equal(new[] { 10, 9 }, new[] { first.currentHealth, second.currentHealth });
+        NoErrors();
+    }
+
     // Only the blow that kills counts as a kill: the worn scavenger head drops its health pickup then.
     [Fact]
     public void TheKillingBlowAloneIsReportedAsAKill()
