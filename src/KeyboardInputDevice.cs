@@ -480,10 +480,13 @@ public class KeyboardInputDevice : IVirtualInputDevice
     public void ResetConfiguration()
     {
         // Clearing first matters because LoadConfiguration only adds to or overwrites entries and
-        // would otherwise keep buttons that the default file does not mention.
+        // would otherwise keep buttons that the default file does not mention. It also clears the
+        // mouse's camera axes, so they are put back while the camera follows the mouse.
         mappings.Clear();
         string text = FileProvider.Instance.GetDefaultFile(DataFile.Keyboard).Contents;
         LoadConfiguration(text);
+        if (cameraMouse)
+            MapCameraToMouse();
     }
 
     /// <summary>

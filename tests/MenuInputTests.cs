@@ -303,6 +303,10 @@ public class MenuInputTests : IDisposable
         Input.SetKey(KeyCode.Space, true);
         Frames();
         Assert.Contains(InputButton.Jump, probe.pressed);
+        // The mouse, on by default, still turns the camera.
+        Input.SetAxis("mouse x", 1f);
+        Frames();
+        Assert.True(GameInput.InputCapture.CameraRight);
         AssertNoExceptions();
     }
 
