@@ -286,14 +286,15 @@ public static class CombatSystem {
 
                 // As for a lesser blow, the knockback follows the flattened source direction, or
                 // the player's facing when the source is directly above or below.
-                if ((position - player.transform.position - Vector3.Project(position - player.transform.position, player.transform.up)).magnitude < 0.025)
+                Vector3 hitDir = position - player.transform.position - Vector3.Project(position - player.transform.position, player.transform.up);
+                if (hitDir.magnitude < 0.025)
                 {
                     player.currentState.moveDir = player.transform.forward;
                     player.currentState.moveDir.Normalize();
                 }
                 else
                 {
-                    player.currentState.moveDir = position - player.transform.position - Vector3.Project(position - player.transform.position, player.transform.up);
+                    player.currentState.moveDir = hitDir;
                     player.currentState.moveDir.Normalize();
                 }
 
@@ -320,12 +321,7 @@ public static class CombatSystem {
 
                     }
 
-                    // A hit that lands while the window runs (direct damage does) only restarts it,
-                    // so the modifier is never in the player's list twice.
-                    if (!player.modifiers.Contains(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>()))
-                    {
-                        player.AddModifier(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>());
-                    }
+                    player.AddModifier(player.gameObject.GetComponent<ExternalInvulneravility_Modifier>());
 
                     player.gameObject.GetComponent<ExternalInvulneravility_Modifier>().timeEllapsed = 0.0f;
                     player.gameObject.GetComponent<ExternalInvulneravility_Modifier>().modifierLength = invulnerabilityLength;

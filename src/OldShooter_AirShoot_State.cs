@@ -60,9 +60,7 @@ public class OldShooter_AirShoot_State : CharacterState
 				}
 			}
 			
-			// A shot cut short never reaches SetEndState, which clears the target, so a target
-			// left over from it is dropped here and every shot picks afresh.
-			target = null;
+			// An already assigned target is kept; it is cleared at the end of every shot.
 			if(target == null)
 			{
 				// Picks the enemy with the smallest angle to the current facing, skipping dead
@@ -196,6 +194,13 @@ public class OldShooter_AirShoot_State : CharacterState
 			player.SetState(recoilState);
 
 		}
+		target = null;
+	}
+
+	public override void EndState ()
+	{
+		base.EndState();
+		// A shot cut short by a blow never reaches SetEndState, so the target is also cleared here.
 		target = null;
 	}
 }

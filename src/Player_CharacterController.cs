@@ -2136,12 +2136,16 @@ public class Player_CharacterController : MonoBehaviour
 
     /// <summary>
     /// The type list mirrors modifiers one-for-one, so a type can appear more than once when the
-    /// same kind of modifier stacks.
+    /// same kind of modifier stacks. A modifier already in the list is only initialized again,
+    /// which restarts its time.
     /// </summary>
     public void AddModifier(Player_Modifier mod)
     {
-        modifiers.Add(mod);
-        modifier_Types.Add(mod.GetType());
+        if (!modifiers.Contains(mod))
+        {
+            modifiers.Add(mod);
+            modifier_Types.Add(mod.GetType());
+        }
         mod.InitializeModifier(this);
     }
 
